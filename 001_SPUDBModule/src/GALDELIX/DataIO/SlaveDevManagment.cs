@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
 
 namespace GALDELIX.DataIO
 {
+#if SPU_V1_EVENTARGS // repeats of Tags.cs (TransactionCompletedEventArgs, IsSlaveVariableType): the 002 copy is built
 	/// <summary>
 	///  Информация для передачи событию о завершении транзакции
 	/// </summary>
@@ -63,6 +66,7 @@ namespace GALDELIX.DataIO
 		}
 	}
 
+#endif
 	class WorkWithSheduler
 	{
 		// период обновления
@@ -93,7 +97,17 @@ namespace GALDELIX.DataIO
 		public string MaximumValueStr;
 
 		/// <summary>Признак того, что значение переменной загружено</summary>
-		public bool ValueIsLoaded;
+		protected bool m_IsLoaded;
+		public bool IsLoaded { get { return m_IsLoaded; } }
+		/// <summary>Признак того, что значение переменной записано в прибор</summary>
+		public bool IsWrited;
+
+		/// <summary>Cell type, byte orders and access of the variable (a copy of the options given to the constructor)</summary>
+		protected internal SlaveVariableInitOptions m_InitOptions;
+		public SlaveVariable_AutoUpdateOptions AutoUpdateOptions;
+		public string LastTrResultTxt_IfProtoException;
+		public GroupOfVariables OwnerGroup;
+		protected string DataFormatErrorStr;
 
 		/// <summary>Задание максимального, минимального и значения переменной по умолчанию</summary>
 		/// <param name="maxValueStr">Максимальное значение переменной</param>
@@ -111,86 +125,75 @@ namespace GALDELIX.DataIO
 
 		/// <summary>Размер переменной в битах</summary>
 		public uint QuantityOfBits;
-		/// <summary>Упакованный 32 разрядный адрес (старшие 16 разрядов - адрес сегмента, младшие - начальная позиция переменной в сегменте (в байтах))</summary>
-		public uint PackedByteAddress;
+		/// <summary>Упакованный 32 разрядный адрес (старшие 16 разрядов - адрес сегмента, младшие - номер ячейки в сегменте)</summary>
+		public uint LinearBeginAddress;
 		/// <summary>Размер переменной в байтах</summary>
-		public uint DataSize { get { return QuantityOfBits / 8 + (uint)(QuantityOfBits % 8 == 0 ? 0 : 1); } }
-		/// <summary>Размер переменной в словах</summary>
-		public uint SizeInWords { get { return QuantityOfBits / 16 + (uint)(QuantityOfBits % 16 == 0 ? 0 : 1); } }
+		public int DataSize { get { return (int)(QuantityOfBits / 8 + (uint)(QuantityOfBits % 8 == 0 ? 0 : 1)); } }
+		/// <summary>Размер ячейки сегмента в байтах (старший байт типа ячейки)</summary>
+		public uint CellSizeBytes { get { return (uint)CellStoreType >> 8; } }
+		/// <summary>Количество ячеек, занятых переменной</summary>
+		public uint GetQuantityOfCells() { return (uint)DataSize / CellSizeBytes + (uint)(DataSize % CellSizeBytes == 0 ? 0 : 1); }
+		/// <summary>Линейный адрес последней ячейки переменной</summary>
+		public uint LinearLastAddress { get { return LinearBeginAddress + GetQuantityOfCells() - 1; } }
 
 		/// <summary>начальный адрес сегмента, в котором размещена переменная</summary>
-		public ushort Segment { get { return (ushort)(PackedByteAddress >> 16); } set { PackedByteAddress = (((uint)PackedByteAddress) & 0xFFFF) | ((((uint)value) & 0xFFFF) << 16); } }
+		public ushort Segment { get { return (ushort)(LinearBeginAddress >> 16); } set { LinearBeginAddress = (((uint)LinearBeginAddress) & 0xFFFF) | ((((uint)value) & 0xFFFF) << 16); } }
 		/// <summary>Начальный адрес переменной в сегменте</summary>
-		public ushort Address { get { return (ushort)(PackedByteAddress & 0xFFFF); } set { PackedByteAddress = (((uint)PackedByteAddress) & 0xFFFF0000) | (uint)value; } }
-		/// <summary>Конечный адрес переменной</summary>
-		public uint EndByteAddress { get { return DataSize + (PackedByteAddress & 0xFFFF); } }
-		/// <summary>Конечный адрес переменной, выраженный в словах</summary>
-		public uint EndWordAddress { get { return SizeInWords + (PackedByteAddress & 0xFFFF); } }
+		public ushort BeginAddress { get { return (ushort)(LinearBeginAddress & 0xFFFF); } }
 
-        public System.Nullable<int> GetDataOffsetInBuffer(uint _BufferPackedAddress, byte[] buf, int dataOffset, uint dataBlockSize)
+		public SegmentCellType CellStoreType { get { return m_InitOptions.CellStoreType; } set { m_InitOptions.CellStoreType = value; } }
+		public SpecialApplicableOfSlaveVar SpecialApplicable { get { return m_InitOptions.SpecialApplicableOfSlaveVar; } set { m_InitOptions.SpecialApplicableOfSlaveVar = value; } }
+		public bool CanRead { get { return m_InitOptions.CanRead; } set { m_InitOptions.CanRead = value; } }
+		public bool CanWrite { get { return m_InitOptions.CanWrite; } set { m_InitOptions.CanWrite = value; } }
+		/// <summary>Variable whose write must precede a write of this one (password); null when none</summary>
+		public ASlaveVariable PasswordVariableForWriteGroup { get { return m_InitOptions.VarToWritePassword; } set { m_InitOptions.VarToWritePassword = value; } }
+
+		public void SetReadWriteAccess(bool canRead, bool canWrite)
+		{
+			CanRead = canRead;
+			CanWrite = canWrite;
+		}
+
+        /// <summary>
+        /// Byte offset of this variable's data in a buffer that holds the cells from
+        /// _BufferLinearAddress on, starting at dataOffset and dataBlockSize bytes long; null when
+        /// the variable lies outside it.
+        /// </summary>
+        public System.Nullable<int> GetDataOffsetInBuffer(uint _BufferLinearAddress, byte[] buf, int dataOffset, uint dataBlockSize)
         {
             System.Nullable<int> result;
             result = null;
-            if (CanRead)
+            if ((LinearBeginAddress & 0xFFFF0000) == (_BufferLinearAddress & 0xFFFF0000) && LinearBeginAddress >= _BufferLinearAddress)
             {
-                if ((PackedByteAddress & 0xFFFF0000) == (_BufferPackedAddress & 0xFFFF0000))
+                uint varBeginByte = (LinearBeginAddress - _BufferLinearAddress) * CellSizeBytes;
+                if (varBeginByte + (uint)DataSize <= dataBlockSize)
                 {
-                    uint bufferBeginAdd_uint = _BufferPackedAddress & 0xFFFF;
-                    uint bufferEndAdd_uint = bufferBeginAdd_uint + dataBlockSize;
-
-                    uint varBeginAdd_uint = PackedByteAddress & 0xFFFF;
-                    uint varEndAdd_uint = varBeginAdd_uint + DataSize;
-                    if ((varBeginAdd_uint >= bufferBeginAdd_uint) && (varEndAdd_uint <= bufferEndAdd_uint))
-                    {
-                        result = dataOffset + (int)(varBeginAdd_uint - bufferBeginAdd_uint);
-                    }
+                    result = dataOffset + (int)varBeginByte;
                 }
-            }
-            else
-            {
-                ValueIsLoaded = false;
             }
             return result;
         }
 
-        public System.Nullable<int> GetWordDataOffsetInBuffer(uint _BufferPackedAddress, byte[] buf, int dataOffset, uint dataBlockSize)
-        {
-            System.Nullable<int> result;
-            result = null;
-
-            if (CanRead)
-            {
-                if ((PackedByteAddress & 0xFFFF0000) == (_BufferPackedAddress & 0xFFFF0000))
-                {
-                    uint bufferBeginAdd_uint = _BufferPackedAddress & 0xFFFF;
-                    uint bufferEndAdd_uint = bufferBeginAdd_uint + dataBlockSize;
-
-                    uint varBeginAdd_uint = PackedByteAddress & 0xFFFF;
-                    varBeginAdd_uint = bufferBeginAdd_uint + 2 * (varBeginAdd_uint - bufferBeginAdd_uint);
-                    uint varEndAdd_uint = varBeginAdd_uint + DataSize;
-                    if ((varBeginAdd_uint >= bufferBeginAdd_uint) && (varEndAdd_uint <= bufferEndAdd_uint))
-                    {
-                        result = dataOffset + (int)(varBeginAdd_uint - bufferBeginAdd_uint);
-                    }
-                }
-            }
-            else
-            {
-                ValueIsLoaded = false;
-            }
-            return result;
-        }
+        public abstract ASlaveVariable GetVariableCopy();
 
         public abstract object GetValueObj();
 
         public abstract string GetFormattedValue();
+
+        /// <summary>Text of a value of this variable's type (e.g. read from a file), formatted as the variable shows its own</summary>
+        public virtual string GetFormattedValue(object valueObj)
+        {
+            if (valueObj == null) return null;
+            return (!String.IsNullOrEmpty(FormatStr) && valueObj is IFormattable) ? ((IFormattable)valueObj).ToString(FormatStr, null) : valueObj.ToString();
+        }
 
         /// <param name="valueObj_IfBufIsNull">Объект с записанным значением, если buf = null</param>
         public abstract bool TryLoadFormattedValueAndWriteToBuf(string fValue, byte[] buf, int dataOffset, out object valueObj_IfBufIsNull);
 
         public abstract bool TryLoadValueAndWriteToBuf(object _Value, byte[] buf, int dataOffset);
 
-		public abstract void LoadValueFromBuf(byte[] buf, int dataOffset);
+		/// <returns>количество загруженных переменных (0 или 1)</returns>
+		public abstract int LoadDataFromBuffer(byte[] buf, int dataOffset, int dataBlockSize);
 
 		/// <summary>Проверка попадания значения в диапазон между минимумом и максимумом</summary>
 		public abstract bool CheckMinMaxDiap(string fValue);
@@ -198,14 +201,32 @@ namespace GALDELIX.DataIO
 		/// <summary>Строковое название типа данных переменной</summary>
 		public abstract string DataTypeStr { get; }
 
-        public bool CanRead = true;
-        public bool CanWrite = true;
+		/// <summary>Writes the loaded value in a fixed (device independent) byte order; returns the byte count</summary>
+		public abstract int ExportAsRAW(byte[] buf, int offset, out byte[] outData_If_BufTooSmall);
 
-        protected ASlaveVariable(uint _PackedByteAddress, uint _QuantityOfBits, string _Name, string measUnitStr, string _FormatStr)
+		/// <summary>Value object from data written by ExportAsRAW; null when it does not fit this variable</summary>
+		public abstract object LoadFromRAW(byte[] buf, int offset, int dataSize);
+
+		/// <summary>null: the variable has no special control; true: it is used for viewing too</summary>
+		public virtual bool? UseSpecialEditingControlForView { get { return null; } }
+
+		/// <summary>Dialog that shows and edits the value (ISlaveVariableEditingControl); null when the table cell is edited in place</summary>
+		public virtual Form GetSpecialViewAndEditingControl(bool viewOnly)
+		{
+			return null;
+		}
+
+        protected ASlaveVariable(SegmentCellType cellStoreType, uint _LinearAddress, long _QuantityOfBits, string _Name, string measUnitStr = null, string _FormatStr = null)
+            : this(new SlaveVariableInitOptions(cellStoreType, BytesOrder.BE2_21, BytesOrder.BE4_4321, BytesOrder.BE8_87654321), _LinearAddress, _QuantityOfBits, _Name, measUnitStr, _FormatStr)
         {
+        }
+
+        protected ASlaveVariable(SlaveVariableInitOptions initOptions, uint _LinearAddress, long _QuantityOfBits, string _Name, string measUnitStr = null, string _FormatStr = null)
+        {
+            m_InitOptions = initOptions.GetCopy();
             MeasUnitStr = measUnitStr;
-            PackedByteAddress = _PackedByteAddress;
-            QuantityOfBits = _QuantityOfBits;
+            LinearBeginAddress = _LinearAddress;
+            QuantityOfBits = (uint)_QuantityOfBits;
             Name = _Name;
             FormatStr = _FormatStr;
         }
@@ -215,7 +236,8 @@ namespace GALDELIX.DataIO
         /// </summary>
         public virtual void Reset()
         {
-            ValueIsLoaded = false;
+            m_IsLoaded = false;
+            IsWrited = false;
         }
 
         /// <summary>
@@ -233,79 +255,75 @@ namespace GALDELIX.DataIO
 	class GroupOfVariables : WorkWithSheduler
 	{
 		public readonly int GroupID;
-		public readonly ushort Segment;
+		public ushort Segment;
+		public readonly SegmentCellType CellStoreType;
 		public string GroupPath;
 		public string GroupName;
-		public uint EndByteAddress;
-		public uint EndWordAddress;
 		public ASlaveVariable PasswordVariableForReadGroup;
 		public ASlaveVariable PasswordVariableForWriteGroup;
-		/// <summary>Все переменные группы загружены</summary>
-		public bool HasLoaded;
-		public ushort BeginAddress = 0xFFFF;
+		public string LastTrResultTxt_IfProtoException;
 		public List<ASlaveVariable> VariablesList = new List<ASlaveVariable>();
 
+		public GroupOfVariables(SegmentCellType cellStoreType, ushort _Segment, string _GroupName, int _UpdatePeriod_MS = 1000)
+		{
+			CellStoreType = cellStoreType;
+			Segment = _Segment;
+			GroupName = _GroupName;
+			GroupPath = _GroupName;
+			GroupID = String.IsNullOrEmpty(_GroupName) ? 0 : _GroupName.GetHashCode();
+			UpdatePeriod_MS = _UpdatePeriod_MS;
+		}
+
+		public GroupOfVariables(SegmentCellType cellStoreType, ushort _Segment, int _GroupID)
+		{
+			CellStoreType = cellStoreType;
+			Segment = _Segment;
+			GroupID = _GroupID;
+		}
+
 		public GroupOfVariables(int _GroupID, int _UpdatePeriod_MS, ushort _Segment)
+			: this(SegmentCellType.Word, _Segment, _GroupID)
 		{
-			GroupID = _GroupID;
 			UpdatePeriod_MS = _UpdatePeriod_MS;
-			Segment = _Segment;
 		}
 
-		public GroupOfVariables(string _GroupPath, int _UpdatePeriod_MS, ushort _Segment)
+		/// <summary>Группа регистров хранения (сегмент 3) для старых приборов</summary>
+		public GroupOfVariables(string _GroupName) : this(SegmentCellType.Word, 3, _GroupName)
 		{
-			GroupPath = _GroupPath;
-			GroupID = _GroupPath.GetHashCode();
-			UpdatePeriod_MS = _UpdatePeriod_MS;
-			Segment = _Segment;
-		}
-
-		public GroupOfVariables(string _GroupPath, int _GroupID, int _UpdatePeriod_MS, ushort _Segment)
-		{
-			GroupPath = _GroupPath;
-			GroupID = _GroupID;
-			UpdatePeriod_MS = _UpdatePeriod_MS;
-			Segment = _Segment;
 		}
 
 		/// <summary>Добавление переменной в группу (только из того же сегмента)</summary>
-		public void AddVariable(ASlaveVariable newVar)
+		/// <returns>линейный адрес ячейки, следующей за переменной</returns>
+		public uint AddVariable(ASlaveVariable newVar)
 		{
 			if (newVar.Segment == 0) newVar.Segment = Segment;
 			newVar.UpdatePeriod_MS = UpdatePeriod_MS;
-			if (newVar.Segment != Segment) return;
-
-			VariablesList.Add(newVar);
-			if (newVar.Address < BeginAddress) BeginAddress = newVar.Address;
-			if (newVar.EndByteAddress > EndByteAddress) EndByteAddress = newVar.EndByteAddress;
-			if (newVar.EndWordAddress > EndWordAddress) EndWordAddress = newVar.EndWordAddress;
+			newVar.CellStoreType = CellStoreType;
+			newVar.OwnerGroup = this;
+			if (newVar.Segment == Segment) VariablesList.Add(newVar);
+			return newVar.LinearLastAddress + 1;
 		}
 
-		/// <summary>Упакованный адрес начала группы</summary>
-		public uint PackedByteAddress { get { return ((uint)Segment << 16) | BeginAddress; } }
-
-		/// <summary>Загрузка значений переменных группы из буфера</summary>
-		/// <returns>количество загруженных переменных</returns>
-		public virtual int LoadDataFromBuffer(int _GroupID, byte[] buf, int dataOffset, int dataBlockSize)
+		public void AddVariables(params ASlaveVariable[] newVars)
 		{
-			int loadedCnt = 0;
-			if (_GroupID == GroupID)
-			{
-				bool wordAddressing = (Segment == 3) || (Segment == 4);
-				foreach (ASlaveVariable v in VariablesList)
-				{
-					int? varOffset = wordAddressing
-						? v.GetWordDataOffsetInBuffer(PackedByteAddress, buf, dataOffset, (uint)dataBlockSize)
-						: v.GetDataOffsetInBuffer(PackedByteAddress, buf, dataOffset, (uint)dataBlockSize);
-					if (varOffset.HasValue)
-					{
-						v.LoadValueFromBuf(buf, varOffset.Value);
-						loadedCnt++;
-					}
-				}
-				HasLoaded = loadedCnt == VariablesList.Count;
-			}
-			return loadedCnt;
+			foreach (ASlaveVariable v in newVars) AddVariable(v);
 		}
+
+		public int VariablesCount { get { return VariablesList.Count; } }
+
+		public void SetReadWriteAccess(bool canRead, bool canWrite)
+		{
+			foreach (ASlaveVariable v in VariablesList) v.SetReadWriteAccess(canRead, canWrite);
+		}
+
+		public bool CanRead { get { return VariablesList.Exists(v => v.CanRead); } }
+		public bool CanWrite { get { return VariablesList.Exists(v => v.CanWrite); } }
+		/// <summary>Все переменные группы загружены</summary>
+		public bool IsLoaded { get { return VariablesList.Count != 0 && VariablesList.TrueForAll(v => v.IsLoaded || !v.CanRead); } }
+
+		/// <summary>Линейный адрес первой ячейки группы</summary>
+		public uint BeginAddress { get { return VariablesList.Count == 0 ? ((uint)Segment << 16) : VariablesList.Min(v => v.LinearBeginAddress); } }
+		/// <summary>Линейный адрес ячейки, следующей за последней ячейкой группы</summary>
+		public uint EndAddress { get { return VariablesList.Count == 0 ? ((uint)Segment << 16) : VariablesList.Max(v => v.LinearLastAddress) + 1; } }
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace GALDELIX.DataIO
 {
@@ -12,7 +13,9 @@ namespace GALDELIX.DataIO
         /// <summary>
         /// timings and retries setuped by user's logic, not changed by channel
         /// </summary>
-        internal SlaveIOTimings IOTimingsAndRetries;
+        internal SlaveIOTimings IOTimings;
+        /// <summary>The 001 name of IOTimings.</summary>
+        internal SlaveIOTimings IOTimingsAndRetries { get { return IOTimings; } set { IOTimings = value; } }
 
         protected volatile SlaveDeviceState mv_DeviceState;
 
@@ -30,7 +33,7 @@ namespace GALDELIX.DataIO
         /// <summary>
         /// created on base class constructor
         /// </summary>
-        protected SlaveIORetries IORetries = new SlaveIORetries(500, 1, 1, 1, 1, 1);
+        protected SlaveIORetries IORetries = new SlaveIORetries(1, 1, 1, 1);
 
         protected TransactionResult m_LastTrResult;
 
@@ -46,6 +49,8 @@ namespace GALDELIX.DataIO
         ///ссылка на наш планировщик пакетов. устанавливается при добавлении нового устройства.
         ///</summary>
         internal UniversalMasterDevice m_PacketShedulerRef;
+        internal UniversalMasterDevice m_PacketShedulerRef_Internal { get { return m_PacketShedulerRef; } set { m_PacketShedulerRef = value; } }
+        public UniversalMasterDevice PacketShedulerRef { get { return m_PacketShedulerRef; } }
 
         /// <summary>unique, readonly, uint in byter. MSB = 0xFF, nonzero allways. set by IODeviceMaster at device's base class constructor</summary>
         internal volatile int ID = -1;
@@ -54,9 +59,9 @@ namespace GALDELIX.DataIO
         public String DeviceName = "SlaveDevice_v3";
 
         /// <summary>device's groups of variables . list must be created in device's derivered constructor</summary>
-        public List<GroupOfVariables> GroupsOfVariables;
+        public List<GroupOfVariables> GroupsOfVariables = new List<GroupOfVariables>();
         /// <summary>device's variables. list must be created in device's derivered constructor</summary>
-        public List<ASlaveVariable> NonGrpVariables;
+        public List<ASlaveVariable> NonGrpVariables = new List<ASlaveVariable>();
 
         /// <summary>
         /// Derived devices build the request in buf for the object returned by
@@ -72,14 +77,14 @@ namespace GALDELIX.DataIO
         // children must call this constructor
         protected SlaveDevice_v3(Int32 _MaxWaitAnswer_MS, Int32 _PacketToPacketInterval_MS, Int32 _MinimumTimeToProcessRequest_MS, Byte? _PreambleByte, Int32 _PreambleInterval_MS, Int32 _PreambleActiveTime_MS)
         {
-            IOTimingsAndRetries = new SlaveIOTimings(_MaxWaitAnswer_MS, _PacketToPacketInterval_MS, _MinimumTimeToProcessRequest_MS);
+            IOTimings = new SlaveIOTimings(_MaxWaitAnswer_MS, _PacketToPacketInterval_MS, _MinimumTimeToProcessRequest_MS);
             PreambleByte = _PreambleByte;
             PreambleInterval_MS = _PreambleInterval_MS;
             PreambleActiveTime_MS = _PreambleActiveTime_MS;
         }
         protected SlaveDevice_v3(Int32 _MaxWaitAnswer_MS, Int32 _PacketToPacketInterval_MS, Int32 _MinimumTimeToProcessRequest_MS)
         {
-            IOTimingsAndRetries = new SlaveIOTimings(_MaxWaitAnswer_MS, _PacketToPacketInterval_MS, _MinimumTimeToProcessRequest_MS);
+            IOTimings = new SlaveIOTimings(_MaxWaitAnswer_MS, _PacketToPacketInterval_MS, _MinimumTimeToProcessRequest_MS);
         }
 
         /// device state. d.b. updated after each transaction by parent PacketSheduler, d.b. updated also when IOChannel changes it's states
@@ -152,6 +157,13 @@ namespace GALDELIX.DataIO
             {
                 mv_DeviceState = SlaveDeviceState.NotConnected;
             }
+        }
+
+        /// <summary>Stores the result of the last transaction, then updates the device state from it.</summary>
+        internal void UpdateDeviceState_ByTrResult(TransactionResult lastTrResult, Boolean ioChannelReady)
+        {
+            m_LastTrResult = lastTrResult;
+            UpdateDeviceState(lastTrResult, ioChannelReady);
         }
 
         internal void UpdateDeviceStateBy_IOChannel(IOChannelState newState)
@@ -297,20 +309,6 @@ namespace GALDELIX.DataIO
         /// <summary>must be a 1-2-byte number, will checked for duplicate</summary>
         public virtual UInt16 Address { get { return 0; } set { } }
 
-        /// <summary>
-        /// To enable, pass a state object that will be returned for 
-        /// identification of the completed high-priority task in the CompletedHighPriorityTasksHandler
-        /// </summary>
-        public UInt64 BeginReadGroupOfVariables(GroupOfVariables grpVars, Object tag = null)
-        {
-            // The task is queued through the scheduler reference set when the device is added, so
-            // this must not be called before then.
-            HighPriorityTask t1 = new HPTask_ReadGroupOfVariables(this, grpVars, tag);
-            // The returned number identifies the queued task; the tag comes back with it when the
-            // task completes.
-            return m_PacketShedulerRef.AddHighPriorityTask_NonCopy(ref t1);
-        }
-
         public SlaveDeviceState DeviceState
         {
             get { return mv_DeviceState; }
@@ -328,5 +326,190 @@ namespace GALDELIX.DataIO
             // f2 is zero, so the high 32 bits are always empty.
             return f1 | (UInt64)f2;
         }
+
+        #region 002 framework: map of parameters, auto-update groups, tasks
+        public const string S_AuGrp_HCV = "HCV";
+        public const string S_AuGrp_USR = "USR";
+        /// <summary>Current values shown in the data table, in the trends, in the window header and in the device's own control</summary>
+        public readonly AutoUpdatingGroup auto_DataTableVariables = new AutoUpdatingGroup("TBL", true, true, false);
+        public readonly AutoUpdatingGroup auto_TrendsVariables = new AutoUpdatingGroup("TRD", true, false, true);
+        public readonly AutoUpdatingGroup auto_HeaderVariables = new AutoUpdatingGroup(S_AuGrp_HCV, true, false, false);
+        public readonly AutoUpdatingGroup auto_UserFormVariables = new AutoUpdatingGroup(S_AuGrp_USR, true, false, false);
+
+        /// <summary>Firmware versions the device class knows and the map of parameters each one uses</summary>
+        protected KeyValuePair<string, int>[] mp_SupportedFWVersions;
+        protected int m_UsedFWverIndex = -1;
+        protected int[] m_MySerialPortSpeeds;
+        protected ASlaveVariable m_DeviceAddressConfigVarRef;
+        protected SoftwareApplicationEnum m_Applicable;
+        protected IOChannelType m_iOChannelType;
+        internal volatile bool m_DeviceBusy;
+        /// <summary>Device through which the requests to this one are relayed; null when it is on the channel itself</summary>
+        public SlaveDevice_v3 TranslatorDevice;
+
+        public SoftwareApplicationEnum Applicable { get { return m_Applicable; } }
+        public bool OnlyForProducer { get { return (m_Applicable & (SoftwareApplicationEnum.Developer | SoftwareApplicationEnum.FirstTune)) != 0; } }
+        public bool DeviceBusy { get { return m_DeviceBusy; } }
+        public int[] MySerialPortSpeeds { get { return m_MySerialPortSpeeds; } }
+        public FeaturesFlagsEnum MyFeaturesFlags
+        {
+            get
+            {
+                I_Am_SlaveDeviceImpl a = (I_Am_SlaveDeviceImpl)Attribute.GetCustomAttribute(GetType(), typeof(I_Am_SlaveDeviceImpl));
+                return a == null ? FeaturesFlagsEnum.NoFeatures : a.FeaturesFlags;
+            }
+        }
+        public string UsedMapOfParamsVersion
+        {
+            get { return (mp_SupportedFWVersions == null || m_UsedFWverIndex < 0 || m_UsedFWverIndex >= mp_SupportedFWVersions.Length) ? null : mp_SupportedFWVersions[m_UsedFWverIndex].Key; }
+        }
+
+        /// <summary>Builds GroupsOfVariables (and NonGrpVariables) for the map verID.</summary>
+        protected virtual void LoadVersion_2015(int verID, SoftwareApplicationEnum swApp)
+        { }
+
+        /// <summary>Makes the map of parameters of version verName the one in use and fills the auto-update groups from it.</summary>
+        public bool SetMapOfParamsVersionToUse(string verName, SoftwareApplicationEnum swApp)
+        {
+            int idx = mp_SupportedFWVersions == null ? -1 : Array.FindIndex(mp_SupportedFWVersions, v => v.Key == verName);
+            if (idx < 0) return false;
+            m_UsedFWverIndex = idx;
+            m_Applicable = swApp;
+            GroupsOfVariables.Clear();
+            NonGrpVariables.Clear();
+            foreach (AutoUpdatingGroup g in new[] { auto_DataTableVariables, auto_TrendsVariables, auto_HeaderVariables, auto_UserFormVariables })
+                g.VariablesList.Clear();
+            LoadVersion_2015(mp_SupportedFWVersions[idx].Value, swApp);
+            foreach (ASlaveVariable v in GroupsOfVariables.SelectMany(g => g.VariablesList).Concat(NonGrpVariables))
+            {
+                if (v.AutoUpdateOptions == null) continue;
+                AutoUpdateAppEnum app = v.AutoUpdateOptions.AutoUpdateApplicable;
+                string fmt = v.AutoUpdateOptions.NewFormat;
+                if ((app & AutoUpdateAppEnum.AU_AccTable) != 0) auto_DataTableVariables.AddContainer(v, fmt);
+                if ((app & AutoUpdateAppEnum.AU_Trends) != 0) auto_TrendsVariables.AddContainer(v, fmt);
+                if ((app & AutoUpdateAppEnum.AU_Header) != 0) auto_HeaderVariables.AddContainer(v, fmt);
+                if ((app & AutoUpdateAppEnum.AU_UserView) != 0) auto_UserFormVariables.AddContainer(v, fmt);
+            }
+            return true;
+        }
+
+        /// <summary>Takes the saved connection settings: unit address, timings and the map of parameters.</summary>
+        internal virtual void LoadConnectionInfo(SlaveDeviceConnectionInfo connInfo, SoftwareApplicationEnum swApp)
+        {
+            if (connInfo.DeviceAddress.HasValue) Address = connInfo.DeviceAddress.Value;
+            SlaveIOTimings timings = connInfo.BaseSpecificSettings == null ? null : ObjectSerializator.DeserializeFromBytes(connInfo.BaseSpecificSettings) as SlaveIOTimings;
+            if (timings != null) IOTimings = timings;
+            SetMapOfParamsVersionToUse(UsedMapOfParamsVersion, swApp);
+        }
+
+        /// <summary>All variables of the map by linear address</summary>
+        internal SortedList<uint, ASlaveVariable> GetVariablesMap()
+        {
+            SortedList<uint, ASlaveVariable> res = new SortedList<uint, ASlaveVariable>();
+            foreach (ASlaveVariable v in GroupsOfVariables.SelectMany(g => g.VariablesList).Concat(NonGrpVariables))
+                res[v.LinearBeginAddress] = v;
+            return res;
+        }
+
+        /// <summary>
+        /// The auto-update groups due at globalTick_MS and the read subgroups that cover their
+        /// enabled variables; syncOrDelta stays 0 (the device has no time of its own to keep).
+        /// </summary>
+        internal virtual void GetAuDataContainerToNeedUpdate(Int64 globalTick_MS, ref List<AutoUpdatingGroup> auGroups, ref List<SubGroupReadTask> subGroups, ref Int32 syncOrDelta)
+        {
+            List<ASlaveVariable> toRead = new List<ASlaveVariable>();
+            foreach (AutoUpdatingGroup g in new[] { auto_HeaderVariables, auto_DataTableVariables, auto_TrendsVariables, auto_UserFormVariables })
+            {
+                if (!g.UpdateEnabled || g.TickToNextUpdate_MS > globalTick_MS) continue;
+                List<ASlaveVariable> vars = g.VariablesList.FindAll(v => v.CanRead && v.AutoUpdateOptions != null && (v.AutoUpdateOptions.AutoUpdateEnabled || g == auto_HeaderVariables || g == auto_UserFormVariables));
+                if (vars.Count == 0) continue;
+                g.TickToNextUpdate_MS = globalTick_MS + g.UpdatePeriod_MS;
+                auGroups.Add(g);
+                toRead.AddRange(vars);
+            }
+            if (toRead.Count != 0)
+                subGroups.AddRange(SubGroupReadTask.GetSubgroupsFromListOfVariables(this, toRead));
+        }
+
+        /// <summary>Called by the scheduler after each auto-update pass, when the containers hold new values; devices derive their own values here.</summary>
+        internal virtual void AUVariablesValues_Update()
+        { }
+
+        /// <summary>Ticks or unticks a variable of auto_TrendsVariables for polling.</summary>
+        public void SetTrendVariableUpdateState(ASlaveVariable trendVar, bool updateEnabled)
+        {
+            if (trendVar != null && trendVar.AutoUpdateOptions != null) trendVar.AutoUpdateOptions.AutoUpdateEnabled = updateEnabled;
+        }
+
+        internal void SetIOChannelType(IOChannelType chType)
+        {
+            m_iOChannelType = chType;
+        }
+
+        /// <summary>Queues the task on the scheduler of this device</summary>
+        public ulong AddTransactionTask(HighPriorityTask task)
+        {
+            return m_PacketShedulerRef.AddHighPriorityTask_NonCopy(task);
+        }
+
+        internal virtual HPTask_DeviceReport GetDeviceReportTask(TransactionBeginEventDLG trBeginCallback, TransactionDoneEventDLG trDoneCallback, object tag)
+        {
+            return null;
+        }
+
+        internal virtual DeviceIdentityInfo TryParseDeviceIdentityInfo(byte[] buf, int offset)
+        {
+            return null;
+        }
+
+        internal abstract int MakeADU_WriteVariable(ASlaveVariable varToWrite, object newValue, byte[] buf, ref int maxWaitAnswer_MS, ref int firstAnswerBlockSize);
+        internal abstract int MakeADU_WriteSubGroup(SubGroupWriteTask subGroup, byte[] buf, ref int maxWaitAnswer_MS, ref int firstAnswerBlockSize);
+        internal abstract int MakeADU_WriteGroupOfVariables(GroupOfVariables grp, object[] values, byte[] buf, ref int maxWaitAnswer_MS, ref int firstAnswerBlockSize);
+        internal abstract int MaxCellsToRead_OneTransaction(ushort segment);
+        internal abstract int MaxCellsToWrite_OneTransaction(ushort segment);
+        internal abstract int MaxDummyCellsToRead { get; }
+
+        /// <summary>Device classes of the families given, by the name in their I_Am_SlaveDeviceImpl attribute</summary>
+        public static SortedList<string, Type> S_GetSupportedSlaveDeviceTypes(AvailableDevicesFamiliesEnum families)
+        {
+            SortedList<string, Type> res = new SortedList<string, Type>();
+            foreach (Type t in typeof(SlaveDevice_v3).Assembly.GetTypes())
+            {
+                if (t.IsAbstract || !typeof(SlaveDevice_v3).IsAssignableFrom(t)) continue;
+                I_Am_SlaveDeviceImpl a = (I_Am_SlaveDeviceImpl)Attribute.GetCustomAttribute(t, typeof(I_Am_SlaveDeviceImpl));
+                if (a != null && (a.MyDevicesGroup & families) != 0 && !res.ContainsKey(a.DeviceName))
+                    res.Add(a.DeviceName, t);
+            }
+            return res;
+        }
+
+        public static I_Am_SlaveDeviceImpl S_GetSlaveAttributesByDeviceName(SortedList<string, Type> supportedTypes, string deviceName)
+        {
+            Type t;
+            if (supportedTypes == null || deviceName == null || !supportedTypes.TryGetValue(deviceName, out t)) return null;
+            return (I_Am_SlaveDeviceImpl)Attribute.GetCustomAttribute(t, typeof(I_Am_SlaveDeviceImpl));
+        }
+
+        public static SlaveDevice_v3 S_CreateSlaveDeviceByName(SortedList<string, Type> supportedTypes, string deviceName)
+        {
+            Type t;
+            if (supportedTypes == null || deviceName == null || !supportedTypes.TryGetValue(deviceName, out t)) return null;
+            return (SlaveDevice_v3)Activator.CreateInstance(t, true);
+        }
+
+        public static string GetTransactionResultStr(TransactionResult trResult)
+        {
+            return new TransactionCompletedEventArgs(null, 0, 0, trResult, null).TrResult_Txt;
+        }
+
+        /// <summary>Number of the single bit set in singleBitMask; -1 when not exactly one bit is set</summary>
+        public static int GetFlagIndex(uint singleBitMask)
+        {
+            if (singleBitMask == 0 || (singleBitMask & (singleBitMask - 1)) != 0) return -1;
+            int idx = 0;
+            while ((singleBitMask >>= 1) != 0) idx++;
+            return idx;
+        }
+        #endregion
     }
 }

@@ -1,4 +1,3 @@
-using GALDELIX.Protocols;  
 
 namespace GALDELIX.DataIO
 {

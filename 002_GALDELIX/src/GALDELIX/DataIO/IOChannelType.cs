@@ -56,6 +56,10 @@ namespace GALDELIX.DataIO
         /// Локальная сеть
         /// </summary>
         [Description("Локальная сеть")]
-        LAN//LAN (Socket IP - universal IO channel )
+        LAN,//LAN (Socket IP - universal IO channel )
+
+        // Names the device classes give their own interfaces in GetRemoteConnectionInfo (shown only).
+        [Description("Интерфейс RS422/RS485")]
+        RS422,
     }
 }

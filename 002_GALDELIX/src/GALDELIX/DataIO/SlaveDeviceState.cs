@@ -28,6 +28,8 @@ namespace GALDELIX.DataIO
         /// <summary>
         /// С устройством подключение установлено, но возникли проблемы с проходимостью протокола?
         /// </summary>
-        ReadyWithProtoExcep
+        ReadyWithProtoExcep,
+
+        ReadyWithProtoErr
     }
 }

@@ -40,7 +40,7 @@ namespace GALDELIX.DataIO
 		public string VariableMaxValue;
 
 		public SlaveVar_DateTime(uint _PackedByteAddress, ValueTypes valueType,
-			string _Name, string _FormatStr)
+			string _Name, string _FormatStr = null)
 			: base(SegmentCellType.Byte, _PackedByteAddress, (uint)valueType & 0xFF,
 				_Name, null, string.IsNullOrEmpty(_FormatStr) ? "yyyy.MM.dd HH:mm:ss" : _FormatStr)
 		{

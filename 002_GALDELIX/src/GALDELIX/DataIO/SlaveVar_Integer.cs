@@ -219,7 +219,7 @@ namespace GALDELIX.DataIO
         /// The base gets a bit count of valueType &amp; 0xFF, e.g. Int16 = 0x110 gives 0x10 = 16
         /// bits. ValueType is set before BytesOrder so that the setter sees the right DataSize.
         /// </summary>
-        public SlaveVar_Integer(UInt32 _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder, string _Name, string _FormatStr)
+        public SlaveVar_Integer(UInt32 _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder, string _Name, string _FormatStr = null)
             : base(SegmentCellType.Byte, _PackedByteAddress, (UInt32)valueType & 0xFF, _Name, null, _FormatStr)
         {
             ValueType = valueType;

@@ -86,7 +86,7 @@ namespace GALDELIX.DataIO
 
         //------------------------------------------------
         public SlaveVar_Float(UInt32 _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder,
-            string _Name, string measUnitStr, string _FormatStr)
+            string _Name, string measUnitStr = null, string _FormatStr = null)
             : base(SegmentCellType.Byte, _PackedByteAddress, (UInt32)valueType % 256, _Name, measUnitStr, _FormatStr)
         {
             ValueType = valueType;

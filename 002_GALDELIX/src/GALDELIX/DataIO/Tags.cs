@@ -2,12 +2,10 @@ namespace GALDELIX.DataIO
 {
     using System;
     using System.Text;
-    using System.Data.SQLite;
 
     using GALDELIX.Hash;
     using System.Drawing.Imaging;
 
-    using GALDELIX.Settings;
 
     /// <summary>
     /// Должен быть атрибутом классов описывающих различные типы SlaveDevice,
@@ -259,7 +257,7 @@ namespace GALDELIX.DataIO
             m_HashCode32 = 0u;
         }
 
-        public SlaveVariable_AutoUpdateOptions(string _ShortName, AutoUpdateAppEnum _AutoUpdateApplicable, string newFormat = null, uint _Order = 0u)
+        public SlaveVariable_AutoUpdateOptions(string _ShortName, AutoUpdateAppEnum _AutoUpdateApplicable = AutoUpdateAppEnum.AU_All, string newFormat = null, uint _Order = 0u)
         {
             ShortName = _ShortName;
             AutoUpdateApplicable = _AutoUpdateApplicable;

@@ -12,15 +12,46 @@ namespace GALDELIX.DataIO
     /// </summary>
     public enum TransactionResult
     {
-        Undefined,
+        Undefined = 0,
+        /// <summary>
+        /// Ошибка сервера протокола. Данные запроса не могут быть обработаны получателем сообщения
+        /// </summary>
         ServerError,
         NoConnection,
+        /// <summary>
+        /// Истек периода максимального времени работы задачи
+        /// </summary>
         TaskLifeTimeout,
+        /// <summary>
+        /// Транзакция произошла без ошибок
+        /// </summary>
         Done,
+        /// <summary>
+        /// Channel at this moment is not ready - busy in processing, not connected or damaged
+        /// </summary>
         ChannelNotReady,
+        /// <summary>
+        /// Прибор не ответил
+        /// </summary>
         NoAnswer,
+        /// <summary>
+        /// Произошла ошибка во время работы протокола
+        /// </summary>
         ProtocolException,
-        Cancelled 
+        /// <summary>
+        /// Процесс был отменен
+        /// </summary>
+        Cancelled,
+        /// <summary>
+        /// Прибор ответил, но произошла ошибка
+        /// </summary>
+        BadAnswer,
+        /// <summary>
+        /// Прибор выдал ошибку протокола
+        /// </summary>
+        ProtocolError,
+        Recieving,
+        Processing
     }
     #endregion
 }

@@ -163,7 +163,7 @@ namespace GALDELIX.DataIO
                 {
                     while (m_IOSocket.Connected == true && mv_SocketWorkEnable == true && mv_SocketSendEnable == true && actualSended < bytesToSend)
                     {
-                        byteSended = m_IOSocket.Send(dataBuf, offset + actualSended, bytesToSend - actualSended, SocketFlags.Partial);
+                        byteSended = m_IOSocket.Send(dataBuf, offset + actualSended, bytesToSend - actualSended, SocketFlags.None);
                         actualSended += byteSended;
                         // A zero-byte send ends the loop so it cannot spin forever.
                         if (byteSended == 0) break;

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using GALDELIX.DataIO.SlaveDevices.Components;
-using GALDELIX.DataIO.DevComp;
 
 namespace GALDELIX.DataIO.SlaveDevices {
     [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_TFG, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
-    class Device_TFG2_VRG : SlaveDevice_UniModbus, IModbusTCPSupport {
+    class Device_TFG2_VRG : SlaveDevice_UniModbus {
         internal const string C_DeviceVer_700 = "7.19.2.48";
         internal const string C_DeviceName = "Вычислитель объёма TFG";
 

@@ -337,7 +337,7 @@ namespace GALDELIX.DataIO.SlaveDevices
 		/// <param name="rcvBuf">буфер приема, данные считывать СРАЗУ ЖЕ</param>
 		/// <param name="receivedBytes">количество байт в буфере приема</param>
 		/// <returns>результат обработки транзакции</returns>
-		public override HPTask_Base.TransactionResult ProcessAnswer(long globalTickMS, ref int newTrNumber, Byte[] sndBuf, int sendedBytes, Byte[] rcvBuf, int receivedBytes)
+		public override TransactionResult ProcessAnswer(long globalTickMS, ref int newTrNumber, Byte[] sndBuf, int sendedBytes, Byte[] rcvBuf, int receivedBytes)
 		{
 			SlaveDevice_UniModbus src = (SlaveDevice_UniModbus)this.TaskSource;
 

@@ -1,0 +1,80 @@
+// Stand-in: command line of the metering-device stand-in.
+//   DeviceStandIn.exe --profile TFG2 --tcp 5020 [--silent]
+// Prints one line when listening, then runs until killed or until its standard input closes
+// (not when standard input is /dev/null).
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+
+namespace DeviceStandIn
+{
+  internal static class Program
+  {
+    private static int Main(string[] args)
+    {
+      string profile = null;
+      int port = -1;
+      bool silent = false;
+      for (int i = 0; i < args.Length; i++)
+      {
+        if (args[i] == "--profile" && i + 1 < args.Length)
+        {
+          profile = args[++i];
+        }
+        else if (args[i] == "--tcp" && i + 1 < args.Length && int.TryParse(args[i + 1], out port))
+        {
+          i++;
+        }
+        else if (args[i] == "--silent")
+        {
+          silent = true;
+        }
+        else
+        {
+          profile = null;
+          break;
+        }
+      }
+      if (profile == null || port < 0 || Profiles.Find(profile) == null)
+      {
+        Console.Error.WriteLine("usage: DeviceStandIn.exe --profile NAME --tcp PORT [--silent]");
+        Console.Error.WriteLine("  a Modbus RTU stand-in device on 127.0.0.1:PORT (0 = a free port). Profiles:");
+        foreach (Profile p in Profiles.All)
+        {
+          Console.Error.WriteLine("  {0,-10} unit {1,-3} {2}", p.Name, p.UnitId, p.Description);
+        }
+        return 2;
+      }
+      StandInDevice dev = new StandInDevice(Profiles.Find(profile)) { Silent = silent };
+      int bound = dev.StartTcp(port);
+      Console.WriteLine("DeviceStandIn: profile {0}, unit {1}, listening on 127.0.0.1:{2}", profile, Profiles.Find(profile).UnitId, bound);
+      Console.Out.Flush();
+      if (StdinTarget() != "/dev/null")
+      {
+        Console.In.ReadToEnd();
+        dev.Stop();
+        return 0;
+      }
+      Thread.Sleep(Timeout.Infinite);
+      return 0;
+    }
+
+    [DllImport("libc", SetLastError = true)]
+    private static extern int readlink(string path, byte[] buf, int size);
+
+    private static string StdinTarget()
+    {
+      try
+      {
+        byte[] b = new byte[256];
+        int n = readlink("/proc/self/fd/0", b, b.Length);
+        return n > 0 ? Encoding.UTF8.GetString(b, 0, n) : null;
+      }
+      catch (Exception)
+      {
+        return null;
+      }
+    }
+  }
+}
