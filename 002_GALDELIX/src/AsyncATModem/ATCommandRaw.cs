@@ -7,7 +7,7 @@ namespace AsyncATModem
     internal class ATCommandRaw : ATCommand
     {
         public ATCommandRaw(string fullCmdStr, int _AnswerTimeout_MS, int delayBeforeSend_MS, int delayAfterRcv_MS) :
-            base(ATCommand.ATCommandActions.WriteValue)
+            base(ATCommandActions.WriteValue)
         {
             // The text is sent exactly as given, so the caller must include the line ending, as
             // "AT#MONI\r\n".

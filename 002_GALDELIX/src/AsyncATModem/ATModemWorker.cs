@@ -265,9 +265,9 @@ namespace AsyncATModem
                 {
                     int need2Read = bytesToRead - readedBytes;
                     // Only bytes already buffered are requested, so Read does not block waiting
-                    // for the rest.
+                    // for the rest; with none buffered it is not called at all.
                     int toRead = (available < need2Read) ? available : need2Read;
-                    read = sPort.Read(dataBuf, offset + readedBytes, toRead);
+                    read = (toRead > 0) ? sPort.Read(dataBuf, offset + readedBytes, toRead) : 0;
                     if (read > 0)
                     {
                         lastRcvDataTS = watcher.Elapsed;

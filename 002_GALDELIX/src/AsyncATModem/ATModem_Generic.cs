@@ -349,7 +349,7 @@ namespace AsyncATModem
             simStatus = SimCardStatusEnum.Undefined;
             bool locRes = false;
             // The answer must be present even when it is an error, because the error text decides
-            // between NotInserted and ModemError.
+            // between NoSIM and UndefinedError.
             if (cmdCPIN.ModemCommand.Contains("CPIN") && !string.IsNullOrEmpty(cmdCPIN.AnswerFromModem))
             {
                 // Эти параметры обрабатываем
@@ -358,12 +358,12 @@ namespace AsyncATModem
                     // ответ пришел, но содержит ошибку, скорее всего "SIM not inserted" (не подключена сим-карта) или SIM_(PIN/PUK) заблокирована из-за ошибки ввода кода.
                     if (cmdCPIN.AnswerFromModem.Contains("SIM not "))
                     {
-                        simStatus = SimCardStatusEnum.NotInserted;
+                        simStatus = SimCardStatusEnum.NoSIM;
                     }
                     else
                     {
                         // Непонятно что пришло, устанавливаем в "ошибку модема, скорее всего нужно перезагрузить".
-                        simStatus = SimCardStatusEnum.ModemError;
+                        simStatus = SimCardStatusEnum.UndefinedError;
                     }
                 }
                 else
@@ -415,9 +415,9 @@ namespace AsyncATModem
                 locRes = new ATCommand[allCommands.Length];
                 for (int i = 0; i < allCommands.Length; i++)
                 {
-                    // Commands without the FLAG_CmdReadOnly bit are queried for their available
+                    // Commands without the read-only bit are queried for their available
                     // values; read-only ones are queried for their current value.
-                    if ((allCommands[i] & ATCmd_3GPP_TS_27007.CommandsEnum.FLAG_CmdReadOnly) == 0)
+                    if (((uint)allCommands[i] & ATCmd_3GPP_TS_27007.C_ReadOnlyValue) == 0)
                     {
                         locRes[i] = new ATCmd_3GPP_TS_27007(ATCmd_3GPP_TS_27007.CommandsEnum.CGSN, ATCommandActions.ReadAvailables, null);
                     }
