@@ -256,7 +256,7 @@ namespace GALDELIX.DataIO
 	{
 		public readonly int GroupID;
 		public ushort Segment;
-		public readonly SegmentCellType CellStoreType;
+		public SegmentCellType CellStoreType;
 		public string GroupPath;
 		public string GroupName;
 		public ASlaveVariable PasswordVariableForReadGroup;

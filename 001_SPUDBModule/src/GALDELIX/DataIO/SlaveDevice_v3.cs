@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -410,6 +411,105 @@ namespace GALDELIX.DataIO
                 res[v.LinearBeginAddress] = v;
             return res;
         }
+
+        #region Saved values of the map
+        const string C_ValuesFileSignature = "GALDELIX values map 1";
+
+        /// <summary>
+        /// Writes the values of the variables of the map (or of varsToSave, an IEnumerable of
+        /// ASlaveVariable) to fileName: the device, the map version, the firmware version and the
+        /// serial number the file is bound to (null: not bound), then the address, name and raw
+        /// value (ExportAsRAW) of each variable; onlyLoaded leaves out the variables not read.
+        /// Returns null or the error text; retFileName is the file written.
+        /// </summary>
+        public string SaveVariableValuesMap(string fileName, string bindFWVer, string bindSerial, bool onlyLoaded, object varsToSave, out string retFileName)
+        {
+            retFileName = null;
+            try
+            {
+                List<ASlaveVariable> vars = ((varsToSave as IEnumerable<ASlaveVariable>) ?? GroupsOfVariables.SelectMany(g => g.VariablesList).Concat(NonGrpVariables)).Where(v => !onlyLoaded || v.IsLoaded).ToList();
+                using (BinaryWriter w = new BinaryWriter(File.Create(fileName), System.Text.Encoding.UTF8))
+                {
+                    w.Write(C_ValuesFileSignature);
+                    w.Write(DateTime.Now.ToBinary());
+                    w.Write(DeviceName ?? String.Empty); w.Write(bindFWVer ?? String.Empty); w.Write(bindSerial ?? String.Empty); w.Write(UsedMapOfParamsVersion ?? String.Empty);
+                    w.Write((uint)m_Applicable);
+                    w.Write(vars.Count);
+                    byte[] buf = new byte[256];
+                    foreach (ASlaveVariable v in vars)
+                    {
+                        byte[] extra;
+                        int n = v.ExportAsRAW(buf, 0, out extra);
+                        w.Write(v.LinearBeginAddress); w.Write(v.Name ?? String.Empty); w.Write(n); w.Write(extra ?? buf, 0, n);
+                    }
+                }
+                retFileName = fileName;
+                return null;
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+
+        /// <summary>
+        /// Reads a file written by SaveVariableValuesMap: the values are paired with this device's
+        /// own variables (same address and name). A file of another device or map version, or one
+        /// bound to another serial number or firmware version than bindSerial / bindFWVer (when both
+        /// are known), gives an error. fileData is the content of the file.
+        /// </summary>
+        public SavedValuesFileContainer LoadVariableValuesMap(string fileName, string bindFWVer, string bindSerial, out byte[] fileData, out string error)
+        {
+            SavedValuesFileContainer res = new SavedValuesFileContainer();
+            fileData = null;
+            error = null;
+            Func<string, string> nullIfEmpty = s => s.Length == 0 ? null : s;
+            try
+            {
+                fileData = File.ReadAllBytes(fileName);
+                using (BinaryReader r = new BinaryReader(new MemoryStream(fileData), System.Text.Encoding.UTF8))
+                {
+                    if (r.ReadString() != C_ValuesFileSignature)
+                    {
+                        error = "Файл не содержит сохранённых значений параметров";
+                        return res;
+                    }
+                    res.CreatedDateTime = DateTime.FromBinary(r.ReadInt64());
+                    res.StoredDeviceName = r.ReadString();
+                    res.StoredFWVer = nullIfEmpty(r.ReadString());
+                    res.StoredSerial = nullIfEmpty(r.ReadString());
+                    res.StoredVarsMapVer = nullIfEmpty(r.ReadString());
+                    res.StoredApplicableId = r.ReadUInt32();
+                    if (res.StoredDeviceName != DeviceName)
+                        error = String.Format("Файл сохранён для устройства \"{0}\"", res.StoredDeviceName);
+                    else if (res.StoredVarsMapVer != null && UsedMapOfParamsVersion != null && res.StoredVarsMapVer != UsedMapOfParamsVersion)
+                        error = String.Format("Файл сохранён для карты регистров версии {0}", res.StoredVarsMapVer);
+                    else if (res.StoredSerial != null && bindSerial != null && res.StoredSerial != bindSerial)
+                        error = String.Format("Файл сохранён для устройства №{0}", res.StoredSerial);
+                    else if (res.StoredFWVer != null && bindFWVer != null && res.StoredFWVer != bindFWVer)
+                        error = String.Format("Файл сохранён для версии ПО {0}", res.StoredFWVer);
+                    if (error != null)
+                        return res;
+                    List<ASlaveVariable> all = GroupsOfVariables.SelectMany(g => g.VariablesList).Concat(NonGrpVariables).ToList();
+                    for (int i = r.ReadInt32(); i > 0; i--)
+                    {
+                        uint addr = r.ReadUInt32();
+                        string name = r.ReadString();
+                        int n = r.ReadInt32();
+                        byte[] raw = r.ReadBytes(n);
+                        ASlaveVariable v = all.Find(x => x.LinearBeginAddress == addr && (x.Name ?? String.Empty) == name);
+                        if (v != null)
+                            res.ValuesList.Add(new KeyValuePair<ASlaveVariable, object>(v, n == 0 ? null : v.LoadFromRAW(raw, 0, n)));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                error = ex.Message;
+            }
+            return res;
+        }
+        #endregion
 
         /// <summary>
         /// The auto-update groups due at globalTick_MS and the read subgroups that cover their

@@ -32,6 +32,14 @@ namespace GALDELIX.DataIO
         /// <summary>
         /// NotSet is last (value 6). New archive types inserted before it shift its number.
         /// </summary>
-        NotSet
+        NotSet,
+        /// <summary>
+        /// Архив первичных данных (GFG)
+        /// </summary>
+        Primary,
+        /// <summary>
+        /// Минутный архив
+        /// </summary>
+        Minute
     }
 }

@@ -138,7 +138,7 @@ namespace GALDELIX.DataIO
 			IList<ASlaveVariable> varsToRead,
 			TransactionBeginEventDLG trBeginCallback,
 			TransactionDoneEventDLG trDoneCallback,
-			object tag
+			object tag = null
 			)
 			:this(slaveRef, null, null, null, varsToRead, trBeginCallback, trDoneCallback, tag)
 		{}

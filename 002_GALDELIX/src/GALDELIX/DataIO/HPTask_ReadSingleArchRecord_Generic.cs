@@ -51,6 +51,15 @@ namespace GALDELIX.DataIO
 
 		}
 
+		public HPTask_ReadSingleArchRecord_Generic(SlaveDevice_v3 src, ArchiveTypeEnum _ArchRecordType, uint? channelNum, DateTime _RequestedRecordDateTime,
+			TransactionBeginEventDLG trBeginCallback, TransactionDoneEventDLG trDoneCallback, int? userWaitAnswerTime_MS, object tag)
+			: base(src, tag, trBeginCallback, trDoneCallback, userWaitAnswerTime_MS)
+		{
+			ArchRecordType = _ArchRecordType;
+			ChannelNum = channelNum ?? 0;
+			RequestedRecordDateTime = _RequestedRecordDateTime;
+		}
+
 		/// <summary>
 		/// Setter pushes each exchange outcome to the record's group and to every variable read;
 		/// either list may be null before the record is parsed, so each is checked separately.

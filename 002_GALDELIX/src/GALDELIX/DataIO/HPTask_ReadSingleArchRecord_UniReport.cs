@@ -57,8 +57,8 @@ namespace GALDELIX.DataIO
                                                         DateTime _RequestedRecordDateTime, 
                                                         TransactionBeginEventDLG trBeginCallback, 
                                                         TransactionDoneEventDLG trDoneCallback,
-                                                        int? userWaitAnswerTime_MS, 
-                                                        object tag)
+                                                        int? userWaitAnswerTime_MS = null, 
+                                                        object tag = null)
             : base(src, tag, trBeginCallback, trDoneCallback, userWaitAnswerTime_MS)
         {
             PrevReadRecordTask = _PrevReadArchRecordTask;

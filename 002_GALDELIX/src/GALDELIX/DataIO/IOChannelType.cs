@@ -61,5 +61,9 @@ namespace GALDELIX.DataIO
         // Names the device classes give their own interfaces in GetRemoteConnectionInfo (shown only).
         [Description("Интерфейс RS422/RS485")]
         RS422,
+        [Description("Виртуальный COM-порт USB")] USB_ACM,
+        [Description("Порт прибора-ретранслятора")] COM_ToSlave_PhysicalPort,
+        [Description("Канал прибора-ретранслятора")] COM_ToSlave_FullClone,
+        Se232 = SerialPort_RS232, Se422 = SerialPort_RS422, SerialPort = SerialPort_RS232, ComPort = SerialPort_RS232,
     }
 }

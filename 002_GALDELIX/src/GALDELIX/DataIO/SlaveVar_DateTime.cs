@@ -39,10 +39,10 @@ namespace GALDELIX.DataIO
 		public string VariableMinValueStr;
 		public string VariableMaxValue;
 
-		public SlaveVar_DateTime(uint _PackedByteAddress, ValueTypes valueType,
-			string _Name, string _FormatStr = null)
-			: base(SegmentCellType.Byte, _PackedByteAddress, (uint)valueType & 0xFF,
-				_Name, null, string.IsNullOrEmpty(_FormatStr) ? "yyyy.MM.dd HH:mm:ss" : _FormatStr)
+		public SlaveVar_DateTime(uint fullAddr, ValueTypes valueType,
+			string name, string _FormatStr = null)
+			: base(SegmentCellType.Byte, fullAddr, (uint)valueType & 0xFF,
+				name, null, string.IsNullOrEmpty(_FormatStr) ? "yyyy.MM.dd HH:mm:ss" : _FormatStr)
 		{
 			// An explicit format string always wins; the per-type defaults apply only when none
 			// was given, because the base already received the generic pattern.
@@ -61,7 +61,7 @@ namespace GALDELIX.DataIO
 		}
 		public SlaveVar_DateTime(uint _PackedByteAddress, ValueTypes valueType,
 			SlaveVariableInitOptions initOptions,
-			string _Name, string _FormatStr)
+			string _Name, string _FormatStr = null)
 			: base(initOptions, _PackedByteAddress, (uint)valueType & 0xFF,
 				_Name, null, string.IsNullOrEmpty(_FormatStr) ? "yyyy.MM.dd HH:mm:ss" : _FormatStr)
 		{

@@ -19,6 +19,7 @@ namespace GALDELIX.DataIO
 			E_UInt32 = 32,
 			E_Int8 = 0x100 + E_UInt8,
 			E_Int16 = 0x100 + E_UInt16,
+			SignedInt16 = E_Int16,
 			E_Int32 = 0x100 + E_UInt32,
 		}
 

@@ -17,12 +17,12 @@ namespace GALDELIX.DataIO
     public ValueTypes ValueType = ValueTypes.F_UInt8;
     public BytesOrder BytesOrder = BytesOrder.LE4_1234;
 
-    public SlaveVar_Flags(uint _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder, string _Name, string[] flagValuesArray)
-      : base(SegmentCellType.Byte, _PackedByteAddress, (uint)valueType & 0xFF, _Name)
+    public SlaveVar_Flags(uint fullAddr, ValueTypes valueType, BytesOrder bytesOrder, string name, string[] flagsNames)
+      : base(SegmentCellType.Byte, fullAddr, (uint)valueType & 0xFF, name)
     {
       ValueType = valueType;
       this.BytesOrder = bytesOrder;
-      this.FlagValuesArray = flagValuesArray;
+      this.FlagValuesArray = flagsNames;
     }
 
     public SlaveVar_Flags(uint _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder, string _Name, int firstFlagIndex, params string[] strFlags)

@@ -219,15 +219,15 @@ namespace GALDELIX.DataIO
         /// The base gets a bit count of valueType &amp; 0xFF, e.g. Int16 = 0x110 gives 0x10 = 16
         /// bits. ValueType is set before BytesOrder so that the setter sees the right DataSize.
         /// </summary>
-        public SlaveVar_Integer(UInt32 _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder, string _Name, string _FormatStr = null)
-            : base(SegmentCellType.Byte, _PackedByteAddress, (UInt32)valueType & 0xFF, _Name, null, _FormatStr)
+        public SlaveVar_Integer(UInt32 fullAddr, ValueTypes valueType, BytesOrder bytesOrder, string name, string unitsName)
+            : base(SegmentCellType.Byte, fullAddr, (UInt32)valueType & 0xFF, name, unitsName, null)
         {
             ValueType = valueType;
             this.BytesOrder = bytesOrder;
         }
 
-        public SlaveVar_Integer(UInt32 _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder, string _Name, string measUnitStr, string _FormatStr)
-            : base(SegmentCellType.Byte, _PackedByteAddress, (UInt32)valueType & 0xFF, _Name, measUnitStr, _FormatStr)
+        public SlaveVar_Integer(UInt32 fullAddr, ValueTypes valueType, BytesOrder bytesOrder, string name, string unitsName = null, string strFormatD = null)
+            : base(SegmentCellType.Byte, fullAddr, (UInt32)valueType & 0xFF, name, unitsName, strFormatD)
         {
             ValueType = valueType;
             this.BytesOrder = bytesOrder;
@@ -256,7 +256,7 @@ namespace GALDELIX.DataIO
         /// <summary>
         /// Превентивный шаблон - не удалять.
         /// </summary>
-        public SlaveVar_Integer(UInt32 _PackedByteAddress, ValueTypes valueType, SlaveVariableInitOptions initOptions, string _Name, string measUnitStr, string _FormatStr)
+        public SlaveVar_Integer(UInt32 _PackedByteAddress, ValueTypes valueType, SlaveVariableInitOptions initOptions, string _Name, string measUnitStr = null, string _FormatStr = null)
             : base(initOptions, _PackedByteAddress, (UInt32)valueType & 0xFF, _Name, measUnitStr, _FormatStr)
         {
             ValueType = valueType;

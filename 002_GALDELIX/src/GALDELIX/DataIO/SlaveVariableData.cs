@@ -85,9 +85,9 @@ namespace GALDELIX.DataIO
         }
 
         //------------------------------------------------
-        public SlaveVar_Float(UInt32 _PackedByteAddress, ValueTypes valueType, BytesOrder bytesOrder,
-            string _Name, string measUnitStr = null, string _FormatStr = null)
-            : base(SegmentCellType.Byte, _PackedByteAddress, (UInt32)valueType % 256, _Name, measUnitStr, _FormatStr)
+        public SlaveVar_Float(UInt32 fullAddr, ValueTypes valueType, BytesOrder bytesOrder,
+            string name, string unitsName = null, string stringFormat = null)
+            : base(SegmentCellType.Byte, fullAddr, (UInt32)valueType % 256, name, unitsName, stringFormat)
         {
             ValueType = valueType;
             // This runs after the base constructor has fixed the size, so the setter picks the 4-

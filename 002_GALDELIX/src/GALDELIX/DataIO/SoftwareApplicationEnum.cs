@@ -11,6 +11,7 @@ namespace GALDELIX.DataIO
     {
         UsingExternal = 0x00000003C,
         UsingInternal = 0x000000003,
+        Undefined = 0,
 
         /// <summary>
         /// Developer takes the top bit, apart from the role bits.

@@ -71,7 +71,7 @@ namespace GALDELIX.DataIO
         public readonly string ToolTip;
         public readonly byte[] MenuIcon;
 
-        public ASlaveDeviceInstrumentForm(SoftwareApplicationEnum applicable, string name, string toolTip, byte[] menuIcon)
+        public ASlaveDeviceInstrumentForm(SoftwareApplicationEnum applicable, string name, string toolTip, byte[] menuIcon = null)
         {
             Applicable = applicable;
             Name = name;

@@ -56,7 +56,7 @@ namespace GALDELIX.DataIO
 			float[] cmpsValues_Second,
 			TransactionBeginEventDLG trBeginCallback,
 			TransactionDoneEventDLG trDoneCallback,
-			object tag)
+			object tag = null)
 			:base(slaveRef, tag, trBeginCallback, trDoneCallback, null)
 		{
 			m_WriteTimeoutMS = writeTimeoutMS;

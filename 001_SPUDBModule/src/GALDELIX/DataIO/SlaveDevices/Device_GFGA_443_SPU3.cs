@@ -79,7 +79,7 @@ namespace GALDELIX.DataIO.SlaveDevices
         private SlaveVar_Integer m_ApplyPowerCmd = new SlaveVar_Integer(0x00010, S_UIntType, S_BytesOrder32,
                                                                  "Применить состояние цепей управления питанием");
         private SlaveVar_Integer m_SetPowerState = new SlaveVar_Integer(0x00012, S_UIntType, S_BytesOrder32,
-                                                                 "Состояние цепей управления питанием", "X8");
+                                                                 "Состояние цепей управления питанием", null, "X8");
 
         public readonly GroupOfVariables Power_grp = new GroupOfVariables(2,4000, 3);
 
@@ -322,7 +322,7 @@ namespace GALDELIX.DataIO.SlaveDevices
             private SlaveVar_Integer m_ApplyPowerCmd = new SlaveVar_Integer(0x00010, S_UIntType, S_BytesOrder32,
                                                                             "Применить состояние цепей управления питанием");
             private SlaveVar_Integer m_SetPowerState = new SlaveVar_Integer(0x00012, S_UIntType, S_BytesOrder32,
-                                                                            "Состояние цепей управления питанием", "X8");
+                                                                            "Состояние цепей управления питанием", null, "X8");
 
             /// <summary>
             /// A private group. Steps 0 and 3 read both power variables in one request.
@@ -330,7 +330,7 @@ namespace GALDELIX.DataIO.SlaveDevices
             private GroupOfVariables power_grp = new GroupOfVariables(3,3000, 3);
 
             private SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer((U3RamAddr_Device)0x00030022, S_UIntType, S_BytesOrder32,
-                                                                                "Регистр управления", "X8");
+                                                                                "Регистр управления", null, "X8");
             #endregion
 
             private ValveMotionDescr[] ValveDescs;
@@ -772,12 +772,12 @@ namespace GALDELIX.DataIO.SlaveDevices
             private SlaveVar_Integer m_ApplyPowerCmd = new SlaveVar_Integer(0x00010, S_UIntType, S_BytesOrder32,
                                                                             "Применить состояние цепей управления питанием");
             private SlaveVar_Integer m_SetPowerState = new SlaveVar_Integer(0x00012, S_UIntType, S_BytesOrder32,
-                                                                            "Состояние цепей управления питанием", "X8");
+                                                                            "Состояние цепей управления питанием", null, "X8");
 
             private GroupOfVariables power_grp = new GroupOfVariables(3,3000, 3);
 
             private SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer((U3RamAddr_Device)0x00030022, S_UIntType, S_BytesOrder32,
-                                                                                "Регистр управления", "X8");
+                                                                                "Регистр управления", null, "X8");
 
             private readonly int m_MaxRetriesHPTr = 5;
             private SlaveDevice_UniModbus srcSlave_Modbus;

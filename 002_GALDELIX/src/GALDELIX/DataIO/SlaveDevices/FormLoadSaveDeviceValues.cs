@@ -1,9 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using GALDELIX.DataIO.Transactions;
 using System.Collections.Generic;
-using GALDELIX.DataIO.VariablesStorageFormat;
 
 namespace GALDELIX.DataIO.SlaveDevices
 {
@@ -386,7 +384,7 @@ namespace GALDELIX.DataIO.SlaveDevices
                 // The serial is bound only if a report was read and the box is checked. Otherwise
                 // null is passed and the file is not tied to a device.
                 string bindSerial = m_DeviceReport != null && checkBoxBindBackupBySerialNum.Checked ? m_DeviceReport.DeviceSerialNum : null;
-                string bindVersion = m_DeviceReport != null && checkBoxBindBackupByFWver.Checked ? m_DeviceReport.DeviceSerialNum : null;
+                string bindVersion = m_DeviceReport != null && checkBoxBindBackupByFWver.Checked ? m_DeviceReport.DeviceMtrFWVer : null;
                 String retFileName;
                 String error = m_slaveDeviceRef.SaveVariableValuesMap(fileName, bindVersion, bindSerial, true, null, out retFileName);
                 // An error is shown, and the status still shows whatever file name the saver
@@ -424,7 +422,7 @@ namespace GALDELIX.DataIO.SlaveDevices
                     // the previous packs in its Tag cannot be written.
                     buttonWriteConfig.Enabled = false;
                     String error;
-                    String bindVersion = m_DeviceReport != null && checkBoxBindBackupByFWver.Checked ? m_DeviceReport.DeviceSerialNum : null;
+                    String bindVersion = m_DeviceReport != null && checkBoxBindBackupByFWver.Checked ? m_DeviceReport.DeviceMtrFWVer : null;
                     String bindSerial = m_DeviceReport != null && checkBoxBindBackupBySerialNum.Checked ? m_DeviceReport.DeviceSerialNum : null;
                     Byte[] toWriteArr;
                     SavedValuesFileContainer dataToLoad = m_slaveDeviceRef.LoadVariableValuesMap(fileName, bindVersion, bindSerial, out toWriteArr, out error);

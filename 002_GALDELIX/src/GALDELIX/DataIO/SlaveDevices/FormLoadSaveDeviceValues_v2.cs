@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using GALDELIX.DataAccess;
 
 namespace GALDELIX.DataIO.SlaveDevices
 {
@@ -421,10 +420,7 @@ namespace GALDELIX.DataIO.SlaveDevices
                         for (int ii = 0; ii < variablesArray.Length; ii++)
                         {
                             rawValueLen = variablesArray[ii].ExportAsRAW(rawValueBuf, 0, out rawValueExtra);
-                            for (int jj = 0; jj < rawValueLen; jj++)
-                            {
-                                CRC32Calc.UpdateCRC(rawValueBuf, 0, rawValueLen);
-                            }
+                            CRC32Calc.UpdateCRC(rawValueBuf, 0, rawValueLen);
                         }
                         // The checksum text is appended to the "total values" line rather than
                         // written on its own line.

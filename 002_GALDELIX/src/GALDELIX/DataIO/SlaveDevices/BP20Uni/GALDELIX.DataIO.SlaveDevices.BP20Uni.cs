@@ -182,7 +182,7 @@ byte Byte
 			// Var_CtrlReg sits at the same address as the flags variable below but is not added to
 			// any group. It gives a second, hexadecimal view of the same register.
 			Var_CtrlReg = new SlaveVar_Integer(curAddress,
-				SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Регистр управления (HEX)", "X8");
+				SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Регистр управления (HEX)", null, "X8");
 			Var_CtrlReg.CellStoreType = SegmentCellType.Word;
 			((SlaveVar_Integer)Var_CtrlReg).SetReadWriteAccess(true, true);
 
@@ -310,7 +310,7 @@ byte Byte
 			else
 			{
 				curAddress = _ConnectionVyhodNaSvyazGrp.AddVariable(
-					new SlaveVar_Integer(curAddress, SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Маска активных тревог", "X8"));
+					new SlaveVar_Integer(curAddress, SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Маска активных тревог", null, "X8"));
 			}
 			#endregion
 			//-----------------------------------------
@@ -680,7 +680,7 @@ byte Byte
 			ASlaveVariable m_PasswordVar;
 
 			public HPTask_FirmwareBlock(Device_BP20Uni slaveRef, UInt16 _BlockNum, byte[] _BlockData,
-				TransactionBeginEventDLG trBeginCallback, SlaveDevice_UniModbus.TransactionDoneEventDLG trDoneCallback, object tag = null)
+				TransactionBeginEventDLG trBeginCallback, TransactionDoneEventDLG trDoneCallback, object tag = null)
 				: base(slaveRef, tag, trBeginCallback, trDoneCallback, null)
 			{
 				BlockNum = _BlockNum;

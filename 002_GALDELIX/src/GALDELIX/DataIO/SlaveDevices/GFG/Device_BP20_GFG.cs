@@ -71,7 +71,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
             // mode.
             m_ControlRegisterCodesImpl = new string[] { "вкл. ведение архива", null,  null, "вкл. избыточный датчик давления", "частотный выход 1: ВЫКЛ - по рабочим условиям, ВКЛ - по стандартным условиям", null,  "частотный выход 2: ВЫКЛ - по рабочим условиям, ВКЛ - по стандартным условиям", null, "Токовый выход: ВЫКЛ - по рабочим условиям, ВКЛ - по стандартным условиям", null, null, null,  "Вкл. ведение объема часового архива в м³",  "Вкл. частотный выход", "Вкл. токовый выход", null, null, null, null, null, null, null, null, null, null, null, "Выход на http", "вкл. bluetooth при старте", "вкл. GSM при старте", "вкл. тест csd", "вкл. тест gprs", m_Applicable == SoftwareApplicationEnum.Developer ? "(Р) вкл. Восстановление часов из архива" : null };
 
-            ushort[] _TmpWArr = null;
+            string[] _TmpWArr = null;
             ASlaveVariable varRecv;
             uint varAdr;
             System.Diagnostics.Debug.Assert(GroupsOfVariables != null);
@@ -200,7 +200,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
 
         Form IHasArchivesAndReports.CreateAndGetReportsMakerForm()
         {
-            return new Device_BP20_GFG_ReportForm(this);
+            return new GALDELIX.Forms.Devices.Form_Report_Universal(this);
         }
 
         KeyValuePair<uint, string>[] IHasArchivesAndReports.GetAvailableChannelsForReport(ReportTypeEnum reportType)
@@ -271,7 +271,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
 
                 // The pre-request registers live in segment 3.
                 m_PreRequestDataGrp = new GroupOfVariables(SegmentCellType.Word, (ushort)0x3, 1);
-                SlaveVar_Integer reqChannelType = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", "X8");
+                SlaveVar_Integer reqChannelType = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", null, "X8");
                 SlaveVar_Integer reqRecNum = new SlaveVar_Integer(0x00002002, SlaveVar_Integer.ValueTypes.UInt16, BytesOrder.BE2_21, "Номер записи");
                 SlaveVar_DateTime reqRecDT = new SlaveVar_DateTime(0x00002003, SlaveVar_DateTime.ValueTypes.DT_SpiGr, "Дата/время запр. записи");
                 m_PreRequestDataGrp.AddVariables(reqChannelType, reqRecNum);
@@ -365,7 +365,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                     {
                         // Only two values are passed because, with a record number given, the
                         // constructor left the date/time variable out of the group.
-                        writedBytesCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { req_chTypeAsUInt32, (ushort)RequestedRecordNumber.Value }, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        writedBytesCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { req_chTypeAsUInt32, (ushort)RequestedRecordNumber.Value }, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         trDescr = string.Format("Запись номера канала ({0}), типа архива ({1}) и номера запрашиваемой записи ({2})...", ChannelNum, this.ArchRecordType, RequestedRecordNumber.Value);
                     }
                     else
@@ -373,14 +373,14 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                         // The value order must match the order the variables were added to
                         // m_PreRequestDataGrp: channel/type, record number (0 here), then
                         // date/time.
-                        writedBytesCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { req_chTypeAsUInt32, (ushort)0, this.RequestedRecordDateTime}, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        writedBytesCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { req_chTypeAsUInt32, (ushort)0, this.RequestedRecordDateTime}, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         trDescr = string.Format("Запись номера канала ({0}), типа архива ({1}) и даты/времени запрашиваемой записи ({2})...", ChannelNum, this.ArchRecordType, this.RequestedRecordDateTime);
                     }
                     trResult = (writedBytesCount != 0);
                 }
                 else if (trNumber == 1)
                 {
-                    trResult = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out writedBytesCount, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, SingleRecGroupOfVariables);
+                    trResult = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref writedBytesCount, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, SingleRecGroupOfVariables);
                     trDescr = "Чтение данных архива...";
                     // The archive data read always gets a fixed 1000 ms answer timeout, replacing
                     // the value set by MakeADU_ForUpdateObject.
@@ -400,10 +400,10 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                 switch (newTrNumber)
                 {
                     case 0:
-                        trResult = TaskSource.LoadDataFromBuf_TSAFE((SlaveObjectWithPacking)m_PreRequestDataGrp, globalTickMS, sndBuf, sendedBytes, true, rcvBuf, receivedBytes);
+                        trResult = TaskSource.LoadDataFromBuf_TSAFE(m_PreRequestDataGrp, globalTickMS, sndBuf, sendedBytes, true, rcvBuf, receivedBytes);
                         break;
                     case 1:
-                        trResult = TaskSource.LoadDataFromBuf_TSAFE((SlaveObjectWithPacking)SingleRecGroupOfVariables, globalTickMS, sndBuf, sendedBytes, true, rcvBuf, receivedBytes);
+                        trResult = TaskSource.LoadDataFromBuf_TSAFE(SingleRecGroupOfVariables, globalTickMS, sndBuf, sendedBytes, true, rcvBuf, receivedBytes);
                         if (trResult == TransactionResult.Done)
                         {
                             if (ArchiveFlags != null)
@@ -858,23 +858,23 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                     case 0:
                         // The device must have the month set before it can report the record count
                         // for that month in step 1.
-                        writedBytesCount = TaskSource.MakeADU_WriteVariable(this.m_MonthOfRequestingRecordVar, (ushort)m_MonthNum, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        writedBytesCount = TaskSource.MakeADU_WriteVariable(this.m_MonthOfRequestingRecordVar, (ushort)m_MonthNum, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         transactionResult = writedBytesCount > 0;
                         trDescr = "Запись номера месяца...";
                         break;
                     case 1:
-                        transactionResult = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out writedBytesCount, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, this.m_RecsQuantityInMonthVar);
+                        transactionResult = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref writedBytesCount, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, this.m_RecsQuantityInMonthVar);
                         trDescr = "Чтение кол-ва записей в месяце...";
                         break;
                     case 2:
                         // The device must have the record index set before step 3 reads that
                         // record's fields.
-                        writedBytesCount = TaskSource.MakeADU_WriteVariable(this.m_IndexOfRequestingRecordVar, this.m_ToReadRecNumInMonth, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        writedBytesCount = TaskSource.MakeADU_WriteVariable(this.m_IndexOfRequestingRecordVar, this.m_ToReadRecNumInMonth, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         transactionResult = writedBytesCount > 0;
                         trDescr = "Запись номера события (" + m_ToReadRecNumInMonth + ") за месяц...";
                         break;
                     case 3:
-                        transactionResult = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out writedBytesCount, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, m_ReadedEventRecord);
+                        transactionResult = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref writedBytesCount, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, m_ReadedEventRecord);
                         trDescr = "Запрос сведений...";
                         break;
                 }

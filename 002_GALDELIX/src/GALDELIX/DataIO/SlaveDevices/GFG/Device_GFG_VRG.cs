@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using GALDELIX.DataIO;
-using GALDELIX.DataIO.Communications;
 
 namespace GALDELIX.DataIO.SlaveDevices.GFG {
 
 	/// <summary>
 	/// Реализация протокола GFG (не старый Баллурон)
 	/// </summary>
-	[I_Am_SlaveDeviceImpl(family: AvailableDevicesFamiliesEnum.Group_GFG, deviceName: Device_GFG_VRG.C_DeviceName,
-		features: FeaturesFlagsEnum.AutoIdentificateFWVer | FeaturesFlagsEnum.HasDeviceInfoReport)]
+	[I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_GFG, Device_GFG_VRG.C_DeviceName, null,
+		FeaturesFlagsEnum.AutoIdentificateFWVer | FeaturesFlagsEnum.HasDeviceInfoReport)]
 	internal class Device_GFG_VRG
 	:
 	SlaveDevice_UniModbus,
@@ -463,10 +462,10 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG {
 
 			#region Основные настройки
 
-			// The write password for the settings groups is 20 characters at 0x03400A, and a
-			// leading zero byte is allowed.
+			// The write password for the settings groups is 20 characters at 0x03400A, byte
+			// pairs swapped as in the other devices' passwords.
 			m_writeParamsPasswordVar = new SlaveVar_String_ACSII(
-				fullAddr: 0x03400AU, length: 20, reverseByteOrder: false, enableZeroBeginningString: true, name: "Пароль"
+				0x03400AU, 20, false, true, "Пароль"
 			);
 			m_writeParamsPasswordVar.CellStoreType = SegmentCellType.Word;
 			m_writeParamsPasswordVar.SetReadWriteAccess(canRead: true,canWrite:true);
@@ -669,7 +668,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG {
 
 
 		protected static readonly BytesOrder S_BytesOrder64 = BytesOrder.BE8_87654321;
-		protected static readonly BytesOrder S_BytesOrder32 = BytesOrder.BE4_4321;
+		protected readonly BytesOrder S_BytesOrder32 = BytesOrder.BE4_4321;
 		protected static readonly BytesOrder S_BytesOrder16 = BytesOrder.BE2_21;
 		protected static readonly SlaveVar_Integer.ValueTypes S_UInt16Type = SlaveVar_Integer.ValueTypes.UInt16;
 		protected static readonly SlaveVar_Integer.ValueTypes S_UInt32Type = SlaveVar_Integer.ValueTypes.UInt32;

@@ -327,7 +327,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
 
         Form IHasArchivesAndReports.CreateAndGetReportsMakerForm()
         {
-            Device_LVG_BP20_ReportForm reportForm = new Device_LVG_BP20_ReportForm(this);
+            Form reportForm = new GALDELIX.Forms.Devices.Form_Report_Universal(this);
             return reportForm; 
         }
 
@@ -402,7 +402,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                 // The pre-request group and the record group both live in segment 3 and are told
                 // apart by group id 1 and 2.
                 m_PreRequestDataGrp = new GroupOfVariables(SegmentCellType.Word, (ushort)(0x00030000 >> 16), 1);
-                SlaveVar_Integer channelNumberVar = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", "X8");
+                SlaveVar_Integer channelNumberVar = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", null, "X8");
                 SlaveVar_Integer recordNumberVar = new SlaveVar_Integer(0x00002002, SlaveVar_Integer.ValueTypes.UInt16, BytesOrder.BE2_21, "Номер записи");
                 SlaveVar_DateTime requestingDT = new SlaveVar_DateTime(0x00002003, SlaveVar_DateTime.ValueTypes.DT_SpiGr, "Дата/время запр. записи");
                 m_PreRequestDataGrp.AddVariables(channelNumberVar, recordNumberVar);
@@ -513,7 +513,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                     // this branch writes two values and the other branch writes three.
                     if (this.RequestedRecordNumber != null)
                     {
-                        resultADU_Size = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { channelNumAndArchiveTypeCode1, (ushort)RequestedRecordNumber.Value }, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        resultADU_Size = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { channelNumAndArchiveTypeCode1, (ushort)RequestedRecordNumber.Value }, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         trDescr = string.Format("Запись номера канала ({0}), типа архива ({1}) и номера запрашиваемой записи ({2})...",
                             ChannelNum, ArchRecordType, RequestedRecordNumber.Value);
                     }
@@ -521,7 +521,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                     {
                         // A read by date writes record number 0 together with the requested
                         // date/time.
-                        resultADU_Size = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { channelNumAndArchiveTypeCode1, (ushort)0, this.RequestedRecordDateTime }, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        resultADU_Size = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { channelNumAndArchiveTypeCode1, (ushort)0, this.RequestedRecordDateTime }, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         trDescr = string.Format("Запись номера канала ({0}), типа архива ({1}) и даты/времени запрашиваемой записи ({2})...",
                             ChannelNum, ArchRecordType, RequestedRecordDateTime);
                     }
@@ -529,7 +529,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                 }
                 else if (curTrNum == 1)
                 {
-                    bool successed = this.TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out resultADU_Size, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, 
+                    bool successed = this.TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref resultADU_Size, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, 
                         this.SingleRecGroupOfVariables);
                     trDescr = "Чтение данных архива...";
                     // The archive read step always waits a fixed 1000 ms, replacing the wait
@@ -597,8 +597,8 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                                 // row. A protocol exception gives up on the second one. Any other
                                 // failure leaves newTrNumber unchanged, so the same step is sent
                                 // again.
-                                if ((trMiddleResult == SlaveDevice.TransactionResult.NoAnswer && m_retryCnt >= m_MaxRetriesHPTr) ||
-                                    (trMiddleResult == SlaveDevice.TransactionResult.ProtocolException && m_retryCnt > 1))
+                                if ((trMiddleResult == TransactionResult.NoAnswer && m_retryCnt >= m_MaxRetriesHPTr) ||
+                                    (trMiddleResult == TransactionResult.ProtocolException && m_retryCnt > 1))
                                 { 
                                     newTrNumber = -1;
                                 }
@@ -978,14 +978,14 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                 {
                     case 0:
                         {
-                            resultADU_Size = this.TaskSource.MakeADU_WriteVariable(this.m_MonthOfRequestingRecordVar, (ushort)this.m_MonthNum, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                            resultADU_Size = this.TaskSource.MakeADU_WriteVariable(this.m_MonthOfRequestingRecordVar, (ushort)this.m_MonthNum, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                             isValidADUBuilded = (resultADU_Size > 0);
                             trDescr = "Запись номера месяца...";
                             break;
                         }
                     case 1:
                         {
-                            bool successed = this.TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out resultADU_Size, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize,
+                            bool successed = this.TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref resultADU_Size, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize,
                                 this.m_RecsQuantityInMonthVar);
                             isValidADUBuilded = successed;
                             trDescr = "Чтение кол-ва записей в месяце...";
@@ -994,14 +994,14 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                     case 2:
                         {
                             // The index is written as a 32-bit value to match the UInt32 variable.
-                            resultADU_Size = this.TaskSource.MakeADU_WriteVariable(this.m_IndexOfRequestingRecordVar, (uint)this.m_ToReadRecNumInMonth, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                            resultADU_Size = this.TaskSource.MakeADU_WriteVariable(this.m_IndexOfRequestingRecordVar, (uint)this.m_ToReadRecNumInMonth, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                             isValidADUBuilded = (resultADU_Size > 0);
                             trDescr = "Запись номера события (" + m_ToReadRecNumInMonth + ") за месяц...";
                             break;
                         }
                     case 3:
                         {
-                            bool successed = this.TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out resultADU_Size, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize,
+                            bool successed = this.TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref resultADU_Size, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize,
                                 this.m_ReadedEventRecord);
                             isValidADUBuilded = successed;
                             trDescr = "Запрос сведений...";
@@ -1095,8 +1095,8 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                         default: //Если то возникла ошибка: NoAnswer, CanceledByTimeLimit или CanceledByOwner
                             {
                                 m_retryCnt++;
-                                if ((trMiddleResult == SlaveDevice.TransactionResult.NoAnswer && m_retryCnt >= m_MaxRetriesHPTr) ||
-                                    (trMiddleResult == SlaveDevice.TransactionResult.ProtocolException && m_retryCnt > 1))
+                                if ((trMiddleResult == TransactionResult.NoAnswer && m_retryCnt >= m_MaxRetriesHPTr) ||
+                                    (trMiddleResult == TransactionResult.ProtocolException && m_retryCnt > 1))
                                 {
                                     newTrNumber = -1;
                                 }

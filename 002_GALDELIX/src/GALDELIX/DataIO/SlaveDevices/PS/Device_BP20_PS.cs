@@ -202,7 +202,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
             #region Памяти для доступа к эл. регистрам в группе Текущие значения (Только для чтения)
             uint curAddress = 0x40000;
             // The segment is the high 16 bits of the start address, so 0x40000 gives segment 4.
-            GroupOfVariables grpCurrentValues = new GroupOfVariables(GroupOfVariables.SegmentCellType.Word, (ushort)(curAddress >> 16), "Текущие значения");
+            GroupOfVariables grpCurrentValues = new GroupOfVariables(SegmentCellType.Word, (ushort)(curAddress >> 16), "Текущие значения");
             curAddress = grpCurrentValues.AddVariable(new SlaveVar_Float(curAddress, S_Float32Type, S_BytesOrder32, "Давление", "МПа"));
             curAddress = grpCurrentValues.AddVariable(new SlaveVar_Float(curAddress, S_Float32Type, S_BytesOrder32, "Температура", "°С"));
             curAddress = grpCurrentValues.AddVariable(new SlaveVar_DateTime(curAddress, SlaveVar_DateTime.ValueTypes.DT_SpiGr, "Дата/время прибора"));
@@ -231,7 +231,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
             {
                 #region Команды
                 #region Память групп для передачи команд
-                GroupOfVariables grpCommands = new GroupOfVariables(GroupOfVariables.SegmentCellType.Word, 3, "Команды");
+                GroupOfVariables grpCommands = new GroupOfVariables(SegmentCellType.Word, 3, "Команды");
 
                 grpCommands.AddVariable(new SlaveVar_Integer(0x30020, S_UInt64Type, S_BytesOrder64, "Сброс даты/времени последнего успешного выхода на связь"));
 
@@ -263,7 +263,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
 
             #region Настройки диапазонов отображения
             curAddress = 0x31800;
-            m_DiapSettings = new GroupOfVariables(GroupOfVariables.SegmentCellType.Word, (ushort)(curAddress >> 16), "Настройки диапазонов");
+            m_DiapSettings = new GroupOfVariables(SegmentCellType.Word, (ushort)(curAddress >> 16), "Настройки диапазонов");
             m_DiapSettings.SetReadWriteAccess(true, true);
             m_DiapSettings.PasswordVariableForWriteGroup = this.writeParamsPasswordVar;
 
@@ -299,7 +299,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
 
             #region Настройки аналогового выхода
             curAddress = 0x31E00;
-            GroupOfVariables grpAnalogOutputSettings = new GroupOfVariables(GroupOfVariables.SegmentCellType.Word, (ushort)(curAddress >> 16), "Настройки диапазонов");
+            GroupOfVariables grpAnalogOutputSettings = new GroupOfVariables(SegmentCellType.Word, (ushort)(curAddress >> 16), "Настройки диапазонов");
             grpAnalogOutputSettings.SetReadWriteAccess(true, true);
             grpAnalogOutputSettings.PasswordVariableForWriteGroup = this.writeParamsPasswordVar;
 
@@ -367,7 +367,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
 
         System.Windows.Forms.Form IHasArchivesAndReports.CreateAndGetReportsMakerForm()
         {
-            return new Device_BP20_PS_ReportForm(this);
+            return new GALDELIX.Forms.Devices.Form_Report_Universal(this);
         }
 
 
@@ -436,8 +436,8 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
                     "сек" : "мин";
 
                 #region Группа для записи предварительных даных
-                this.m_PreRequestDataGrp = new GroupOfVariables(GroupOfVariables.SegmentCellType.Word, 3, (ushort)GroupOfVariables.BP20UniGVTypes.ToArchiveProps);
-                SlaveVar_Integer archIndAndTypeVar = new SlaveVar_Integer(0x2000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", "X8");
+                this.m_PreRequestDataGrp = new GroupOfVariables(SegmentCellType.Word, 3, 1);
+                SlaveVar_Integer archIndAndTypeVar = new SlaveVar_Integer(0x2000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", null, "X8");
                 SlaveVar_Integer recordNumAddressVar = new SlaveVar_Integer(0x2002, SlaveVar_Integer.ValueTypes.UInt16, BytesOrder.BE2_21, "Номер записи");
                 SlaveVar_DateTime recordDTAddressVar = new SlaveVar_DateTime(0x2003, SlaveVar_DateTime.ValueTypes.DT_SpiGr, "Дата/время запр. записи");
                 this.m_PreRequestDataGrp.AddVariables(
@@ -450,7 +450,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
                 this.m_PreRequestDataGrp.SetReadWriteAccess(true, true);
                 #endregion
 
-                this.SingleRecGroupOfVariables = new GroupOfVariables(GroupOfVariables.SegmentCellType.Word, 3, (ushort)GroupOfVariables.BP20UniGVTypes.ArchRecord);
+                this.SingleRecGroupOfVariables = new GroupOfVariables(SegmentCellType.Word, 3, 2);
 
                 // The record date/time shares address 0x2003 with the requested date written in
                 // the pre-request group.
@@ -463,8 +463,8 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
                 SingleRecGroupOfVariables.AddVariables(m_RecordDTVar);
 
                 uint curAddress = 0x2007;
-                curAddress = SingleRecGroupOfVariables.AddVariable(P1_MPa = new SlaveVar_Float(curAddress, BP20Uni.Device_BP20Uni.S_Float32Type, BP20Uni.Device_BP20Uni.S_BytesOrder32, "Давление", "МПа", strFormatF: "N6"));
-                curAddress = SingleRecGroupOfVariables.AddVariable(T_C = new SlaveVar_Float(curAddress, BP20Uni.Device_BP20Uni.S_Float32Type, BP20Uni.Device_BP20Uni.S_BytesOrder32, "Температура", "°C", strFormatF: "N2"));
+                curAddress = SingleRecGroupOfVariables.AddVariable(P1_MPa = new SlaveVar_Float(curAddress, BP20Uni.Device_BP20Uni.S_Float32Type, BP20Uni.Device_BP20Uni.S_BytesOrder32, "Давление", "МПа", stringFormat: "N6"));
+                curAddress = SingleRecGroupOfVariables.AddVariable(T_C = new SlaveVar_Float(curAddress, BP20Uni.Device_BP20Uni.S_Float32Type, BP20Uni.Device_BP20Uni.S_BytesOrder32, "Температура", "°C", stringFormat: "N2"));
                 curAddress = SingleRecGroupOfVariables.AddVariable(AlarmCode = new SlaveVar_Integer(curAddress, BP20Uni.Device_BP20Uni.S_UInt32Type, BP20Uni.Device_BP20Uni.S_BytesOrder32, "Код НС", strFormatD: "X8"));
                 curAddress = SingleRecGroupOfVariables.AddVariable(new SlaveVar_Integer(curAddress, BP20Uni.Device_BP20Uni.S_UInt16Type, BP20Uni.Device_BP20Uni.S_BytesOrder16, "Количество точек"));
 
@@ -761,7 +761,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
                 // For alarm events the first four bytes are read as a float.
                 if (eventCode == 9 || eventCode == 8) //Значения Время НС/Накопл время
                 {
-                    Device_BP20_PS.Convert8BytesBlock val = new Device_BP20_PS.Convert8BytesBlock();
+                    Convert8BytesBlock val = new Convert8BytesBlock();
                     val.LoadBytes_8(rawData, 0);
                     paramValue = val.Float0.ToString();
                 }
@@ -770,7 +770,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
                 }
                 else
                 {
-                    Device_BP20_PS.Convert8BytesBlock stringBytesHolder = new Device_BP20_PS.Convert8BytesBlock();
+                    Convert8BytesBlock stringBytesHolder = new Convert8BytesBlock();
                     stringBytesHolder.LoadBytes_8(rawData, 0);
 
                     // Codes in these ranges hold float values. The other nonzero codes are shown
@@ -806,14 +806,14 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
                 this.m_RecsQuantityInMonthVar = new SlaveVar_Integer(0x32201, SlaveVar_Integer.ValueTypes.UInt16, BytesOrder.BE2_21, "Кол-во событий в месяце");
                 this.m_IndexOfRequestingRecordVar = new SlaveVar_Integer(0x32202, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер события в месяце");
 
-                this.m_MonthOfRequestingRecordVar.CellStoreType = SlaveVar_Integer.SegmentCellType.Word;
-                this.m_RecsQuantityInMonthVar.CellStoreType = SlaveVar_Integer.SegmentCellType.Word;
-                this.m_IndexOfRequestingRecordVar.CellStoreType = SlaveVar_Integer.SegmentCellType.Word;
+                this.m_MonthOfRequestingRecordVar.CellStoreType = SegmentCellType.Word;
+                this.m_RecsQuantityInMonthVar.CellStoreType = SegmentCellType.Word;
+                this.m_IndexOfRequestingRecordVar.CellStoreType = SegmentCellType.Word;
                 this.m_MonthOfRequestingRecordVar.SetReadWriteAccess(true, true);
                 this.m_RecsQuantityInMonthVar.SetReadWriteAccess(true, false);
                 this.m_IndexOfRequestingRecordVar.SetReadWriteAccess(true, true);
 
-                m_ReadedEventRecord = new GroupOfVariables(GroupOfVariables.SegmentCellType.Word, 3, 2);
+                m_ReadedEventRecord = new GroupOfVariables(SegmentCellType.Word, 3, 2);
                 m_ReadedEventRecord.SetReadWriteAccess(true, true);
 
                 m_ReadedEventRecord.AddVariable(m_IndexOfRequestingRecordVar);

@@ -517,14 +517,14 @@ namespace GALDELIX.DataIO.SlaveDevices.RS2M
                     {
                         case 0:
                             tempLen = TaskSource.MakeADU_WriteVariable(
-                                  m_ArchivChannelAndType, m_ArchivChannelAndTypeValue, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                                  m_ArchivChannelAndType, m_ArchivChannelAndTypeValue, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                             trDescr = String.Format("Запись номера канала ({0}) и типа архива ({1})...", this.ChannelNum, this.ArchRecordType);
                             // A zero-length ADU means nothing is sent for this step.
                             needTransmitt = tempLen != 0;
                             break;
                         case 1:
                             tempLen = TaskSource.MakeADU_WriteVariable(
-                                m_Arhiv_RequestedDataDateTime, this.RequestedRecordDateTime, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                                m_Arhiv_RequestedDataDateTime, this.RequestedRecordDateTime, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                             trDescr = String.Format("Запись даты/времени запрашиваемой записи ({0})...", this.RequestedRecordDateTime);
                             needTransmitt = tempLen != 0;
                             break;
@@ -532,8 +532,8 @@ namespace GALDELIX.DataIO.SlaveDevices.RS2M
                 }
                 else if (trNumber >= 2 && trNumber < SubGroupReadTaskList.Count + 2)
                 {
-                    needTransmitt = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out tempLen,
-                        out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, SubGroupReadTaskList[(trNumber - 2)]);
+                    needTransmitt = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref tempLen,
+                        ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, SubGroupReadTaskList[(trNumber - 2)]);
                     trDescr = "Чтение данных архива...";
                     // Archive reads get a 10 s answer window, longer than the 2 s device default.
                     _MaxWaitAnswer_MS = 10000;
@@ -1165,7 +1165,7 @@ namespace GALDELIX.DataIO.SlaveDevices.RS2M
                 {
                     case 0:  //Запрос сведений об архиве событий
                         _MaxWaitAnswer_MS = 2000;
-                        needTransmitt = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out tempLen, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize,
+                        needTransmitt = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref tempLen, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize,
                             m_SummaryEventArchInfo);
                         trDescr = "Запрос сведений об архиве событий...";
                         break;
@@ -1176,19 +1176,19 @@ namespace GALDELIX.DataIO.SlaveDevices.RS2M
                         // record.
                         if (m_RequestedRecordNumber.HasValue)
                         {
-                            tempLen = TaskSource.MakeADU_WriteVariable(m_IndexOfRequestingRecordVar, m_RequestedRecordNumber.Value, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                            tempLen = TaskSource.MakeADU_WriteVariable(m_IndexOfRequestingRecordVar, m_RequestedRecordNumber.Value, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                             trDescr = String.Format("Запись номера запрашиваемой записи ({0})...", m_RequestedRecordNumber);
                             needTransmitt = tempLen != 0;
                         }
                         else
                         {
-                            tempLen = TaskSource.MakeADU_WriteVariable(m_IndexOfRequestingRecordVar, (uint)m_SEA_QuantityOfRecordsVar.GetAsUInt64_Raw, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                            tempLen = TaskSource.MakeADU_WriteVariable(m_IndexOfRequestingRecordVar, (uint)m_SEA_QuantityOfRecordsVar.GetAsUInt64_Raw, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                             trDescr = String.Format("Запись номера последней записи ({0})...", m_SEA_QuantityOfRecordsVar.GetAsUInt64_Raw);
                             needTransmitt = tempLen != 0;
                         }
                         break;
                     case 2:
-                        needTransmitt = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out tempLen, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize,
+                        needTransmitt = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref tempLen, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize,
                             m_ReadedEventRecord);
                         // This is set after building the ADU, so the record read always waits 6 s.
                         _MaxWaitAnswer_MS = 6000;

@@ -148,7 +148,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                 //Составляем группу переменных (при необходимости считываем только одну запись архива)
                 m_PreRequestDataGrp = new GroupOfVariables(SegmentCellType.Word, (ushort)3, 1);
                 //Упаковываем "Номер канала и тип архива"
-                SlaveVar_Integer ChannelNumAndArchRecordType = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", "X8");
+                SlaveVar_Integer ChannelNumAndArchRecordType = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", null, "X8");
                 SlaveVar_Integer RecordNumberVar = new SlaveVar_Integer(0x00002002, SlaveVar_Integer.ValueTypes.UInt16, BytesOrder.BE2_21, "Номер записи", null);
                 SlaveVar_DateTime RequestedRecordDateTimeVar = new SlaveVar_DateTime(0x00002003, SlaveVar_DateTime.ValueTypes.DT_SpiGr, "Дата/время запр. записи", null);
                 m_PreRequestDataGrp.AddVariables(ChannelNumAndArchRecordType, RecordNumberVar);
@@ -1041,7 +1041,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                 curAddress = m_CommonSettings.AddVariable(new SlaveVar_Integer(curAddress, S_UInt32Type, S_BytesOrder32, "Период опроса ПП", "мс", null));
                 curAddress = m_CommonSettings.AddVariable(Var_IspAddress = new SlaveVar_Integer(curAddress, S_UInt16Type, S_BytesOrder16, "Сетевой адрес ПП"));
                 //
-                Var_CtrlReg = new SlaveVar_Integer(curAddress, SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Регистр управления (HEX)", "X8");
+                Var_CtrlReg = new SlaveVar_Integer(curAddress, SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Регистр управления (HEX)", null, "X8");
                 Var_CtrlReg.CellStoreType = m_CommonSettings.CellStoreType;
                 Var_CtrlReg.SetReadWriteAccess(true, true);
                 //
@@ -1666,7 +1666,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
         bool IHasArchivesAndReports.HasReports { get { return true; } }
         Form IHasArchivesAndReports.CreateAndGetReportsMakerForm()
         {
-            return new Device_UFG_BP20_Ep_ReportForm(this);
+            return new GALDELIX.Forms.Devices.Form_Report_Universal(this);
         }
         KeyValuePair<uint, string>[] IHasArchivesAndReports.GetAvailableChannelsForReport(ReportTypeEnum reportType)
         {

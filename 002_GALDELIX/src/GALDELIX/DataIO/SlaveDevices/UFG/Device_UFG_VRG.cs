@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
-using System.Windows.Forms.DataVisualization.Charting;
-using VK_Statham;
 using VSRO = GALDELIX.DataIO.VariablesStringsResourcesOwner;
-using _VSRO = GALDELIX.DataIO._VariablesStringsResourcesOwner;
 
 namespace GALDELIX.DataIO.SlaveDevices.UFG
 {
@@ -51,7 +48,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
             uint varMemAddr = 0x40000u;
             // The group segment is the upper 16 bits of the address: 0x40000 >> 16 = 4.
             GroupOfVariables currntValsGrp = new GroupOfVariables(varCellsType, (ushort)(varMemAddr >> 16), "Текущие значения", 5000);
-            currntValsGrp.SetReadWriteAccess(accessIsRead: true, accessIsWrite: false);
+            currntValsGrp.SetReadWriteAccess(true, false);
             ASlaveVariable var;
             varMemAddr = currntValsGrp.AddVariable(var = new SlaveVar_Float(varMemAddr, S_Float32Type, S_BytesOrder32, "Расход стандартный", "м"+VSRO.SuperScriptDigit3+"/ч"));
             var.AutoUpdateOptions = new SlaveVariable_AutoUpdateOptions("Qст, м" + VSRO.SuperScriptDigit3 + "/ч", AutoUpdateAppEnum.AU_WithoutUserView);
@@ -434,7 +431,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                 // minutes for all others.
                 string hourString = ArchRecordType == ArchiveTypeEnum.Hour ? "сек" : "мин";
                 m_PreRequestDataGrp = new GroupOfVariables(SegmentCellType.Word, 3, 1);
-                ASlaveVariable channelNumAndArchTypeVar = new SlaveVar_Integer(0x2000U, S_UInt32Type, S_BytesOrder32, "Номер канала и тип архива", "X8");
+                ASlaveVariable channelNumAndArchTypeVar = new SlaveVar_Integer(0x2000U, S_UInt32Type, S_BytesOrder32, "Номер канала и тип архива", null, "X8");
                 ASlaveVariable recNumVar = new SlaveVar_Integer(0x2002U, S_UInt16Type, S_BytesOrder16, "Номер записи");
                 ASlaveVariable recDtVar = new SlaveVar_DateTime(0x2003U, SlaveVar_DateTime.ValueTypes.DT_AKO, "Дата/время запр. записи");
                 // Selector layout: 0x2000 is a UInt32 (channel << 16 | type), 0x2002 is the record
@@ -1281,7 +1278,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
 
         Form IHasArchivesAndReports.CreateAndGetReportsMakerForm()
         {
-            return new Device_UFG_VRG_ReportForm(this);
+            return new GALDELIX.Forms.Devices.Form_Report_Universal(this);
         }
 
         //для записи отчетов по архиву: графиков, таблиц;
