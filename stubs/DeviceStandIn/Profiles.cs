@@ -152,7 +152,7 @@ namespace DeviceStandIn
         .UInt32s(0x4_001A, 0, 0);
     }
 
-    /// <summary>Device_BP20_LVG, map "ПО 2.15.0.0".</summary>
+    /// <summary>Device_BP20_LVG, map "2015-0513" (the newest: all its registers are there).</summary>
     private static Profile Lvg()
     {
       return Bp20("LVG", "LVG level meter on BP-20 (Device_BP20_LVG)", 4, 2, 15)
@@ -170,10 +170,10 @@ namespace DeviceStandIn
         .UInt32s(0x4_0004, 0, 86400, 0);
     }
 
-    /// <summary>Device_RS2M_VRG, map "РС2М 1.0"; its identity parser is lost, the server id block is a guess.</summary>
+    /// <summary>Device_RS2M_VRG, map "РС2М 1.0"; the tag of its identity block is not known (the class does not check it).</summary>
     private static Profile Rs2m()
     {
-      return new Profile("RS2M", "RS-2M liquid flowmeter (Device_RS2M_VRG)", 1, Profile.ServerIdIdentity(11, 1, 0, 1, 0, "RS2M", "240521"))
+      return new Profile("RS2M", "RS-2M liquid flowmeter (Device_RS2M_VRG)", 1, Profile.TaggedIdentity(0x0B, 0x01, 240521, "РС-2М v.1.0"))
         .Range(0x4_0000, 0x12)
         .Floats(0x4_0000, 3.6f, 1.2f, 18.5f, 17.9f, 0.3f)
         .UInt32s(0x4_000A, 0, 86400, 0, 0)

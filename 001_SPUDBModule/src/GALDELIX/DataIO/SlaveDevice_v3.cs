@@ -297,7 +297,7 @@ namespace GALDELIX.DataIO
         /// <summary>all of firmware versions supported with this slave device class</summary>
         public virtual String[] GetSupportedFWVersions()
         {
-            return null;
+            return mp_SupportedFWVersions == null ? null : Array.ConvertAll(mp_SupportedFWVersions, v => v.Key);
         }
         /// <summary>just returns all oscillogram's descriptions available from device</summary>
         public virtual KeyValuePair<String, String[]>[] GetAvailableOscillogramms()

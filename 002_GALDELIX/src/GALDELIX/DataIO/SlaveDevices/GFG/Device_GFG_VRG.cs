@@ -778,7 +778,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG {
 						ServerIdValues[2, 1] = m_IdStr.Substring(versionNameStartPos + 3);
 
 						// On success LoadRawInfo returns null, and null from it means success.
-						this.m_ParamsMapVersionDetected = m_IdStr;
+						this.m_ParamsMapVersionDetected = ServerIdValues[2, 1];
 					}
 				}
 				else {

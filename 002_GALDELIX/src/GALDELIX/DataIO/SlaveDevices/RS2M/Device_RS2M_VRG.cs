@@ -8,6 +8,7 @@ namespace GALDELIX.DataIO.SlaveDevices.RS2M
     /// Device driver for the liquid flowmeter. It declares the register map for current values,
     /// settings and ranges, and runs the tasks that read archive and event records.
     /// </summary>
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_RS2M, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport)]
     internal class Device_RS2M_VRG : SlaveDevice_UniModbus, IHasArchivesAndReports
     {
         /// <summary>
