@@ -101,6 +101,13 @@ namespace DeviceStandIn
         .UInt16s(0x3_1011, 0, 10, 1, 1, 3600, 1, 10, 1)
         .UInt32s(0x3_1019, 0)
         .Floats(0x3_101B, 6.3f, 1000f, 3f, 100f, 6.3f, -40f, 60f, 20f, 0.1f, 1.6f, 0.6f, 0.1013f, 300f, 450f, 400f, 0.1f, 30f, 3f, 0.998f, 100f)
+        // archive window: selector (channel << 16 | type, record number, DT_AKO) written at
+        // 0x2000, record read from 0x2002: number, date (the one requested), volumes (Float64),
+        // T, P, conversion factor, alarm code, point count, 13 alarm times
+        .Range(0x3_2000, 0x37)
+        .Doubles(0x3_200A, 1234.5, 1100.25, 0, 0, 1234.5, 1100.25)
+        .Floats(0x3_2022, 12.3f, 0.65f, 0.985f)
+        .UInt16s(0x3_2028, 0, 3600)
         // gas mix: calculation method, density, 21 components
         .Range(0x3_3000, 0x2E)
         .UInt32s(0x3_3000, 2)

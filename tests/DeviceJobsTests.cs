@@ -1,0 +1,137 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using GALDELIX.DataIO;
+using GALDELIX.DataIO.SlaveDevices;
+using GALDELIX.DataIO.SlaveDevices.BP20Uni;
+using GALDELIX.DataIO.SlaveDevices.GFG;
+using GALDELIX.DataIO.SlaveDevices.LVG;
+using GALDELIX.DataIO.SlaveDevices.PS;
+using GALDELIX.DataIO.SlaveDevices.RS2M;
+using GALDELIX.DataIO.SlaveDevices.UFG;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>Jobs of the device classes: archives, gas mix, saved values, the list of devices.</summary>
+  public class DeviceJobsTests
+  {
+    static T Find<T>(Form f, string name) where T : Control
+    {
+      return (T)f.Controls.Find(name, true).Single();
+    }
+
+    [Fact]
+    public void ReportFormReadsArchiveRecords()
+    {
+      using (var s = new DeviceSession("UFG_VRG", new Device_UFG_VRG()))
+      using (Form f = ((IHasArchivesAndReports)s.Device).CreateAndGetReportsMakerForm())
+      {
+        f.Show();
+        DateTime from = new DateTime(2024, 5, 1, 10, 0, 0);
+        Find<DateTimePicker>(f, "dateTimePickerFrom").Value = from;
+        Find<NumericUpDown>(f, "numericCount").Value = 2;
+        Find<Button>(f, "buttonRead").PerformClick();
+        var grid = Find<DataGridView>(f, "dataGridView1");
+        var sw = Stopwatch.StartNew();
+        while (Find<Button>(f, "buttonStop").Enabled && sw.ElapsedMilliseconds < 10000)
+        {
+          Application.DoEvents();
+          System.Threading.Thread.Sleep(10);
+        }
+        Assert.Equal("Прочитано записей: 2", Find<Label>(f, "labelState").Text);
+        Assert.Equal(2, grid.Rows.Count);
+        int dtCol = grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Дата/время записи").Index;
+        int vwCol = grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Объем рабочий, м³").Index;
+        // The hour archive: the record of the date asked for, then the next hour's.
+        Assert.Equal(from.ToString("yyyy.MM.dd HH:mm:ss"), grid[dtCol, 0].Value);
+        Assert.Equal(from.AddHours(1).ToString("yyyy.MM.dd HH:mm:ss"), grid[dtCol, 1].Value);
+        Assert.Equal(1234.5.ToString("N4"), grid[vwCol, 1].Value);
+        // The selector the device was given for the second record: channel 0, hour archive.
+        Assert.Equal(0u, s.StandIn.GetUInt32(0x3_2000));
+        Assert.Equal(from.AddHours(1), s.StandIn.GetDateTime(0x3_2003));
+      }
+    }
+
+    [Fact]
+    public void WritesAndReadsGasMix()
+    {
+      using (var s = new DeviceSession("UFG_VRG", new Device_UFG_VRG()))
+      {
+        var gasMix = (IHasGasMix)s.Device;
+        TransactionCompletedEventArgs res = null;
+        var ev = new System.Threading.ManualResetEventSlim();
+        gasMix.BeginWriteGasMix(null, "1", 0.7f, new[] { 1.5f, 0.25f }, null, null, (o, a) => { res = a; ev.Set(); });
+        Assert.True(ev.Wait(10000));
+        Assert.Equal(TransactionResult.Done, res.TrResult);
+        Assert.Equal(1u, s.StandIn.GetUInt32(0x3_3000));
+        Assert.Equal(0.7f, s.StandIn.GetFloat(0x3_3002));
+        Assert.Equal(1.5f, s.StandIn.GetFloat(0x3_3004));
+
+        s.StandIn.SetFloat(0x3_3006, 0.5f);
+        ev.Reset();
+        gasMix.BeginReadGasMix("1", null, (o, a) => { res = a; ev.Set(); });
+        Assert.True(ev.Wait(10000));
+        Assert.Equal(TransactionResult.Done, res.TrResult);
+        var read = (ReadGasMixHPTaskImpl)res.TrObject;
+        Assert.Equal(new[] { 1.5f, 0.5f }, read.GasMixVars.VariablesList.Cast<SlaveVar_Float>().Select(v => v.GetAsFloat32));
+      }
+    }
+
+    /// <summary>As FormLoadSaveDeviceValues saves the values read and loads them back for writing.</summary>
+    [Fact]
+    public void SavedValuesLoadBackIntoTheDeviceVariables()
+    {
+      string file = Path.GetTempFileName();
+      try
+      {
+        using (var s = new DeviceSession("UFG_VRG", new Device_UFG_VRG()))
+        {
+          GroupOfVariables settings = s.Group("Настройки");
+          var res = s.Run(d => new HPTask_ReadListOfVariables(s.Device, null, null, settings, null, d, null));
+          Assert.Equal(TransactionResult.Done, res.TrResult);
+          string retFile;
+          Assert.Null(s.Device.SaveVariableValuesMap(file, null, "240518", true, null, out retFile));
+          Assert.Equal(file, retFile);
+
+          // A new device object: the values find their own variables by address and name.
+          var other = new Device_UFG_VRG();
+          other.SetMapOfParamsVersionToUse(s.Device.UsedMapOfParamsVersion, SoftwareApplicationEnum.Developer);
+          byte[] data;
+          string error;
+          SavedValuesFileContainer loaded = other.LoadVariableValuesMap(file, null, "240518", out data, out error);
+          Assert.Null(error);
+          Assert.Equal("240518", loaded.StoredSerial);
+          var otherSettings = other.GroupsOfVariables.First(g => g.GroupName == "Настройки");
+          foreach (var v in settings.VariablesList.OfType<SlaveVar_Float>())
+          {
+            var pair = loaded.ValuesList.Single(p => p.Key.LinearBeginAddress == v.LinearBeginAddress);
+            Assert.Contains(pair.Key, otherSettings.VariablesList);
+            Assert.Equal(v.GetAsFloat32, (float)pair.Value);
+          }
+
+          other.LoadVariableValuesMap(file, null, "999999", out data, out error);
+          Assert.Equal("Файл сохранён для устройства №240518", error);
+        }
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
+
+    [Fact]
+    public void EveryConcreteVisibleDeviceIsSelectable()
+    {
+      var all = SlaveDevice_v3.S_GetSupportedSlaveDeviceTypes(AvailableDevicesFamiliesEnum.Group_ALL);
+      Assert.Equal(new[] { typeof(Device_BP20_GFG), typeof(Device_BP20_LVG), typeof(Device_BP20_PS), typeof(Device_GFG_VRG), typeof(Device_GFG_VRG_2CH),
+          typeof(Device_RS2M_VRG), typeof(Device_TFG2_VRG), typeof(Device_UFG_VRG) }.OrderBy(t => t.Name),
+        all.Values.OrderBy(t => t.Name));
+      var gfg = SlaveDevice_v3.S_GetSupportedSlaveDeviceTypes(AvailableDevicesFamiliesEnum.Group_GFG);
+      Assert.Equal(3, gfg.Count);
+      Assert.IsType<Device_BP20_LVG>(SlaveDevice_v3.S_CreateSlaveDeviceByName(all, Device_BP20_LVG.C_DeviceName));
+    }
+  }
+}
