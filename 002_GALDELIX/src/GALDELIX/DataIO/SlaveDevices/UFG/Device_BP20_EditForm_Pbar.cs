@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using GALDELIX.DataIO.SlaveDevices.UFG;
-using GALDELIX.UniCommExchange.HighPriorityTasks;
-using GALDELIX.UniCommExchange.AbchProtocol;
 
 namespace GALDELIX.DataIO.SlaveDevices.UFG
 {
