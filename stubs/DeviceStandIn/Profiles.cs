@@ -101,6 +101,13 @@ namespace DeviceStandIn
         .UInt16s(0x3_1011, 0, 10, 1, 1, 3600, 1, 10, 1)
         .UInt32s(0x3_1019, 0)
         .Floats(0x3_101B, 6.3f, 1000f, 3f, 100f, 6.3f, -40f, 60f, 20f, 0.1f, 1.6f, 0.6f, 0.1013f, 300f, 450f, 400f, 0.1f, 30f, 3f, 0.998f, 100f)
+        // archive window: selector (channel << 16 | type, record number, DT_AKO) written at
+        // 0x2000, record read from 0x2002: number, date (the one requested), volumes (Float64),
+        // T, P, conversion factor, alarm code, point count, 13 alarm times
+        .Range(0x3_2000, 0x37)
+        .Doubles(0x3_200A, 1234.5, 1100.25, 0, 0, 1234.5, 1100.25)
+        .Floats(0x3_2022, 12.3f, 0.65f, 0.985f)
+        .UInt16s(0x3_2028, 0, 3600)
         // gas mix: calculation method, density, 21 components
         .Range(0x3_3000, 0x2E)
         .UInt32s(0x3_3000, 2)
@@ -152,7 +159,7 @@ namespace DeviceStandIn
         .UInt32s(0x4_001A, 0, 0);
     }
 
-    /// <summary>Device_BP20_LVG, map "ПО 2.15.0.0".</summary>
+    /// <summary>Device_BP20_LVG, map "2015-0513" (the newest: all its registers are there).</summary>
     private static Profile Lvg()
     {
       return Bp20("LVG", "LVG level meter on BP-20 (Device_BP20_LVG)", 4, 2, 15)
@@ -170,10 +177,10 @@ namespace DeviceStandIn
         .UInt32s(0x4_0004, 0, 86400, 0);
     }
 
-    /// <summary>Device_RS2M_VRG, map "РС2М 1.0"; its identity parser is lost, the server id block is a guess.</summary>
+    /// <summary>Device_RS2M_VRG, map "РС2М 1.0"; the tag of its identity block is not known (the class does not check it).</summary>
     private static Profile Rs2m()
     {
-      return new Profile("RS2M", "RS-2M liquid flowmeter (Device_RS2M_VRG)", 1, Profile.ServerIdIdentity(11, 1, 0, 1, 0, "RS2M", "240521"))
+      return new Profile("RS2M", "RS-2M liquid flowmeter (Device_RS2M_VRG)", 1, Profile.TaggedIdentity(0x0B, 0x01, 240521, "РС-2М v.1.0"))
         .Range(0x4_0000, 0x12)
         .Floats(0x4_0000, 3.6f, 1.2f, 18.5f, 17.9f, 0.3f)
         .UInt32s(0x4_000A, 0, 86400, 0, 0)

@@ -10,6 +10,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
     /// <summary>
     /// Расходомер-счетчик "UFG" (вычислитель ВР-20)
     /// </summary>
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_UFG, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
     internal class Device_BP20_UFG_Ep: Device_BP20Uni,IHasGasMix, IHasGasMix_v2, IHasArchivesAndReports, ISpecificVisualizations, IDisposable, IUfgDiagnosticData
     {
         #region Static
@@ -148,7 +149,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                 //Составляем группу переменных (при необходимости считываем только одну запись архива)
                 m_PreRequestDataGrp = new GroupOfVariables(SegmentCellType.Word, (ushort)3, 1);
                 //Упаковываем "Номер канала и тип архива"
-                SlaveVar_Integer ChannelNumAndArchRecordType = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", "X8");
+                SlaveVar_Integer ChannelNumAndArchRecordType = new SlaveVar_Integer(0x00002000, SlaveVar_Integer.ValueTypes.UInt32, BytesOrder.BE4_4321, "Номер канала и тип архива", null, "X8");
                 SlaveVar_Integer RecordNumberVar = new SlaveVar_Integer(0x00002002, SlaveVar_Integer.ValueTypes.UInt16, BytesOrder.BE2_21, "Номер записи", null);
                 SlaveVar_DateTime RequestedRecordDateTimeVar = new SlaveVar_DateTime(0x00002003, SlaveVar_DateTime.ValueTypes.DT_SpiGr, "Дата/время запр. записи", null);
                 m_PreRequestDataGrp.AddVariables(ChannelNumAndArchRecordType, RecordNumberVar);
@@ -259,21 +260,21 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                     {
                         // The values must be given in the same order as the variables were added
                         // to m_PreRequestDataGrp.
-                        bytesForSendCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { myChannelNumAndType, (ushort)this.RequestedRecordNumber }, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        bytesForSendCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { myChannelNumAndType, (ushort)this.RequestedRecordNumber }, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         trDescr = String.Format("Запись номера канала ({0}), типа архива ({1}) и номера запрашиваемой записи ({2})...", this.ChannelNum, this.ArchRecordType, (uint)this.RequestedRecordNumber);
                     }
                     else
                     {
                         // When the record is requested by date, the record number register is
                         // written as 0.
-                        bytesForSendCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { myChannelNumAndType, (ushort)0, this.RequestedRecordDateTime }, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        bytesForSendCount = TaskSource.MakeADU_WriteGroupOfVariables(m_PreRequestDataGrp, new object[] { myChannelNumAndType, (ushort)0, this.RequestedRecordDateTime }, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         trDescr = String.Format("Запись номера канала ({0}), типа архива ({1}) и даты/времени запрашиваемой записи ({2})...", this.ChannelNum, this.ArchRecordType, this.RequestedRecordDateTime);
                     }
                     success = (bytesForSendCount != 0);
                 }
                 else if (trNumber == 1)
                 {
-                    success = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out bytesForSendCount, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, SingleRecGroupOfVariables);
+                    success = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref bytesForSendCount, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, SingleRecGroupOfVariables);
                     trDescr = "Чтение данных архива...";
                     // The archive read waits a fixed 1000 ms and ignores the timing that
                     // MakeADU_ForUpdateObject returned.
@@ -753,21 +754,21 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                 switch (trNumber)
                 {
                     case 0:
-                        bytesForSendCount = TaskSource.MakeADU_WriteVariable(m_MonthOfRequestingRecordVar, (ushort)m_MonthNum, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        bytesForSendCount = TaskSource.MakeADU_WriteVariable(m_MonthOfRequestingRecordVar, (ushort)m_MonthNum, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         success = (bytesForSendCount > 0);
                         trDescr = "Запись номера месяца...";
                         break;
                     case 1:
-                        success = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out bytesForSendCount, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, m_RecsQuantityInMonthVar);
+                        success = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref bytesForSendCount, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, m_RecsQuantityInMonthVar);
                         trDescr = "Чтение кол-ва записей в месяце...";
                         break;
                     case 2:
-                        bytesForSendCount = TaskSource.MakeADU_WriteVariable(m_IndexOfRequestingRecordVar, m_ToReadRecNumInMonth, sndBuf, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize);
+                        bytesForSendCount = TaskSource.MakeADU_WriteVariable(m_IndexOfRequestingRecordVar, m_ToReadRecNumInMonth, sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         success = (bytesForSendCount > 0);
                         trDescr = "Запись номера события (" + m_ToReadRecNumInMonth + ") за месяц...";
                         break;
                     case 3:
-                        success = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, out bytesForSendCount, out _MaxWaitAnswer_MS, out _FirstAnswerBlockSize, m_ReadedEventRecord);
+                        success = TaskSource.MakeADU_ForUpdateObject(globalTickMS, sndBuf, ref bytesForSendCount, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize, m_ReadedEventRecord);
                         trDescr = "Запрос сведений...";
                         break;
                 }
@@ -1041,7 +1042,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                 curAddress = m_CommonSettings.AddVariable(new SlaveVar_Integer(curAddress, S_UInt32Type, S_BytesOrder32, "Период опроса ПП", "мс", null));
                 curAddress = m_CommonSettings.AddVariable(Var_IspAddress = new SlaveVar_Integer(curAddress, S_UInt16Type, S_BytesOrder16, "Сетевой адрес ПП"));
                 //
-                Var_CtrlReg = new SlaveVar_Integer(curAddress, SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Регистр управления (HEX)", "X8");
+                Var_CtrlReg = new SlaveVar_Integer(curAddress, SlaveVar_Integer.ValueTypes.UInt32, S_BytesOrder32, "Регистр управления (HEX)", null, "X8");
                 Var_CtrlReg.CellStoreType = m_CommonSettings.CellStoreType;
                 Var_CtrlReg.SetReadWriteAccess(true, true);
                 //
@@ -1666,7 +1667,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
         bool IHasArchivesAndReports.HasReports { get { return true; } }
         Form IHasArchivesAndReports.CreateAndGetReportsMakerForm()
         {
-            return new Device_UFG_BP20_Ep_ReportForm(this);
+            return new GALDELIX.Forms.Devices.Form_Report_Universal(this);
         }
         KeyValuePair<uint, string>[] IHasArchivesAndReports.GetAvailableChannelsForReport(ReportTypeEnum reportType)
         {

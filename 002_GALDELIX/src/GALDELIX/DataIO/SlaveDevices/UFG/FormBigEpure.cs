@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 
-namespace GALDELIX.Forms
+namespace GALDELIX.DataIO.SlaveDevices.UFG
 {
     /// <summary>Enlarged flow-velocity profile: the speed of each ray of the flow meter.</summary>
     internal class FormBigEpure : Form
