@@ -38,6 +38,11 @@ namespace VK_ZALLAZO_Ver8
         [NonSerialized]
         public SlaveDevice_v3 SelectedSlaveDevice = null;
         /// <summary>
+        /// Сохранённое подключение выбранного прибора
+        /// </summary>
+        [NonSerialized]
+        public SlaveDeviceConnectionInfo SelectedConnectionInfo = null;
+        /// <summary>
         /// Ссылка на параметры главной формы
         /// </summary>
         [NonSerialized]
@@ -103,7 +108,7 @@ namespace VK_ZALLAZO_Ver8
             ListViewItem newItem = null;
             //Есть имя прибора + метод подключения?
             if (newDevConnInfo != null && newDevConnInfo.DeviceName != null && 
-                newDevConnInfo.ChannelType != ChannelTypeEnum.None &&
+                newDevConnInfo.ChannelType != IOChannelType.Undefined &&
                 string.IsNullOrEmpty(newDevConnInfo.ConnectionStr) == false)
             {
                 //Объект атрибутов прибора
@@ -288,6 +293,7 @@ namespace VK_ZALLAZO_Ver8
                 }
                 //Загружаем параметры прибора
                 SelectedSlaveDevice.LoadConnectionInfo(selSlvDevCnInInfo, this.m_swApplicable);
+                SelectedConnectionInfo = selSlvDevCnInInfo;
                 // Invalidate plus Update repaints at once, so the disabled button is shown before
                 // Close runs.
                 clickedBtn.Enabled = false;
@@ -322,7 +328,7 @@ namespace VK_ZALLAZO_Ver8
                 SlaveDeviceConnectionInfo connInfo = frmNewOrEdit.M_ResultUfgDeviceConnectionInfo;
                 //Есть имя прибора + метод подключения?
                 if (connInfo != null && connInfo.DeviceName != null &&
-                    connInfo.ChannelType != ChannelTypeEnum.None &&
+                    connInfo.ChannelType != IOChannelType.Undefined &&
                     string.IsNullOrEmpty(connInfo.ConnectionStr) == false)
                 {
                     if (selDevConnInfo != null && selItem != null && isEdit != false)
@@ -626,16 +632,6 @@ namespace VK_ZALLAZO_Ver8
                 }//if (lstViewRadios[i].Tag != null)
             }//for (int i = 0; i < lstViewRadios.Length; i++)
 
-            //Если первый вызов и охота сразу конектиться
-            if (this.m_IsFirstCall &&
-                this.m_MainFormSettingsRef.ConnectToLastDeviceAfterLoading &&
-                this.listView1.SelectedItems != null && this.listView1.SelectedItems.Count == 1)
-            {
-                this.button_Connect_Click(
-                    this.button_Connect,
-                    System.EventArgs.Empty);
-            }//if (this.m_IsFirstCall && this.m_MainFormSettingsRef.ConnectToLastDeviceAfterLoading)
-
             // Selection is restored to the last-connected entry and scrolled into view.
             if (itemIcTrLast != null)
             {
@@ -650,6 +646,16 @@ namespace VK_ZALLAZO_Ver8
                 for (int i = 0; i < listView1.Items.Count; i++)
                     listView1.Items[i].Selected = false;
             }//if (itemIcTrLast != null)
+
+            //Если первый вызов и охота сразу конектиться
+            if (this.m_IsFirstCall &&
+                this.m_MainFormSettingsRef.ConnectToLastDeviceAfterLoading &&
+                this.listView1.SelectedItems != null && this.listView1.SelectedItems.Count == 1)
+            {
+                this.button_Connect_Click(
+                    this.button_Connect,
+                    System.EventArgs.Empty);
+            }//if (this.m_IsFirstCall && this.m_MainFormSettingsRef.ConnectToLastDeviceAfterLoading)
         }
 
 

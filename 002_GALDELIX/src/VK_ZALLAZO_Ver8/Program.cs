@@ -83,7 +83,7 @@ namespace VK_ZALLAZO_Ver8
           JalvoZaSettings softSettings = scCfg.SWSettings;
           if (softSettings == null)
             softSettings = new JalvoZaSettings();
-          else if (softSettings.UsedDevicesFamily == AvailableDevicesFamiliesEnum.None)
+          else if (softSettings.UsedDevicesFamily == 0)
             softSettings.UsedDevicesFamily = availableDevs;
           softSettings.ShowSelectApplicableDialog = false;
           softSettings.UsedDevicesFamily = availableDevs;

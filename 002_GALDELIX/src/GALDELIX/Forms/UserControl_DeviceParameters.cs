@@ -911,6 +911,29 @@ namespace GALDELIX.Forms
 
         
 
+        /// <summary>
+        /// Command-line export: runs the address search for the address, shows the first hit's
+        /// group redrawn from the values held, and returns that hit (null when nothing is found).
+        /// </summary>
+        internal Tuple<SlaveDevice_v3, int, GroupOfVariables> ShowFirstFoundByAddress(ushort address)
+        {
+            textBox_SearchName.Text = string.Empty;
+            checkBox_SearchByAddress.Checked = true;
+            numericUpDown_SearchAddress.Value = address;
+            button_Search_Click(button_Search, EventArgs.Empty);
+            if (m_SearchResultsList.Count == 0)
+                return null;
+            if (treeView1.SelectedNode != null)
+                treeView1_AfterSelect(treeView1, new TreeViewEventArgs(treeView1.SelectedNode, TreeViewAction.Unknown));
+            return m_SearchResultsList[0];
+        }
+
+        /// <summary>The table of the shown group.</summary>
+        internal DataGridView ParametersTable
+        {
+            get { return dataGridView1; }
+        }
+
         private void checkBox_SearchByAddress_CheckedChanged(object sender, EventArgs e)
         {
             var cb = sender as CheckBox;

@@ -7,7 +7,7 @@ namespace SWL2.SceneStages
     {
         Undefined = 0,
         Cancelled,
-        Fail,
-        Good
+        Error,
+        OK
     }
 }

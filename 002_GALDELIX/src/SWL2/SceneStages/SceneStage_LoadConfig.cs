@@ -13,7 +13,7 @@ namespace SWL2.SceneStages
             get { return m_SWSettings; }
         }
 
-        public SceneStage_LoadConfig(string _SWSubTypeUIDStr, ProcessStageDLG reportDlg, object tag)
+        public SceneStage_LoadConfig(string _SWSubTypeUIDStr, ProcessStageDLG reportDlg = null, object tag = null)
             : base(false, reportDlg, tag)
         {
             m_SWSubTypeUIDStr = _SWSubTypeUIDStr;

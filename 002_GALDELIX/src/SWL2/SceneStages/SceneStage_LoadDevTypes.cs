@@ -23,7 +23,7 @@ namespace SWL2.SceneStages
         /// <summary>
         /// configStageRef может быть и null
         /// </summary>
-        public SceneStage_LoadDevTypes(SceneStage_LoadConfig configStageRef, ProcessStageDLG reportDlg, GALDELIX.DataIO.AvailableDevicesFamiliesEnum _UsedDevicesFamily, bool useThisDevicesTypes, object tag)
+        public SceneStage_LoadDevTypes(SceneStage_LoadConfig configStageRef, ProcessStageDLG reportDlg, GALDELIX.DataIO.AvailableDevicesFamiliesEnum _UsedDevicesFamily, bool useThisDevicesTypes, object tag = null)
             : base(false, reportDlg, tag)
         {
             m_configStageRef = configStageRef;

@@ -43,7 +43,7 @@ namespace GALDELIX.Forms.Properties
             {
                 if (object.ReferenceEquals(resourceMan, null))
                 {
-                    System.Resources.ResourceManager temp = new System.Resources.ResourceManager("GALDELIX.Forms.Properties.Resources", typeof(Resources).Assembly);
+                    System.Resources.ResourceManager temp = new BlankImagesResourceManager("GALDELIX.Forms.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
