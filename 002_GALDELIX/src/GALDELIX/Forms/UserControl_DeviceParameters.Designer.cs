@@ -487,7 +487,7 @@ namespace GALDELIX.Forms
             this.ColumnVariableValue.HeaderText = "Текущее значение";
             this.ColumnVariableValue.MinimumWidth = 80;
             this.ColumnVariableValue.Name = "ColumnVariableValue";
-            this.ColumnVariableValue.ReadOnly = true;
+            this.ColumnVariableValue.ReadOnly = false;
             this.ColumnVariableValue.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             // 
             // ColumnVariableMeasUnit
