@@ -20,13 +20,12 @@ namespace VK_ZALLAZO_Ver8
     static string S_CurStoredSettingsHash_Old = null;
 
     /// <summary>
-    /// The main entry point for the application.
+    /// The autorun parameters from the command line, or null for an interactive run;
+    /// isParamsNormal is false when four arguments are given and one of them does not parse.
     /// </summary>
-    [STAThread]
-    static void Main(string[] args)
+    internal static FormMain.FormAutoRunParams S_ParseAutoRunArgs(string[] args, out bool isParamsNormal)
     {
-      string appName = "XG Viewer";
-      bool isParamsNormal = true;
+      isParamsNormal = true;
       FormMain.FormAutoRunParams faRunPas = null;
       // Autorun needs at least four arguments: file path, start address, plot-or-table choice and
       // export format; any extra arguments are ignored.
@@ -50,6 +49,18 @@ namespace VK_ZALLAZO_Ver8
           faRunPas = new FormMain.FormAutoRunParams(fPath, startAddress, exportFileFormat, plotOrTable);
         }
       }
+      return faRunPas;
+    }
+
+    /// <summary>
+    /// The main entry point for the application.
+    /// </summary>
+    [STAThread]
+    static void Main(string[] args)
+    {
+      string appName = "XG Viewer";
+      bool isParamsNormal;
+      FormMain.FormAutoRunParams faRunPas = S_ParseAutoRunArgs(args, out isParamsNormal);
 
       if (isParamsNormal)
       {
