@@ -16,6 +16,7 @@ using Xunit;
 namespace Tests
 {
   /// <summary>Jobs of the device classes: archives, gas mix, saved values, the list of devices.</summary>
+  [Collection("Forms")]
   public class DeviceJobsTests
   {
     static T Find<T>(Form f, string name) where T : Control

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Tests
 {
+  [Collection("Forms")]
   public class TrendsTests
   {
     static T Field<T>(object o, string name)

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Tests
 {
+  [Collection("Forms")]
   public class UfgControlsTests
   {
     static T Field<T>(object o, string name)
