@@ -15,15 +15,20 @@ namespace Tests
     internal readonly UniversalMasterDevice Sheduler = new UniversalMasterDevice();
     internal readonly SlaveDevice_v3 Device;
 
-    internal DeviceSession(string profile, SlaveDevice_v3 device, string connStrFormat = "127.0.0.1,{0},LAN")
+    internal DeviceSession(string profile, SlaveDevice_v3 device) : this(new StandInDevice(profile), device, null)
     {
-      StandIn = new StandInDevice(profile);
-      int port = StandIn.StartTcp(0);
+    }
+
+    /// <param name="connStr">null: TCP to the stand-in on a free port of 127.0.0.1</param>
+    internal DeviceSession(StandInDevice standIn, SlaveDevice_v3 device, string connStr)
+    {
+      StandIn = standIn;
+      if (connStr == null) connStr = string.Format("127.0.0.1,{0},LAN", StandIn.StartTcp(0));
       Device = device;
       // As the connection dialog does: the saved connection is loaded into the new device object.
       Device.LoadConnectionInfo(new SlaveDeviceConnectionInfo { DeviceAddress = Device.Address }, SoftwareApplicationEnum.Developer);
       Sheduler.AddSlaveDevice_Begin(Device);
-      Sheduler.StartSheduler(new IOChannelConnectionProps(string.Format(connStrFormat, port), false));
+      Sheduler.StartSheduler(new IOChannelConnectionProps(connStr, false));
     }
 
     /// <summary>Queues the task and waits for its completion event.</summary>

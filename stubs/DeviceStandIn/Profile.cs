@@ -21,6 +21,10 @@ namespace DeviceStandIn
     /// <summary>Builds the data block of the 0x11 reply at the moment of the request; null: no 0x11.</summary>
     public Func<byte[]> Identity { get; private set; }
 
+    /// <summary>Called after each write (0x10) into the bank, with its first linear address and
+    /// register count; a device that reacts to commands does it here.</summary>
+    public Action<RegisterBank, uint, int> AfterWrite { get; private set; }
+
     public Profile(string name, string description, byte unitId, Func<byte[]> identity, bool lowWordFirst = false)
     {
       Name = name;
@@ -46,6 +50,20 @@ namespace DeviceStandIn
     }
 
     #region Building
+    public Profile OnWrite(Action<RegisterBank, uint, int> afterWrite)
+    {
+      AfterWrite = afterWrite;
+      return this;
+    }
+
+    /// <summary>The same device on another unit id.</summary>
+    public Profile WithUnitId(byte unitId)
+    {
+      Profile p = (Profile)MemberwiseClone();
+      p.UnitId = unitId;
+      return p;
+    }
+
     public Profile Range(uint linAddr, int count)
     {
       m_Ranges.Add(new KeyValuePair<uint, int>(linAddr, count));

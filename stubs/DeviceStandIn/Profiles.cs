@@ -191,20 +191,100 @@ namespace DeviceStandIn
     }
 
     /// <summary>
-    /// Device_GFGA_443_SPU3, the reference meter of the SPU-3 rig: unit 2, floats with the low
-    /// word first (0x2301), no identity block; four calibration ranges of 0x310 registers from 0x112.
+    /// Device_GFGA_443_SPU3, the reference meter of the SPU-3 rig: unit 2, floats and integers with
+    /// the low word first (0x2301), no identity block. Its current values (segment 4) follow the
+    /// rig (Spu3Rig): the valves set by the output word and the range set in the control register.
+    /// Four calibration ranges of 0x310 registers from 0x112 (6 groups of 32 floats each: F, A, B),
+    /// the number of approximation points at 0x3_0078, Pbar at 0x3_0064.
     /// </summary>
     private static Profile Spu3()
     {
+      float qw = Spu3Rig.Flow(Spu3Rig.C_AllValvesOpen);
       return new Profile("SPU3", "GFG-A 443 meter of the SPU-3 rig (Device_GFGA_443_SPU3)", 2, null, true)
         .Range(0x4_0000, 0x2E)
-        .Floats(0x4_0000, 12.5f, 20.1f, 0.1013f, 350.2f)
-        .Floats(0x4_000A, 12.4f, 0.0003f)
+        .Floats(0x4_0000, Spu3Rig.Qc(qw), Spu3Rig.C_T, Spu3Rig.C_Pabs, Spu3Rig.Freq(qw))
+        .Floats(0x4_000A, qw, Spu3Rig.C_Pizb)
         .Floats(0x4_0016, 1f, 100f)
         .UInt32s(0x4_001A, 0, 0)
         .Range(0x3_0000, 0xD52)
         .Floats(0x3_0064, 0.1013f)
-        .UInt32s(0x3_0078, 8);
+        .UInt32s(0x3_0078, 8)
+        .OnWrite(Spu3Rig.AfterWrite);
+    }
+  }
+
+  /// <summary>
+  /// Stand-in: the SPU-3 rig behind the GFG-A meter. Writing 1 to the apply register (0x3_0010)
+  /// applies the output word (0x3_0012) to the valves: valve n (0..2) is closed while its motion
+  /// bits (0x00800080 &lt;&lt; n) are set. The working flow is the sum of the open valves' nozzles;
+  /// the meter reads it as a frequency of 10 Hz per m³/h. The top 4 bits of the control register
+  /// (0x3_0022) hold the range number - 1, shown as Diap.
+  /// </summary>
+  public static class Spu3Rig
+  {
+    public const uint C_AllValvesOpen = 7;
+    public const float C_T = 20.1f, C_Pabs = 0.1013f, C_Pizb = 0.0003f, C_HzPerM3h = 10f;
+    private static readonly float[] s_NozzleFlows = { 0.5f, 5f, 30f };
+
+    private sealed class State
+    {
+      public uint OpenValves = C_AllValvesOpen;
+    }
+
+    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<RegisterBank, State> s_States =
+      new System.Runtime.CompilerServices.ConditionalWeakTable<RegisterBank, State>();
+
+    public static float Flow(uint openValves)
+    {
+      float q = 0;
+      for (int n = 0; n < s_NozzleFlows.Length; n++)
+      {
+        if ((openValves & (1u << n)) != 0)
+        {
+          q += s_NozzleFlows[n];
+        }
+      }
+      return q;
+    }
+
+    public static float Freq(float qw)
+    {
+      return qw * C_HzPerM3h;
+    }
+
+    /// <summary>The flow at standard conditions (20 °C, 101.325 kPa).</summary>
+    public static float Qc(float qw)
+    {
+      return (float)(qw * (C_Pabs / 0.101325) * (293.15 / (273.15 + C_T)));
+    }
+
+    /// <summary>The valves open now (bit n = valve n).</summary>
+    public static uint OpenValves(RegisterBank bank)
+    {
+      return s_States.GetOrCreateValue(bank).OpenValves;
+    }
+
+    public static void AfterWrite(RegisterBank bank, uint linAddr, int count)
+    {
+      State state = s_States.GetOrCreateValue(bank);
+      if (linAddr <= 0x3_0010 && linAddr + count > 0x3_0010 && Words.ToUInt32(bank.Read(0x3_0010, 2), 0, true) == 1)
+      {
+        uint outputs = Words.ToUInt32(bank.Read(0x3_0012, 2), 0, true);
+        state.OpenValves = 0;
+        for (int n = 0; n < s_NozzleFlows.Length; n++)
+        {
+          if ((outputs & (0x00800080u << n)) == 0)
+          {
+            state.OpenValves |= 1u << n;
+          }
+        }
+      }
+      float qw = Flow(state.OpenValves);
+      uint range = (Words.ToUInt32(bank.Read(0x3_0022, 2), 0, true) >> 28) + 1;
+      bank.Write(0x4_0000, Words.Float32(Qc(qw), true));
+      bank.Write(0x4_0006, Words.Float32(Freq(qw), true));
+      bank.Write(0x4_000A, Words.Float32(qw, true));
+      bank.Write(0x4_0016, Words.Float32(range, true));
     }
   }
 }

@@ -1,5 +1,7 @@
 // Stand-in: command line of the metering-device stand-in.
 //   DeviceStandIn.exe --profile TFG2 --tcp 5020 [--silent]
+//   DeviceStandIn.exe --profile TFG2 --serial [--silent]   (a pseudo-terminal: run the program with the preload library of stubs/serial)
+//   --unit N puts the device on another unit id than its profile's.
 // Prints one line when listening, then runs until killed or until its standard input closes
 // (not when standard input is /dev/null).
 using System;
@@ -16,6 +18,8 @@ namespace DeviceStandIn
       string profile = null;
       int port = -1;
       bool silent = false;
+      bool serial = false;
+      int unit = -1;
       for (int i = 0; i < args.Length; i++)
       {
         if (args[i] == "--profile" && i + 1 < args.Length)
@@ -23,6 +27,14 @@ namespace DeviceStandIn
           profile = args[++i];
         }
         else if (args[i] == "--tcp" && i + 1 < args.Length && int.TryParse(args[i + 1], out port))
+        {
+          i++;
+        }
+        else if (args[i] == "--serial")
+        {
+          serial = true;
+        }
+        else if (args[i] == "--unit" && i + 1 < args.Length && int.TryParse(args[i + 1], out unit))
         {
           i++;
         }
@@ -36,9 +48,9 @@ namespace DeviceStandIn
           break;
         }
       }
-      if (profile == null || port < 0 || Profiles.Find(profile) == null)
+      if (profile == null || (port < 0) == !serial || Profiles.Find(profile) == null)
       {
-        Console.Error.WriteLine("usage: DeviceStandIn.exe --profile NAME --tcp PORT [--silent]");
+        Console.Error.WriteLine("usage: DeviceStandIn.exe --profile NAME (--tcp PORT | --serial) [--unit N] [--silent]");
         Console.Error.WriteLine("  a Modbus RTU stand-in device on 127.0.0.1:PORT (0 = a free port). Profiles:");
         foreach (Profile p in Profiles.All)
         {
@@ -46,9 +58,10 @@ namespace DeviceStandIn
         }
         return 2;
       }
-      StandInDevice dev = new StandInDevice(Profiles.Find(profile)) { Silent = silent };
-      int bound = dev.StartTcp(port);
-      Console.WriteLine("DeviceStandIn: profile {0}, unit {1}, listening on 127.0.0.1:{2}", profile, Profiles.Find(profile).UnitId, bound);
+      Profile prof = unit < 0 ? Profiles.Find(profile) : Profiles.Find(profile).WithUnitId((byte)unit);
+      StandInDevice dev = new StandInDevice(prof) { Silent = silent };
+      string where = serial ? dev.StartSerial() : "127.0.0.1:" + dev.StartTcp(port);
+      Console.WriteLine("DeviceStandIn: profile {0}, unit {1}, listening on {2}", profile, prof.UnitId, where);
       Console.Out.Flush();
       if (StdinTarget() != "/dev/null")
       {

@@ -118,6 +118,10 @@ namespace DeviceStandIn
             values[i] = (ushort)(buf[offset + 7 + 2 * i] << 8 | buf[offset + 8 + 2 * i]);
           }
           unit.Bank.Write(lin, values);
+          if (unit.Profile.AfterWrite != null)
+          {
+            unit.Profile.AfterWrite(unit.Bank, lin, qty);
+          }
           for (int i = 2; i < 6; i++)
           {
             pdu.Add(buf[offset + i]);

@@ -27,6 +27,8 @@ namespace DeviceStandIn
 
     public int Port { get; private set; }
 
+    private SerialStandIn.PseudoTerminal m_Pty;
+
     /// <summary>One unit per profile (distinct unit ids), all on the same line.</summary>
     public StandInDevice(params Profile[] profiles)
     {
@@ -47,6 +49,15 @@ namespace DeviceStandIn
       Port = ((IPEndPoint)m_Listener.LocalEndpoint).Port;
       new Thread(AcceptLoop) { IsBackground = true, Name = "DeviceStandIn accept" }.Start();
       return Port;
+    }
+
+    /// <summary>Serves on a pseudo-terminal seen as a serial port; returns its port name (/dev/ttyUSB5x).</summary>
+    public string StartSerial()
+    {
+      m_Pty = new SerialStandIn.PseudoTerminal();
+      SerialStandIn.PseudoTerminal pty = m_Pty;
+      new Thread(() => Serve(pty.Master)) { IsBackground = true, Name = "DeviceStandIn serial" }.Start();
+      return pty.PortName;
     }
 
     private void AcceptLoop()
@@ -143,6 +154,11 @@ namespace DeviceStandIn
     /// <summary>Stops listening and drops every connection.</summary>
     public void Stop()
     {
+      if (m_Pty != null)
+      {
+        m_Pty.Dispose();
+        m_Pty = null;
+      }
       if (m_Listener != null)
       {
         m_Listener.Stop();

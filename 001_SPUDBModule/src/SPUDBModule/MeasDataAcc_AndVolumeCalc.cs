@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
+using VK_ZALLAZO_Ver8;
 using VK_ZALLAZO_Ver8.GasPropsCalcs;
 
 namespace SPUDBModule
@@ -54,7 +55,7 @@ namespace SPUDBModule
                             m_gasMixPropsCalc = new VK_NX19_mod();
                             break;
                     }
-                    SortedList<GasMixComponentsEnum, float> gasComponents = new SortedList<GasMixComponentsEnum, float>();
+                    SortedList<GasMixComponentsEnum, double> gasComponents = new SortedList<GasMixComponentsEnum, double>();
                     gasComponents.Add(GasMixComponentsEnum.Nitrogen, _cmd.N2);
                     gasComponents.Add(GasMixComponentsEnum.CarbonDioxide, _cmd.CO2);
                     m_gasMixPropsCalc.SetGasCmpsMolarParts(gasComponents);

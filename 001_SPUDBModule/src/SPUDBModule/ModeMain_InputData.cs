@@ -43,7 +43,7 @@ namespace SPUDBModule
                   && (rawData.Length >= 3)
                   && (rawData[0] != 0)
                   && ((rawData[1] + 2) == rawData.Length)
-                  && Enum.TryParse<SPUDBModule.CheckModeEnum>(rawData[2].ToString(), out _CheckMode))
+                  && Enum.TryParse<CheckModeEnum>(rawData[2].ToString(), out _CheckMode))
             {
                 // A mode with no case here also gives null, so every packed mode needs a case.
                 switch (_CheckMode)

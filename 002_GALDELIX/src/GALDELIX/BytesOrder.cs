@@ -21,5 +21,8 @@ namespace GALDELIX
         LE8_21436587 = 0x67452301,    /*PDP_ENDIAN*/
         BE8_87654321 = 0x01234567,    /*BIG_ENDIAN*/
         BE8_78563412 = 0x10325476,    /*HONEYWELL_ENDIAN*/
+
+        /// <summary>The 001 names (SPU module); C2_0x13 is a guess (the bytes as they are).</summary>
+        BA_DC = LE4_2143, AB_CD_EF_GH = LE8_12345678, C2_0x76543210 = LE8_12345678, C2_0x13 = LE4_1234,
     }
 }

@@ -151,6 +151,24 @@ namespace GALDELIX
 			data[offset + ((_bo >> 12) & 0xF)] = this.Byte3;
 		}
 
+		/// <summary>Two 4-byte values: Float0 from data[offset..+3] in order bo0, Float1 from data[offset+4..+7] in order bo1.</summary>
+		public void LoadBytes_4x(Byte[] data, Int32 offset, BytesOrder bo0, BytesOrder bo1)
+		{
+			var b = new Convert8BytesBlock();
+			b.LoadBytes_4(data, offset + 4, bo1);
+			this.LoadBytes_4(data, offset, bo0);
+			this.DWord1 = b.DWord0;
+		}
+
+		/// <summary>Float0 to data[offset..+3] in order bo0, Float1 to data[offset+4..+7] in order bo1.</summary>
+		public void WriteBytes_4x(Byte[] data, Int32 offset, BytesOrder bo0, BytesOrder bo1)
+		{
+			var b = new Convert8BytesBlock();
+			b.DWord0 = this.DWord1;
+			this.WriteBytes_4(data, offset, bo0);
+			b.WriteBytes_4(data, offset + 4, bo1);
+		}
+
 		/// <summary>
 		/// Read 8 bytes from byte array to structure.
 		/// </summary>

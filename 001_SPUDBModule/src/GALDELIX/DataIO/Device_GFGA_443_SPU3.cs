@@ -149,6 +149,8 @@ namespace GALDELIX.DataIO.SlaveDevices
 
 } //namespace DataIO.SlaveDevices
 
+// 001 repeat of VK_IOchannel, out of the build: the 002 copy is built (README).
+#if VK_IOCHANNEL_001
 namespace GALDELIX.DataIO
 {
     #region VK_IO_channel
@@ -307,3 +309,4 @@ namespace GALDELIX.DataIO
     } //VK_IOchannel
     #endregion   
 } //namespace DataIO
+#endif

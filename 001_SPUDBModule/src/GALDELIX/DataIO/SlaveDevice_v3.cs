@@ -190,6 +190,9 @@ namespace GALDELIX.DataIO
  
         // функция возвращает ссылку на контейнер данных, которые нужно запросить в цикле прогонки данных со всех устройств.
         // Если не нужно обновлять даные ни в каких контейнерах даннвх - возвращает NULL
+        /// <summary>True for a 001 device whose GroupsOfVariables the scheduler polls by their UpdatePeriod_MS (GetDataContainerToNeedTransaction).</summary>
+        internal virtual bool PollsGroupsOfVariables { get { return false; } }
+
         internal virtual Object GetDataContainerToNeedTransaction(Int64 globalTick_MS, out Int32 deltaTimeToNextRunMS)
         {
             WorkWithSheduler wws = null;

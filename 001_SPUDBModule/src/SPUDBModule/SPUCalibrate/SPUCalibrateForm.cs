@@ -488,7 +488,7 @@ namespace SPUDBModule.SPUCalibrate
 
         m_RemoteControlServer.BeginStop();
 
-        m_IOSheduler.BeginStopSheduler(forceAbortIO: false);
+        m_IOSheduler.BeginStopSheduler(false);
 
         this.toolStripProgressBar1.Value = 0;
         this.toolStripProgressBar1.Visible = true;
@@ -553,7 +553,7 @@ namespace SPUDBModule.SPUCalibrate
       m_flowValuesForCheckStable[dataTick_MS] = flowWork;
 
       isCorr_Statistic = StatInfoF_1.GetStatisticInfo(m_flowValuesForCheckStable.Values, m_MinimumPointsForAnalyz
-        , ref m_StatInfoWorkFlow, isHistoryMode: true);
+        , ref m_StatInfoWorkFlow, calcSecondMoments: true);
       if (isCorr_Statistic && m_StatInfoWorkFlow.Mean > 0)
       {
         flowForCurMeas = m_StatInfoWorkFlow.Mean;
@@ -1065,9 +1065,9 @@ namespace SPUDBModule.SPUCalibrate
                 mv_ChangeDiapInProcess = true;
                 this.labelCurDiap.Text = "Смена диапазона...";
                 m_Device_GFG_A_SPU3.BeginSwitchToDiapason(
-                  diapByFreg: m_diapsInfo.Last(),
-                  dataAccumulationTime_sec: null,
-                  switchValvesTime_ms: this.m_spuInfoRef.GetValvesOperationTime_sec()
+                  m_diapsInfo.Last(),
+                  null,
+                  this.m_spuInfoRef.GetValvesOperationTime_sec()
                   );
               }
               else
@@ -1157,9 +1157,9 @@ namespace SPUDBModule.SPUCalibrate
           this.toolStripStatusLabel1.Text = string.Format("Смена диапазона с {0} на {1}", curDiapIndex + 1, diapIndexForSwitch + 1);
           mv_CurDiapason = 0;
           m_Device_GFG_A_SPU3.BeginSwitchToDiapason(
-            diapByFreg: m_diapsInfo[diapIndexForSwitch],
-            dataAccumulationTime_sec: null,
-            switchValvesTime_ms: this.m_spuInfoRef.GetValvesOperationTime_sec()
+            m_diapsInfo[diapIndexForSwitch],
+            null,
+            this.m_spuInfoRef.GetValvesOperationTime_sec()
             );
         }
       }
@@ -1178,9 +1178,9 @@ namespace SPUDBModule.SPUCalibrate
         this.toolStripStatusLabel1.Text = "Внешнее управление. " + labelCurDiap.Text;
         mv_CurDiapason = 0;
         m_Device_GFG_A_SPU3.BeginSwitchToDiapason(
-          diapByFreg: m_diapsInfo[newDiapNum - 1],
-          dataAccumulationTime_sec: null,
-          switchValvesTime_ms: this.m_spuInfoRef.GetValvesOperationTime_sec()
+          m_diapsInfo[newDiapNum - 1],
+          null,
+          this.m_spuInfoRef.GetValvesOperationTime_sec()
           );
       }
     }
@@ -1326,7 +1326,7 @@ namespace SPUDBModule.SPUCalibrate
           Tuple<GFG_A_SPU3_SingleDiapCalibrData, object[]> _dataForWrite
             = new Tuple<GFG_A_SPU3_SingleDiapCalibrData, object[]>(sdCalibrData, _DataToWrite);
           var v1 = new HPTask_WriteSingleVariable(m_Device_GFG_A_SPU3, m_Device_GFG_A_SPU3.ApproximationPointsVariable
-            , Convert.ToUInt32(ptsCnt), tag: _dataForWrite);
+            , Convert.ToUInt32(ptsCnt), null, null, null, tag: _dataForWrite);
           HighPriorityTask tmpTask = v1;
           m_Device_GFG_A_SPU3.m_PacketShedulerRef.AddHighPriorityTask_NonCopy(ref tmpTask);
 

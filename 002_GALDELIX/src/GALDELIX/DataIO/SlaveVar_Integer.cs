@@ -20,7 +20,7 @@ namespace GALDELIX.DataIO
         /// VariableValue holds the last value read from the device; LastToWriteValue holds the last
         /// value parsed or written, and it is also overwritten by validation-only calls.
         /// </summary>
-        protected Convert8BytesBlock VariableValue = new Convert8BytesBlock();
+        internal Convert8BytesBlock VariableValue = new Convert8BytesBlock();
         protected Convert8BytesBlock LastToWriteValue = new Convert8BytesBlock();
 
         #endregion

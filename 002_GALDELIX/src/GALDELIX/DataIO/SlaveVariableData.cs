@@ -23,7 +23,7 @@ namespace GALDELIX.DataIO
 
         public ValueTypes ValueType = ValueTypes.Float32;
 
-        protected Convert8BytesBlock VariableValue = new Convert8BytesBlock();
+        internal Convert8BytesBlock VariableValue = new Convert8BytesBlock();
 
         public string VariableMinValueStr;
         public string VariableMaxValue;

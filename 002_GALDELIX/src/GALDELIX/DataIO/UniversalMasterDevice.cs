@@ -1069,6 +1069,24 @@ namespace GALDELIX.DataIO
                                         deviceList[i].AUVariablesValues_Update();
                                         Report_AUTransactionComplete(transactionStarted_tick, tickEnd, lastUpdEnd, deviceList[i], lastTransactionResult);
                                     }
+                                    if (deviceList[i].PollsGroupsOfVariables)
+                                    {
+                                        // A 001 device (the SPU meter): one due group of its GroupsOfVariables per
+                                        // pass, reported as a completed transaction of that group.
+                                        object dueGroup = deviceList[i].GetDataContainerToNeedTransaction(hpet_watcher_global.ElapsedMilliseconds, out SyncOrDelta);
+                                        rxCnt = 0; sleepValue = deviceList[i].IOTimings.MaxWaitAnswer_MS; sleepNext = 0;
+                                        long grpBegin_MS = hpet_watcher_global.ElapsedMilliseconds;
+                                        if ((dueGroup != null) && deviceList[i].MakeADU_ForUpdateObject(grpBegin_MS, m_SndBufThr, ref rxCnt, ref sleepValue, ref sleepNext, dueGroup))
+                                        {
+                                            msg = RunAutoUpdateTransaction(iIOChannel, deviceList[i], ref hpet_watcher_global, ref hpet_watcher_packet_to_packet, rxCnt, sleepValue, sleepNext, dueGroup);
+                                            Report_TransactionComplete(grpBegin_MS, hpet_watcher_global.ElapsedMilliseconds, deviceList[i], ((WorkWithSheduler)dueGroup).LastTransactionResult, dueGroup);
+                                        }
+                                        // The idle phase ends when the next group is due.
+                                        if ((SyncOrDelta > 0) && (grpBegin_MS + SyncOrDelta < beginRead_autoUpdate))
+                                        {
+                                            beginRead_autoUpdate = grpBegin_MS + SyncOrDelta;
+                                        }
+                                    }
                                     msg = GetAndProcessHighPriorityTransaction(0, ref hpet_watcher_global, ref hpet_watcher_packet_to_packet, iIOChannel);
                                 }
                                 #endregion
@@ -1476,6 +1494,8 @@ namespace GALDELIX.DataIO
             }
             return retVal;
         }
+        /// <summary>The 001 form (by reference), used by the SPU module.</summary>
+        public UInt64 AddHighPriorityTask_NonCopy(ref HighPriorityTask hpTask) { return AddHighPriorityTask_NonCopy(hpTask); }
 
         /// <summary>
         /// Gives the device the next ID (starting at 1) and queues it for the scheduler. The second
@@ -1496,6 +1516,8 @@ namespace GALDELIX.DataIO
                 Monitor.Pulse(m_SharedHighPriorityTaskList);
             }
         }
+        /// <summary>The 001 name of AddSlaveDevice_Begin, used by the SPU module.</summary>
+        public void AddSlaveDevice(SlaveDevice_v3 slaveDevice) { AddSlaveDevice_Begin(slaveDevice); }
         public void RemoveSlaveDevice_Begin(SlaveDevice_v3 slaveDevice)
         {
             if (slaveDevice != null)
@@ -1568,6 +1590,9 @@ namespace GALDELIX.DataIO
                 m_IOShedulerThread.Start(connectionProps);
             }
         }
+
+        /// <summary>The 001 form: a serial port "port;baud;parity;stopbits", used by the SPU module.</summary>
+        public void StartSheduler(string serialPortSettings) { StartSheduler(new IOChannelConnectionProps("RS232;" + serialPortSettings, false)); }
 
         public void StartSheduler(SlaveDeviceConnectionInfo slaveConnection)
         {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using SPU33Common;
+using U3RamAddr_Device = System.UInt32;
 using SPU_33.CommonTypes;
 using GALDELIX.WMI.Battery;
 
@@ -150,6 +150,8 @@ namespace GALDELIX.DataIO.SlaveDevices
         /// Copies a consistent snapshot under the same lock the I/O thread takes. A reader never
         /// sees fields from two different polls.
         /// </summary>
+        internal override bool PollsGroupsOfVariables { get { return true; } }
+
         public void UpdateCVInExtContainer( GFG_A_SPU3_CurValues extContainer )
         {
             lock (curValues)
@@ -335,7 +337,7 @@ namespace GALDELIX.DataIO.SlaveDevices
 
             private ValveMotionDescr[] ValveDescs;
 
-            public override int WriteCommandToSndBuf(long globalTickMS, int trNumber, byte[] sndBuf,
+            public override int WriteCommandToSndBuf(long globalTickMS, ref int trNumber, byte[] sndBuf,
                                                 out int _MaxWaitAnswer_MS, out int _FirstAnswerBlockSize, out string trDescr)
             {
                 trDescr = null;
@@ -664,7 +666,7 @@ namespace GALDELIX.DataIO.SlaveDevices
 
             /// <param name="_MaxWaitAnswer_MS"> На выходе:  Максимальное время ожидания ответа устройства(в мС)</param>
             /// <param name="_FirstAnswerBlockSize">На выходе: Длина первого блока данных</param>
-            public override int WriteCommandToSndBuf(long globalTickMS, int trNumber, byte[] sndBuf,
+            public override int WriteCommandToSndBuf(long globalTickMS, ref int trNumber, byte[] sndBuf,
                                                 out int _MaxWaitAnswer_MS, out int _FirstAnswerBlockSize, out string trDescr)
             {
                 trDescr = null;
@@ -806,7 +808,7 @@ namespace GALDELIX.DataIO.SlaveDevices
             /// </summary>
             public GFG_A_HPTask_GetValuesForUseStdVolume(SlaveDevice_v3 src) : 
                     base( src) { srcSlave_Modbus = src as SlaveDevice_UniModbus; }
-            public override int WriteCommandToSndBuf(long globalTickMS, int trNumber, byte[] sndBuf, 
+            public override int WriteCommandToSndBuf(long globalTickMS, ref int trNumber, byte[] sndBuf, 
                                 out int _MaxWaitAnswer_MS, out int _FirstAnswerBlockSize, out string trDescr)
             {
                 trDescr = null;
