@@ -747,7 +747,7 @@ namespace SPUDBModule.CheckingForm
                         {
                             // The bitmap is drawn at the printer's full dot width with no offsets,
                             // before the port is opened.
-                            bp = DrawPrn_UniPrinter_4In( null, 14, 0, m_spuInfo, m_CounterCheckData, m_EmbeddedPrinter.DotsPerLine, 0, 0 );
+                            bp = DrawPrn_UniPrinter_4In( null, 14, m_EmbeddedPrinter.DotsPer_mm, m_spuInfo, m_CounterCheckData, m_EmbeddedPrinter.DotsPerLine, 0, 0 );
                         }
                         else
                         {
