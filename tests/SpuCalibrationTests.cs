@@ -99,6 +99,7 @@ namespace Tests
     }
   }
 
+  [Collection("Forms")]
   public class SpuCalibrationTests : IClassFixture<CalibrationFormSession>
   {
     private readonly CalibrationFormSession s;
