@@ -7,17 +7,20 @@ using System.Threading;
 using System.Windows.Forms;
 using GALDELIX.AccessControl;
 using GALDELIX.DataIO;
+using GALDELIX.DataIO.SlaveDevices.UFG;
 using GALDELIX.Forms;
 
 namespace VK_ZALLAZO_Ver8
 {
     /// <summary>
     /// Главное окно: owns the packet scheduler (one UniversalMasterDevice), connects to a device
-    /// through FormDeviceConnectDisconnect_v2 and shows its parameters. The scheduler raises its
-    /// events on its own threads; they are handed to the controls on the UI thread. Closing stops
-    /// the scheduler, whose threads would otherwise keep the process alive.
+    /// through FormDeviceConnectDisconnect_v2 and shows its parameters, its trends and its own view
+    /// (ISpecificVisualizations); its menus open the device's instrument forms, its archive reports
+    /// and the registrator settings. The scheduler raises its events on its own threads; they are
+    /// handed to the controls on the UI thread. Closing stops the scheduler, whose threads would
+    /// otherwise keep the process alive.
     /// With FormAutoRunParams it connects to the last connection without asking, exports the
-    /// parameters from the start address to the file and closes.
+    /// parameters from the start address to the file (a table, or their trends) and closes.
     /// </summary>
     internal class FormMain : Form
     {
@@ -53,14 +56,27 @@ namespace VK_ZALLAZO_Ver8
 
         /// <summary>The connected device, null when disconnected.</summary>
         SlaveDevice_v3 m_Device;
+        /// <summary>
+        /// The device shown in the trends, the device view and the device menus (the connected one
+        /// once the scheduler has added it); devices behind it appear in the parameters only.
+        /// </summary>
+        SlaveDevice_v3 m_ShownDevice;
         /// <summary>The device's own view (ISpecificVisualizations), in its own tab.</summary>
         TabPage m_DeviceViewPage;
+        IOChannelState m_IOChannelState = IOChannelState.Undefined;
         bool m_AutoRunStarted;
+        /// <summary>Autorun of a plot: the trends run until their series hold the values read.</summary>
+        bool m_AutoRunPlotStarted;
 
         readonly UserControl_DeviceParameters m_ParamsControl = new UserControl_DeviceParameters();
+        readonly UserControl_Trends_New m_TrendsControl = new UserControl_Trends_New();
         readonly TabControl tabControl1 = new TabControl();
+        readonly TabPage tabPage_Trends = new TabPage("Тренды");
         readonly ToolStripMenuItem toolStripMenuItem_Connect = new ToolStripMenuItem("Подключиться...");
         readonly ToolStripMenuItem toolStripMenuItem_Disconnect = new ToolStripMenuItem("Отключиться");
+        readonly ToolStripMenuItem toolStripMenuItem_Instruments = new ToolStripMenuItem("Инструменты");
+        readonly ToolStripMenuItem toolStripMenuItem_Reports = new ToolStripMenuItem("Отчёты по архивам...");
+        readonly ToolStripMenuItem toolStripMenuItem_Registrator = new ToolStripMenuItem("Настройки регистратора...");
         readonly ToolStripStatusLabel toolStripStatusLabel_Channel = new ToolStripStatusLabel("Нет подключения");
 
         public FormMain(DBWorker_SQLite dbWorker, string appName, JalvoZaSettings softSettings, FormAutoRunParams faRunPas,
@@ -86,6 +102,17 @@ namespace VK_ZALLAZO_Ver8
             devMenu.DropDownItems.AddRange(new ToolStripItem[] { toolStripMenuItem_Connect, toolStripMenuItem_Disconnect, new ToolStripSeparator(), exitItem });
             menu.Items.Add(devMenu);
 
+            // The forms of the connected device (its I_Am_SlaveDeviceImpl attribute), filled when it is added.
+            toolStripMenuItem_Instruments.Enabled = false;
+            menu.Items.Add(toolStripMenuItem_Instruments);
+
+            ToolStripMenuItem serviceMenu = new ToolStripMenuItem("Сервис");
+            toolStripMenuItem_Reports.Enabled = false;
+            toolStripMenuItem_Reports.Click += toolStripMenuItem_Reports_Click;
+            toolStripMenuItem_Registrator.Click += toolStripMenuItem_Registrator_Click;
+            serviceMenu.DropDownItems.AddRange(new ToolStripItem[] { toolStripMenuItem_Reports, toolStripMenuItem_Registrator });
+            menu.Items.Add(serviceMenu);
+
             StatusStrip status = new StatusStrip();
             status.Items.Add(toolStripStatusLabel_Channel);
             if (softSettings.FormsSkinSettingsEnabled)
@@ -98,6 +125,9 @@ namespace VK_ZALLAZO_Ver8
             m_ParamsControl.Dock = DockStyle.Fill;
             paramsPage.Controls.Add(m_ParamsControl);
             tabControl1.TabPages.Add(paramsPage);
+            m_TrendsControl.Dock = DockStyle.Fill;
+            tabPage_Trends.Controls.Add(m_TrendsControl);
+            tabControl1.TabPages.Add(tabPage_Trends);
             tabControl1.Dock = DockStyle.Fill;
 
             Controls.Add(tabControl1);
@@ -107,6 +137,7 @@ namespace VK_ZALLAZO_Ver8
 
             m_ParamsControl.UpdateMyAppSettings(softSettings);
             m_ParamsControl.UpdateMyAppSettings(m_GlobalMainFormCache, softSettings.s_ParamsView);
+            m_TrendsControl.UpdateMyAppSettings(softSettings);
 
             m_Sheduler.IOChannelStateChanged_THR1 += Sheduler_IOChannelStateChanged_THR1;
             m_Sheduler.SlaveDeviceAddedOrRemoved_MTHR += Sheduler_SlaveDeviceAddedOrRemoved_MTHR;
@@ -218,6 +249,17 @@ namespace VK_ZALLAZO_Ver8
                 m_ParamsControl.UdpateByIOChannelReady(ready);
                 if (m_Device != null)
                     toolStripStatusLabel_Channel.Text = m_Device.DeviceName + ": " + args.Msg + " — " + args.IOChannelState;
+                bool changed = m_IOChannelState != args.IOChannelState;
+                m_IOChannelState = args.IOChannelState;
+                // The device view is built for one channel state: a new one is built for the new state.
+                if (changed && m_DeviceViewPage != null)
+                {
+                    bool wasSelected = tabControl1.SelectedTab == m_DeviceViewPage;
+                    RemoveDeviceView();
+                    LoadDeviceView(m_ShownDevice);
+                    if (wasSelected && m_DeviceViewPage != null)
+                        tabControl1.SelectedTab = m_DeviceViewPage;
+                }
             });
         }
 
@@ -231,16 +273,13 @@ namespace VK_ZALLAZO_Ver8
                     return;
                 }
                 m_ParamsControl.LoadSlaveDevice_New(slaveRef, null);
-                ISpecificVisualizations view = slaveRef as ISpecificVisualizations;
-                UserControl viewCtrl = view == null ? null : view.CreateAndGetCustomControl(IOChannelState.Undefined);
-                if (viewCtrl != null)
-                {
-                    m_DeviceViewPage = new TabPage(slaveRef.DeviceName);
-                    viewCtrl.Dock = DockStyle.Fill;
-                    m_DeviceViewPage.Controls.Add(viewCtrl);
-                    tabControl1.TabPages.Add(m_DeviceViewPage);
-                }
-                if (m_AutoRunParams != null && !m_AutoRunStarted && ReferenceEquals(slaveRef, m_Device))
+                if (!ReferenceEquals(slaveRef, m_Device))
+                    return;
+                m_ShownDevice = slaveRef;
+                m_TrendsControl.LoadSlaveDeviceParams(slaveRef);
+                LoadDeviceView(slaveRef);
+                LoadDeviceMenus(slaveRef);
+                if (m_AutoRunParams != null && !m_AutoRunStarted)
                 {
                     m_AutoRunStarted = true;
                     AutoRun_Read();
@@ -252,20 +291,118 @@ namespace VK_ZALLAZO_Ver8
         {
             RunOnUIThread(() =>
             {
-                ISpecificVisualizations view = m_Device as ISpecificVisualizations;
+                if (m_ShownDevice == null || !ReferenceEquals(args.Target, m_ShownDevice))
+                    return;
+                m_TrendsControl.LoadPeriodicTransactionResult(args);
+                ISpecificVisualizations view = m_ShownDevice as ISpecificVisualizations;
                 if (view != null && m_DeviceViewPage != null)
                     view.CustomControl_LoadResultOfDoneAUTransaction(args);
+                if (m_AutoRunPlotStarted)
+                    AutoRun_PlotUpdated(args);
             });
         }
 
         void RemoveDeviceFromControls(SlaveDevice_v3 slaveDev)
         {
             m_ParamsControl.RemoveSlaveDevice_New(slaveDev);
-            if (m_DeviceViewPage != null && !(m_Device != null && ReferenceEquals(slaveDev, m_Device)))
+            if (m_ShownDevice == null || !ReferenceEquals(slaveDev, m_ShownDevice))
+                return;
+            m_ShownDevice = null;
+            m_TrendsControl.LoadSlaveDeviceParams(null);
+            RemoveDeviceView();
+            LoadDeviceMenus(null);
+        }
+
+        #endregion
+
+        #region Device view, instrument forms, reports, registrator
+
+        /// <summary>The device's own control (ISpecificVisualizations), for the current channel state, in a tab of its own.</summary>
+        void LoadDeviceView(SlaveDevice_v3 dev)
+        {
+            ISpecificVisualizations view = dev as ISpecificVisualizations;
+            UserControl viewCtrl = view == null ? null : view.CreateAndGetCustomControl(m_IOChannelState);
+            if (viewCtrl == null)
+                return;
+            m_DeviceViewPage = new TabPage(dev.DeviceName);
+            viewCtrl.Dock = DockStyle.Fill;
+            m_DeviceViewPage.Controls.Add(viewCtrl);
+            tabControl1.TabPages.Add(m_DeviceViewPage);
+        }
+
+        /// <summary>Disposing the control lets the device build a new one on the next CreateAndGetCustomControl.</summary>
+        void RemoveDeviceView()
+        {
+            if (m_DeviceViewPage == null)
+                return;
+            tabControl1.TabPages.Remove(m_DeviceViewPage);
+            m_DeviceViewPage.Dispose();
+            m_DeviceViewPage = null;
+        }
+
+        /// <summary>
+        /// The instrument forms that the device's I_Am_SlaveDeviceImpl attribute names, those
+        /// meant for the device's application type (ASlaveDeviceInstrumentForm); the archive
+        /// reports when the device makes them.
+        /// </summary>
+        void LoadDeviceMenus(SlaveDevice_v3 dev)
+        {
+            toolStripMenuItem_Instruments.DropDownItems.Clear();
+            I_Am_SlaveDeviceImpl devAttr = dev == null ? null : (I_Am_SlaveDeviceImpl)Attribute.GetCustomAttribute(dev.GetType(), typeof(I_Am_SlaveDeviceImpl));
+            if (devAttr != null && devAttr.InstrumentsForms != null)
             {
-                tabControl1.TabPages.Remove(m_DeviceViewPage);
-                m_DeviceViewPage.Dispose();
-                m_DeviceViewPage = null;
+                foreach (Type formType in devAttr.InstrumentsForms)
+                {
+                    ASlaveDeviceInstrumentForm formAttr = (ASlaveDeviceInstrumentForm)Attribute.GetCustomAttribute(formType, typeof(ASlaveDeviceInstrumentForm));
+                    if (formAttr == null || (formAttr.Applicable & dev.Applicable) == 0)
+                        continue;
+                    ToolStripMenuItem item = new ToolStripMenuItem(formAttr.Name);
+                    item.ToolTipText = formAttr.ToolTip;
+                    item.Tag = formType;
+                    if (formAttr.MenuIcon != null)
+                        item.Image = Image.FromStream(new MemoryStream(formAttr.MenuIcon));
+                    item.Click += toolStripMenuItem_InstrumentForm_Click;
+                    toolStripMenuItem_Instruments.DropDownItems.Add(item);
+                }
+            }
+            toolStripMenuItem_Instruments.Enabled = toolStripMenuItem_Instruments.DropDownItems.Count != 0;
+
+            IHasArchivesAndReports archDev = dev as IHasArchivesAndReports;
+            toolStripMenuItem_Reports.Enabled = archDev != null && archDev.HasReports;
+        }
+
+        void toolStripMenuItem_InstrumentForm_Click(object sender, EventArgs e)
+        {
+            SlaveDevice_v3 dev = m_ShownDevice;
+            Type formType = (Type)((ToolStripItem)sender).Tag;
+            if (dev == null)
+                return;
+            using (Form f = (Form)Activator.CreateInstance(formType, dev.Applicable, dev))
+            {
+                Device_BP20_EditForm_Pbar pbarForm = f as Device_BP20_EditForm_Pbar;
+                if (pbarForm != null)
+                    pbarForm.SetFormMainRef(this);
+                f.ShowDialog(this);
+            }
+        }
+
+        void toolStripMenuItem_Reports_Click(object sender, EventArgs e)
+        {
+            IHasArchivesAndReports archDev = m_ShownDevice as IHasArchivesAndReports;
+            if (archDev == null || !archDev.HasReports)
+                return;
+            using (Form f = archDev.CreateAndGetReportsMakerForm())
+                f.ShowDialog(this);
+        }
+
+        /// <summary>The dialog edits a copy; on OK its result replaces the settings.</summary>
+        void toolStripMenuItem_Registrator_Click(object sender, EventArgs e)
+        {
+            int paramsCnt = m_ShownDevice == null ? 0 : m_ShownDevice.auto_DataTableVariables.VariablesList.Count;
+            using (FormDumperSettings dlg = new FormDumperSettings(m_Settings.RegistratorSettings, paramsCnt))
+            {
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                    m_Settings.RegistratorSettings = dlg.GetNewSettings();
             }
         }
 
@@ -288,17 +425,14 @@ namespace VK_ZALLAZO_Ver8
         }
 
         /// <summary>
-        /// Finds the start address as the parameters search does and reads the group holding it;
-        /// only tables can be exported (the trends window is not part of this window).
+        /// Finds the start address as the parameters search does and reads the group holding it:
+        /// for a table (the formats of the table's save dialog, 1-4) with one read, for a plot (the
+        /// formats of the trends' save dialog, 1-3) by the trends of the group's trend variables.
         /// </summary>
         void AutoRun_Read()
         {
-            if (m_AutoRunParams.PlotOrTable != 0)
-            {
-                AutoRun_Fail("Экспорт графика недоступен: окна трендов нет");
-                return;
-            }
-            if (m_AutoRunParams.ExportFileFormat < 1 || m_AutoRunParams.ExportFileFormat > 4)
+            bool plot = m_AutoRunParams.PlotOrTable != 0;
+            if (m_AutoRunParams.ExportFileFormat < 1 || m_AutoRunParams.ExportFileFormat > (plot ? 3 : 4))
             {
                 AutoRun_Fail("Неподходящий формат экспорта: " + m_AutoRunParams.ExportFileFormat);
                 return;
@@ -308,6 +442,18 @@ namespace VK_ZALLAZO_Ver8
             if (found == null || found.Item3 == null)
             {
                 AutoRun_Fail(string.Format("Группа параметров с адресом 0x{0:X4} не найдена", m_AutoRunParams.StartAddress));
+                return;
+            }
+            if (plot)
+            {
+                // The trends control is loaded when first shown; it is shown before its variables are ticked.
+                tabControl1.SelectedTab = tabPage_Trends;
+                if (m_TrendsControl.StartTrendsOfVariables(found.Item3.VariablesList) == 0)
+                {
+                    AutoRun_Fail(string.Format("В группе параметров с адресом 0x{0:X4} нет параметров для графика", m_AutoRunParams.StartAddress));
+                    return;
+                }
+                m_AutoRunPlotStarted = true;
                 return;
             }
             found.Item1.AddTransactionTask(new HPTask_ReadListOfVariables(found.Item1, null, null, found.Item3, null,
@@ -338,6 +484,30 @@ namespace VK_ZALLAZO_Ver8
                 }
                 Close();
             });
+        }
+
+        /// <summary>Once every series of the trends holds a value, the plot is saved and the window closes.</summary>
+        void AutoRun_PlotUpdated(AUTransactionCompletedEventArgs args)
+        {
+            if (args.LastTrResult != TransactionResult.Done)
+            {
+                m_AutoRunPlotStarted = false;
+                AutoRun_Fail("Ошибка чтения параметров: " + SlaveDevice_v3.GetTransactionResultStr(args.LastTrResult));
+                return;
+            }
+            if (!m_TrendsControl.EverySeriesHasPoints)
+                return;
+            m_AutoRunPlotStarted = false;
+            try
+            {
+                m_TrendsControl.SaveChartToFile(m_AutoRunParams.FilePath, m_AutoRunParams.ExportFileFormat);
+            }
+            catch (Exception ex)
+            {
+                AutoRun_Fail(ex.Message);
+                return;
+            }
+            Close();
         }
 
         /// <summary>Reported as Program reports autorun errors: a message with OK, then the program ends.</summary>

@@ -924,34 +924,76 @@ namespace GALDELIX.Forms
             Chart ch = cms == null ? null : cms.SourceControl as Chart;
 
             if (ch != null && saveFileDialog_Chart.ShowDialog() == DialogResult.OK)
-            {
-                // FilterIndex is 1-based. 1 is UTF-16 text, 2 is text in the system ANSI code
-                // page, and 3 is PNG.
-                if (saveFileDialog_Chart.FilterIndex <= 2)
-                {
-                    if (ch.Series.Count > 0)
-                    {
-                        Encoding enc = saveFileDialog_Chart.FilterIndex == 1 ? Encoding.Unicode : Encoding.Default;
-                        TextWriter tw = new StreamWriter(saveFileDialog_Chart.FileName, false, enc);
+                S_SaveChartToFile(ch, saveFileDialog_Chart.FileName, saveFileDialog_Chart.FilterIndex);
+        }
 
-                        // Only points currently in the chart are written, not the cache. X is
-                        // written as a raw OLE Automation date, e.g. 41762.333.
-                        for (int i = 0; i < ch.Series.Count; i++)
-                        {
-                            if (i != 0)
-                                tw.WriteLine();
-                            tw.WriteLine(ch.Series[i].LegendText);
-                            foreach (var point in ch.Series[i].Points)
-                                tw.WriteLine("{0}\t{1}", point.XValue, point.YValues[0]);
-                        }
-                        tw.Close();
+        /// <summary>Saves the trends' chart as the chart's menu does, filterIndex as in its save dialog.</summary>
+        internal void SaveChartToFile(string fileName, int filterIndex)
+        {
+            S_SaveChartToFile(Chart1, fileName, filterIndex);
+        }
+
+        private static void S_SaveChartToFile(Chart ch, string fileName, int filterIndex)
+        {
+            // FilterIndex is 1-based. 1 is UTF-16 text, 2 is text in the system ANSI code
+            // page, and 3 is PNG.
+            if (filterIndex <= 2)
+            {
+                if (ch.Series.Count > 0)
+                {
+                    Encoding enc = filterIndex == 1 ? Encoding.Unicode : Encoding.Default;
+                    TextWriter tw = new StreamWriter(fileName, false, enc);
+
+                    // Only points currently in the chart are written, not the cache. X is
+                    // written as a raw OLE Automation date, e.g. 41762.333.
+                    for (int i = 0; i < ch.Series.Count; i++)
+                    {
+                        if (i != 0)
+                            tw.WriteLine();
+                        tw.WriteLine(ch.Series[i].LegendText);
+                        foreach (var point in ch.Series[i].Points)
+                            tw.WriteLine("{0}\t{1}", point.XValue, point.YValues[0]);
                     }
+                    tw.Close();
                 }
-                if (saveFileDialog_Chart.FilterIndex == 3)
-                    ch.SaveImage(saveFileDialog_Chart.FileName, ChartImageFormat.Png);
             }
+            if (filterIndex == 3)
+                ch.SaveImage(fileName, ChartImageFormat.Png);
         }
         #endregion private void сохранитьВФайлToolStripMenuItem_Click(object sender, EventArgs e)
+
+        /// <summary>
+        /// Ticks the trend variables at the addresses of the given variables and starts the trends,
+        /// as the operator does with the ticks and the start button; returns how many were ticked.
+        /// </summary>
+        internal int StartTrendsOfVariables(List<ASlaveVariable> vars)
+        {
+            int cnt = 0;
+            for (int i = 0; i < dataGridViewUseTrendsParams.Rows.Count; i++)
+            {
+                ASlaveVariable trendVar = dataGridViewUseTrendsParams.Rows[i].Tag as ASlaveVariable;
+                if (trendVar == null || !vars.Exists(v => v.LinearBeginAddress == trendVar.LinearBeginAddress))
+                    continue;
+                dataGridViewUseTrendsParams[1, i].Value = true;
+                dataGridViewUseTrendsParams_CellContentClick(dataGridViewUseTrendsParams, new DataGridViewCellEventArgs(1, i));
+                cnt++;
+            }
+            if (cnt != 0)
+                radioButton2.Checked = true;
+            return cnt;
+        }
+
+        /// <summary>True when there are series and each has at least one point.</summary>
+        internal bool EverySeriesHasPoints
+        {
+            get
+            {
+                for (int i = 0; i < Chart1.Series.Count; i++)
+                    if (Chart1.Series[i].Points.Count == 0)
+                        return false;
+                return Chart1.Series.Count != 0;
+            }
+        }
 
         #region event EventHandler eh_ChartDashStyle_Click
 

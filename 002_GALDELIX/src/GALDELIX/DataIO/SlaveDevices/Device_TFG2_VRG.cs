@@ -4,7 +4,7 @@ using System.Text;
 
 
 namespace GALDELIX.DataIO.SlaveDevices {
-    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_TFG, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_TFG, C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2) }, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
     class Device_TFG2_VRG : SlaveDevice_UniModbus {
         internal const string C_DeviceVer_700 = "7.19.2.48";
         internal const string C_DeviceName = "Вычислитель объёма TFG";

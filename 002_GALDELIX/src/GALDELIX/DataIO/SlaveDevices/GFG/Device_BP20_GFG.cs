@@ -10,7 +10,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
     /// Конвертер GFG BP-20 для обмена с ПО, ранее разработанным для работы с GALDELIX.DataIO.SlaveDevices.BP20Uni.Device_BP20Uni.
     /// Поддерживается только инвертированный (к Device_BP20Uni) порядок следования битов и байтов в 32-битных словах.
     /// </summary>
-    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_GFG, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_GFG, C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2) }, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
     internal class Device_BP20_GFG : GALDELIX.DataIO.SlaveDevices.BP20Uni.Device_BP20Uni, IHasArchivesAndReports
     {
         #region ПЕРЕМЕННЫЕ

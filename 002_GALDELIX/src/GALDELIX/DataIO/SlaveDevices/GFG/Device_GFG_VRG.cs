@@ -9,7 +9,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG {
 	/// <summary>
 	/// Реализация протокола GFG (не старый Баллурон)
 	/// </summary>
-	[I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_GFG, Device_GFG_VRG.C_DeviceName, null,
+	[I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_GFG, Device_GFG_VRG.C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2) },
 		FeaturesFlagsEnum.AutoIdentificateFWVer | FeaturesFlagsEnum.HasDeviceInfoReport)]
 	internal class Device_GFG_VRG
 	:

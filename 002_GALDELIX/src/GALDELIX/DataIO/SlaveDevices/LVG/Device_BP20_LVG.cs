@@ -9,7 +9,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
     /// Archive reads run as two-step tasks. The event log is read one record per task, with each
     /// later task continuing from the previous one.
     /// </summary>
-    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_LVG, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_LVG, C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2) }, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
     internal class Device_BP20_LVG : Device_BP20Uni, IHasArchivesAndReports
     {
         internal const string C_DeviceName = "LVG BP-20";

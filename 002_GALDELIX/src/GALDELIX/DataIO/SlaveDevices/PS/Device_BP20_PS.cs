@@ -7,7 +7,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
     /// <summary>
     /// Класс для работы с датчиком давления BP20 в режиме Prossesing Station (ПС)
     /// </summary>
-    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_PS, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_PS, C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2) }, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
     internal class Device_BP20_PS : BP20Uni.Device_BP20Uni, IHasArchivesAndReports
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace GALDELIX.DataIO.SlaveDevices.RS2M
     /// Device driver for the liquid flowmeter. It declares the register map for current values,
     /// settings and ranges, and runs the tasks that read archive and event records.
     /// </summary>
-    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_RS2M, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport)]
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_RS2M, C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2) }, FeaturesFlagsEnum.HasDeviceInfoReport)]
     internal class Device_RS2M_VRG : SlaveDevice_UniModbus, IHasArchivesAndReports
     {
         /// <summary>

@@ -10,7 +10,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
     /// <summary>
     /// Расходомер-счетчик "UFG" (вычислитель ВР-20)
     /// </summary>
-    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_UFG, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_UFG, C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2), typeof(FormEditSettings_BP20EpOuts), typeof(Device_BP20_EditForm_Pbar) }, FeaturesFlagsEnum.HasDeviceInfoReport | FeaturesFlagsEnum.AutoIdentificateFWVer)]
     internal class Device_BP20_UFG_Ep: Device_BP20Uni,IHasGasMix, IHasGasMix_v2, IHasArchivesAndReports, ISpecificVisualizations, IDisposable, IUfgDiagnosticData
     {
         #region Static

@@ -7,7 +7,7 @@ using VSRO = GALDELIX.DataIO.VariablesStringsResourcesOwner;
 
 namespace GALDELIX.DataIO.SlaveDevices.UFG
 {
-    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_UFG, C_DeviceName, null, FeaturesFlagsEnum.HasDeviceInfoReport, null)]
+    [I_Am_SlaveDeviceImpl(null, AvailableDevicesFamiliesEnum.Group_UFG, C_DeviceName, new Type[] { typeof(FormLoadSaveDeviceValues), typeof(FormLoadSaveDeviceValues_v2) }, FeaturesFlagsEnum.HasDeviceInfoReport, null)]
     internal class Device_UFG_VRG: SlaveDevice_UniModbus, IHasGasMix, IHasArchivesAndReports, ISpecificVisualizations, IDisposable
     {
         #region Variables and constants
