@@ -122,7 +122,7 @@ namespace VK_ZALLAZO_Ver8
                 string portName = null;
                 DirectSerialPort_IOChannel.SerialPortOptions opts = info.ConnectionStr == null ? null :
                     DirectSerialPort_IOChannel.SerialPortOptions.DeserializePortOptions(info.ConnectionStr, out portName);
-                if (opts != null)
+                if (!ReferenceEquals(opts, null))
                 {
                     comboBox_Port.Text = portName;
                     comboBox_BaudRate.Text = opts.BaudRate.ToString();
