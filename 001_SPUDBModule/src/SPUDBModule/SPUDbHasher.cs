@@ -18,6 +18,8 @@ namespace SPUDBModule
 
         byte[] ISPUHashCalc.CloneHashValue()
         {
+            // The updates only feed the hash (TransformBlock); the value is the hash of all of them.
+            m_sha2calc.TransformFinalBlock(m_HashBuffer, 0, 0);
             byte[] temparray = m_sha2calc.Hash;
             byte[] retvalue = new byte[temparray.Length];
             // A SHA-256 digest is always 32 bytes, so the copy fills the whole new array.
@@ -38,7 +40,7 @@ namespace SPUDBModule
             {
                 // UTF-16 little-endian, two bytes per char: "ab" becomes 61 00 62 00.
                 byte[] sm = Encoding.Unicode.GetBytes(s);
-                m_sha2calc.TransformFinalBlock(sm, 0, sm.Length);
+                m_sha2calc.TransformBlock(sm, 0, sm.Length, null, 0);
             };
 
         }
@@ -46,19 +48,19 @@ namespace SPUDBModule
         void ISPUHashCalc.UpdateDataHash(byte[] buf, int offset, int length)
         {
             if (buf != null)
-                m_sha2calc.TransformFinalBlock(buf, offset, length);
+                m_sha2calc.TransformBlock(buf, offset, length, null, 0);
         }
 
         void ISPUHashCalc.UpdateDataHash(byte[] buf)
         {
             if (buf != null)
-                m_sha2calc.TransformFinalBlock(buf, 0, buf.Length);
+                m_sha2calc.TransformBlock(buf, 0, buf.Length, null, 0);
         }
 
         void ISPUHashCalc.UpdateDataHash_Byte(byte x)
         {
             m_HashBuffer[0] = x;
-            m_sha2calc.TransformFinalBlock(m_HashBuffer, 0, 4);
+            m_sha2calc.TransformBlock(m_HashBuffer, 0, 4, null, 0);
 
         }
         void ISPUHashCalc.UpdateDataHash_Int32(int x)
@@ -69,7 +71,7 @@ namespace SPUDBModule
             m_HashBuffer[1] = (Byte)(x >> 8);
             m_HashBuffer[2] = (Byte)(x >> 16);
             m_HashBuffer[3] = (Byte)(x >> 24);
-            m_sha2calc.TransformFinalBlock(m_HashBuffer, 0, 4);
+            m_sha2calc.TransformBlock(m_HashBuffer, 0, 4, null, 0);
         }
 
         void ISPUHashCalc.UpdateDataHash_Int64(Int64 x)
@@ -83,7 +85,7 @@ namespace SPUDBModule
             m_HashBuffer[5] = (Byte)(x >> 40);
             m_HashBuffer[6] = (Byte)(x >> 48);
             m_HashBuffer[7] = (Byte)(x >> 56);
-            m_sha2calc.TransformFinalBlock(m_HashBuffer, 0, 8);
+            m_sha2calc.TransformBlock(m_HashBuffer, 0, 8, null, 0);
         }
 
         void ISPUHashCalc.UpdateDataHash_Float32(float x)
@@ -95,7 +97,7 @@ namespace SPUDBModule
             m_HashBuffer[1] = temp.Byte1;
             m_HashBuffer[2] = temp.Byte2;
             m_HashBuffer[3] = temp.Byte3;
-            m_sha2calc.TransformFinalBlock(m_HashBuffer, 0, 4);
+            m_sha2calc.TransformBlock(m_HashBuffer, 0, 4, null, 0);
         }
 
         void ISPUHashCalc.UpdateDataHash_Float64(double x)
@@ -112,7 +114,7 @@ namespace SPUDBModule
             m_HashBuffer[6] = temp.Byte6;
             m_HashBuffer[7] = temp.Byte7;
 
-            m_sha2calc.TransformFinalBlock(m_HashBuffer, 0, 8);
+            m_sha2calc.TransformBlock(m_HashBuffer, 0, 8, null, 0);
         }
 
 
