@@ -70,6 +70,7 @@ namespace SPUDBModule
         private TextBox textBoxSerNumber = new TextBox();
         private TextBox textBoxFirstValue = new TextBox();
         private TextBox textBoxAbonent = new TextBox();
+        private TextBox textBoxAbonentProvider = new TextBox();
         private ComboBox comboBoxOperator = new ComboBox();
         private ComboBox comboBoxDiap = new ComboBox();
         private Button buttonSwitchDiap = new Button();
@@ -103,31 +104,41 @@ namespace SPUDBModule
 
         private static Label NewLabel(string text)
         {
-            return new Label { Text = text, AutoSize = true, Anchor = AnchorStyles.Left };
+            return new Label { Text = text, AutoSize = true };
         }
 
-        /// <summary> Группа "подпись - поле" в две колонки </summary>
-        private static GroupBox NewGroup(string text, params Control[] labelAndControls)
+        /// <summary> Группа строк "подпись - поле" (null вместо подписи - поле во всю ширину) </summary>
+        private static GroupBox NewGroup(string text, int width, params Control[] labelAndControls)
         {
-            TableLayoutPanel t = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true };
+            GroupBox g = new GroupBox { Text = text, Width = width };
+            int y = 20;
             for (int i = 0; i + 1 < labelAndControls.Length; i += 2)
             {
-                if (labelAndControls[i] != null)
-                    t.Controls.Add(labelAndControls[i]);
-                labelAndControls[i + 1].Width = 150;
-                t.Controls.Add(labelAndControls[i + 1]);
-                if (labelAndControls[i] == null)
-                    t.SetColumnSpan(labelAndControls[i + 1], 2);
+                Control label = labelAndControls[i], c = labelAndControls[i + 1];
+                if (label != null)
+                {
+                    label.Location = new Point(8, y + 3);
+                    g.Controls.Add(label);
+                    c.Location = new Point(width - 128, y);
+                    c.Width = 120;
+                }
+                else
+                {
+                    c.Location = new Point(8, y);
+                    if (!(c is Button))
+                        c.Width = width - 16;
+                }
+                g.Controls.Add(c);
+                y += Math.Max(27, c.Height + 4);
             }
-            GroupBox g = new GroupBox { Text = text, AutoSize = true, Dock = DockStyle.Fill };
-            g.Controls.Add(t);
+            g.Height = y + 6;
             return g;
         }
 
         private void InitializeComponent()
         {
             this.Text = "Проверка счётчика";
-            this.ClientSize = new Size(1024, 740);
+            this.ClientSize = new Size(1200, 800);
             this.Font = new Font(FontFamily.GenericSansSerif, 9f);
 
             comboBoxCounterType.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -184,21 +195,24 @@ namespace SPUDBModule
             foreach (Button b in new[] { buttonSaveType, buttonSwitchDiap, buttonStart, buttonStop, buttonAcceptPoint, buttonFinish, buttonPrint, buttonNewCheck, buttonExit })
                 b.AutoSize = true;
 
-            GroupBox gType = NewGroup("Тип счётчика", NewLabel("Тип"), comboBoxCounterType, NewLabel("Новый тип"), textBoxTypeName,
+            GroupBox gType = NewGroup("Тип счётчика", 250, NewLabel("Тип"), comboBoxCounterType, NewLabel("Новый тип"), textBoxTypeName,
                 NewLabel("Qmin, м³/ч"), textBoxTypeQmin, NewLabel("Qmax, м³/ч"), textBoxTypeQmax,
                 NewLabel("Q:δ% ; ..."), textBoxTypeErrors, null, buttonSaveType);
-            GroupBox gMode = NewGroup("Режим проверки", radioButtonMode2, NewLabel("Tприв, °C (пусто - Tэт)"), null, textBoxTdest,
-                radioButtonMode3, NewLabel("Pизб, кПа"), null, textBoxPizb3, NewLabel("Pбар, кПа"), textBoxPbar3, NewLabel("Ксж / Ккор"), textBoxZk3,
-                radioButtonMode4, comboBoxZkMethod, NewLabel("Ксж"), textBoxZk4, NewLabel("Pбар, кПа (пусто - Pабс)"), textBoxPbar4,
+            GroupBox gMode = NewGroup("Режим проверки", 270, null, radioButtonMode2, NewLabel("Tприв., °C"), textBoxTdest,
+                null, radioButtonMode3, NewLabel("Pизб, кПа"), textBoxPizb3, NewLabel("Pбар, кПа"), textBoxPbar3, NewLabel("Ксж / Ккор"), textBoxZk3,
+                null, radioButtonMode4, NewLabel("Расчёт Ксж"), comboBoxZkMethod, NewLabel("Ксж"), textBoxZk4, NewLabel("Pбар, кПа"), textBoxPbar4,
                 NewLabel("N2, %"), textBoxN2, NewLabel("CO2, %"), textBoxCO2, NewLabel("Плотность, кг/м³"), textBoxDencity);
-            GroupBox gCounter = NewGroup("Счётчик", NewLabel("Заводской №"), textBoxSerNumber, NewLabel("Нач. показания, м³"), textBoxFirstValue,
-                NewLabel("Абонент"), textBoxAbonent, NewLabel("Оператор"), comboBoxOperator);
-            GroupBox gPoint = NewGroup("Точка", NewLabel("Диапазон"), comboBoxDiap, null, buttonSwitchDiap, null, labelCurDiap,
-                null, labelCurValues, buttonStart, buttonStop, null, labelVet,
-                NewLabel("Показания в конце, м³"), textBoxLastValue, NewLabel("Tсч нач., °C"), textBoxCounterT1,
+            GroupBox gCounter = NewGroup("Счётчик", 250, NewLabel("Заводской №"), textBoxSerNumber, NewLabel("Vсч начальные, м³"), textBoxFirstValue,
+                NewLabel("Абонент"), textBoxAbonent, NewLabel("Пред. абонента"), textBoxAbonentProvider, NewLabel("Оператор"), comboBoxOperator);
+            labelCurValues.AutoSize = false;
+            labelCurValues.Height = 34;
+            labelCurValues.Width = 314;
+            GroupBox gPoint = NewGroup("Точка", 330, NewLabel("Диапазон"), comboBoxDiap, null, buttonSwitchDiap, null, labelCurDiap,
+                null, labelCurValues, null, buttonStart, null, buttonStop, null, labelVet,
+                NewLabel("Vсч в конце, м³"), textBoxLastValue, NewLabel("Tсч нач., °C"), textBoxCounterT1,
                 NewLabel("Tсч кон., °C"), textBoxCounterT2, null, buttonAcceptPoint);
 
-            TableLayoutPanel top = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 4, AutoSize = true };
+            FlowLayoutPanel top = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             top.Controls.Add(gType);
             top.Controls.Add(gMode);
             top.Controls.Add(gCounter);
@@ -484,6 +498,7 @@ namespace SPUDBModule
                 m_CheckData.CounterSerNumber = textBoxSerNumber.Text.Trim();
                 m_CheckData.CounterFirstValue = textBoxFirstValue.Text.Trim();
                 m_CheckData.AbonentID = textBoxAbonent.Text.Trim();
+                m_CheckData.AbonentProviderID = textBoxAbonentProvider.Text.Trim();
                 m_CheckData.OperatorID = comboBoxOperator.Text.Trim();
                 m_CheckData.BeginCheckTime = DateTime.Now;
                 m_Saved = false;
@@ -668,7 +683,7 @@ namespace SPUDBModule
         {
             foreach (Control c in new Control[] { comboBoxCounterType, buttonSaveType, radioButtonMode2, radioButtonMode3, radioButtonMode4,
                 textBoxTdest, textBoxPizb3, textBoxPbar3, textBoxZk3, comboBoxZkMethod, textBoxZk4, textBoxPbar4, textBoxN2, textBoxCO2,
-                textBoxDencity, textBoxSerNumber, textBoxFirstValue, textBoxAbonent, comboBoxOperator })
+                textBoxDencity, textBoxSerNumber, textBoxFirstValue, textBoxAbonent, textBoxAbonentProvider, comboBoxOperator })
                 c.Enabled = enabled;
         }
 

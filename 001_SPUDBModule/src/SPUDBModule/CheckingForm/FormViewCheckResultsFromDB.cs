@@ -53,7 +53,7 @@ namespace SPUDBModule
         private void InitializeComponent()
         {
             this.Text = "Результаты проверок";
-            this.ClientSize = new Size(1024, 740);
+            this.ClientSize = new Size(1200, 800);
             this.Font = new Font(FontFamily.GenericSansSerif, 9f);
 
             dateTimePickerFrom.ShowCheckBox = true;
@@ -170,6 +170,8 @@ namespace SPUDBModule
             toolStripStatusLabel1.Text = string.Format("Найдено протоколов: {0}", found.Count);
             if (found.Count == 0)
                 ShowProtocol(-1);
+            else
+                dataGridViewProtocols_SelectionChanged(dataGridViewProtocols, EventArgs.Empty);
         }
 
         private static string ResultText(bool? result)
