@@ -39,6 +39,11 @@ namespace SerialStandIn
         throw Error("ptsname_r");
       }
       SlavePath = System.Text.Encoding.ASCII.GetString(name, 0, Array.IndexOf(name, (byte)0));
+      // Lines left by an earlier pair of the same number (a stand-in that was killed) do not apply.
+      if (File.Exists(ShimFile))
+      {
+        File.Delete(ShimFile);
+      }
       // The stand-in keeps the slave open itself, so the master never reads EIO while the program
       // has the port closed, and the raw mode set here stays.
       m_Slave = open(SlavePath, O_RDWR | O_NOCTTY);

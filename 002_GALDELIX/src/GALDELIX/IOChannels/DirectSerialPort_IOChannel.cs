@@ -555,7 +555,7 @@ namespace GALDELIX.IOChannels
                     int sizeToRead = bytesToRead - bytesReaden;
                     int sizeToReadInOperation = (dataInBuffToRead < sizeToRead) ? dataInBuffToRead : sizeToRead;
 
-                    readOperationSize = m_SerialPort.Read(dataBuf, offset + bytesReaden, sizeToReadInOperation);
+                    readOperationSize = (sizeToReadInOperation > 0) ? m_SerialPort.Read(dataBuf, offset + bytesReaden, sizeToReadInOperation) : 0;
                     bytesReaden += readOperationSize;
 
                     dataInBuffToRead = m_SerialPort.BytesToRead;
