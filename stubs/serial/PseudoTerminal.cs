@@ -114,17 +114,27 @@ namespace SerialStandIn
       {
         File.Delete(ShimFile);
       }
-      // A read in progress polls in 100 ms steps and sees m_Disposed before the fds go.
-      Thread.Sleep(150);
-      if (m_Slave >= 0)
+      // A read or write in progress ends first (a read polls in 100 ms steps): the fd numbers are
+      // not closed under it, since another pair may get them at once.
+      m_FdLock.EnterWriteLock();
+      try
       {
-        close(m_Slave);
+        if (m_Slave >= 0)
+        {
+          close(m_Slave);
+        }
+        if (m_Master >= 0)
+        {
+          close(m_Master);
+        }
       }
-      if (m_Master >= 0)
+      finally
       {
-        close(m_Master);
+        m_FdLock.ExitWriteLock();
       }
     }
+
+    private readonly ReaderWriterLockSlim m_FdLock = new ReaderWriterLockSlim();
 
     private static IOException Error(string what)
     {
@@ -151,36 +161,64 @@ namespace SerialStandIn
       public override int Read(byte[] buffer, int offset, int count)
       {
         int waited = 0;
-        while (!m_Pty.m_Disposed)
+        while (true)
         {
-          PollFd p = new PollFd { fd = m_Pty.m_Master, events = POLLIN };
-          if (poll(ref p, 1, 100) > 0)
+          m_Pty.m_FdLock.EnterReadLock();
+          try
           {
-            byte[] tmp = new byte[count];
-            int n = read(m_Pty.m_Master, tmp, (IntPtr)count).ToInt32();
-            if (n > 0)
+            if (m_Pty.m_Disposed)
             {
-              Buffer.BlockCopy(tmp, 0, buffer, offset, n);
-              return n;
+              return 0;
             }
-            int err = Marshal.GetLastWin32Error();
-            if (n < 0 && err != EINTR && err != EAGAIN)
+            PollFd p = new PollFd { fd = m_Pty.m_Master, events = POLLIN };
+            if (poll(ref p, 1, 100) > 0)
             {
-              throw Error("read");
+              byte[] tmp = new byte[count];
+              int n = read(m_Pty.m_Master, tmp, (IntPtr)count).ToInt32();
+              if (n > 0)
+              {
+                Buffer.BlockCopy(tmp, 0, buffer, offset, n);
+                return n;
+              }
+              int err = Marshal.GetLastWin32Error();
+              if (n < 0 && err != EINTR && err != EAGAIN)
+              {
+                throw Error("read");
+              }
+            }
+            else if (m_ReadTimeout != Timeout.Infinite && (waited += 100) >= m_ReadTimeout)
+            {
+              throw new TimeoutException();
             }
           }
-          else if (m_ReadTimeout != Timeout.Infinite && (waited += 100) >= m_ReadTimeout)
+          finally
           {
-            throw new TimeoutException();
+            m_Pty.m_FdLock.ExitReadLock();
           }
         }
-        return 0;
       }
 
       public override void Write(byte[] buffer, int offset, int count)
       {
         byte[] tmp = new byte[count];
         Buffer.BlockCopy(buffer, offset, tmp, 0, count);
+        m_Pty.m_FdLock.EnterReadLock();
+        try
+        {
+          if (m_Pty.m_Disposed)
+          {
+            throw new ObjectDisposedException("PseudoTerminal");
+          }
+          WriteAll(tmp, count);
+        }
+        finally
+        {
+          m_Pty.m_FdLock.ExitReadLock();
+        }
+      }
+
+      private void WriteAll(byte[] tmp, int count)
+      {
         int done = 0;
         while (done < count)
         {
