@@ -524,8 +524,7 @@ namespace GALDELIX.DataIO
             foreach (AutoUpdatingGroup g in new[] { auto_HeaderVariables, auto_DataTableVariables, auto_TrendsVariables, auto_UserFormVariables })
             {
                 if (!g.UpdateEnabled || g.TickToNextUpdate_MS > globalTick_MS) continue;
-                // Of the trends only the ticked variables are read; the other groups read all their containers.
-                List<ASlaveVariable> vars = g.VariablesList.FindAll(v => v.CanRead && v.AutoUpdateOptions != null && (g != auto_TrendsVariables || v.AutoUpdateOptions.AutoUpdateEnabled));
+                List<ASlaveVariable> vars = g.VariablesList.FindAll(v => v.CanRead && v.AutoUpdateOptions != null && (v.AutoUpdateOptions.AutoUpdateEnabled || g == auto_HeaderVariables || g == auto_UserFormVariables));
                 if (vars.Count == 0) continue;
                 g.TickToNextUpdate_MS = globalTick_MS + g.UpdatePeriod_MS;
                 auGroups.Add(g);
