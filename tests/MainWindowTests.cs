@@ -15,6 +15,7 @@ using GALDELIX.DataIO.SlaveDevices.UFG;
 using GALDELIX.Forms;
 using VK_ZALLAZO_Ver8;
 using Xunit;
+using static Tests.FormsHelpers;
 
 namespace Tests
 {
@@ -22,28 +23,6 @@ namespace Tests
   [Collection("Forms")]
   public class MainWindowTests
   {
-    static T Field<T>(object o, string name)
-    {
-      return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-    }
-
-    static void Call(object o, string name, params object[] args)
-    {
-      o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
-    }
-
-    /// <summary>Runs the action on a new STA thread (the thread of the forms it makes) and rethrows its exception.</summary>
-    static void OnStaThread(Action action)
-    {
-      Exception error = null;
-      var t = new Thread(() => { try { action(); } catch (Exception ex) { error = ex; } });
-      t.SetApartmentState(ApartmentState.STA);
-      t.Start();
-      Assert.True(t.Join(60000), "the forms thread did not end");
-      if (error != null)
-        throw new Exception("forms thread failed", error);
-    }
-
     /// <summary>Handles the window's messages until the condition holds.</summary>
     static void PumpUntil(Func<bool> condition, string what)
     {

@@ -10,6 +10,7 @@ using SWL2;
 using SWL2.SceneStages;
 using VK_ZALLAZO_Ver8;
 using Xunit;
+using static Tests.FormsHelpers;
 
 namespace Tests
 {
@@ -17,18 +18,6 @@ namespace Tests
   [Collection("Forms")]
   public class ProgramTests
   {
-    /// <summary>Runs the action on a new STA thread (the thread of the forms it makes) and rethrows its exception.</summary>
-    static void OnStaThread(Action action)
-    {
-      Exception error = null;
-      var t = new Thread(() => { try { action(); } catch (Exception ex) { error = ex; } });
-      t.SetApartmentState(ApartmentState.STA);
-      t.Start();
-      Assert.True(t.Join(60000), "the forms thread did not end");
-      if (error != null)
-        throw new Exception("forms thread failed", error);
-    }
-
     static DataGridView SmallTable()
     {
       var dg = new DataGridView { AllowUserToAddRows = false };

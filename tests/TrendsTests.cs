@@ -8,22 +8,13 @@ using GALDELIX.DataIO;
 using GALDELIX.DataIO.SlaveDevices;
 using GALDELIX.Forms;
 using Xunit;
+using static Tests.FormsHelpers;
 
 namespace Tests
 {
   [Collection("Forms")]
   public class TrendsTests
   {
-    static T Field<T>(object o, string name)
-    {
-      return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-    }
-
-    static void Call(object o, string name, params object[] args)
-    {
-      o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
-    }
-
     [Fact]
     public void TickedVariableGetsPolledPointAndTextExportWritesIt()
     {

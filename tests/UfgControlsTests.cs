@@ -5,17 +5,13 @@ using System.Windows.Forms.DataVisualization.Charting;
 using GALDELIX.DataIO;
 using GALDELIX.DataIO.SlaveDevices.UFG;
 using Xunit;
+using static Tests.FormsHelpers;
 
 namespace Tests
 {
   [Collection("Forms")]
   public class UfgControlsTests
   {
-    static T Field<T>(object o, string name)
-    {
-      return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-    }
-
     /// <summary>The UFG control shows the flow speeds of the rays as the velocity profile, and so does its enlarged window.</summary>
     [Fact]
     public void UfgControlShowsVelocityProfileAndEnlargedWindow()

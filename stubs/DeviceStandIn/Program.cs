@@ -5,8 +5,6 @@
 // Prints one line when listening, then runs until killed or until its standard input closes
 // (not when standard input is /dev/null).
 using System;
-using System.Runtime.InteropServices;
-using System.Text;
 using System.Threading;
 
 namespace DeviceStandIn
@@ -63,31 +61,9 @@ namespace DeviceStandIn
       string where = serial ? dev.StartSerial() : "127.0.0.1:" + dev.StartTcp(port);
       Console.WriteLine("DeviceStandIn: profile {0}, unit {1}, listening on {2}", profile, prof.UnitId, where);
       Console.Out.Flush();
-      if (StdinTarget() != "/dev/null")
-      {
-        Console.In.ReadToEnd();
-        dev.Stop();
-        return 0;
-      }
-      Thread.Sleep(Timeout.Infinite);
+      SerialStandIn.StandInConsole.RunUntilInputEnds();
+      dev.Stop();
       return 0;
-    }
-
-    [DllImport("libc", SetLastError = true)]
-    private static extern int readlink(string path, byte[] buf, int size);
-
-    private static string StdinTarget()
-    {
-      try
-      {
-        byte[] b = new byte[256];
-        int n = readlink("/proc/self/fd/0", b, b.Length);
-        return n > 0 ? Encoding.UTF8.GetString(b, 0, n) : null;
-      }
-      catch (Exception)
-      {
-        return null;
-      }
     }
   }
 }

@@ -5,8 +5,6 @@
 // each command; the paper is rewritten to --out after each print. Runs until its standard input
 // ends (or until killed when standard input is /dev/null).
 using System;
-using System.Runtime.InteropServices;
-using System.Text;
 using System.Threading;
 
 namespace PrinterStandIn
@@ -48,33 +46,9 @@ namespace PrinterStandIn
         printer.Logged += s => Console.WriteLine(s);
         Console.WriteLine("PrinterStandIn: {0}{1}, port {2}", model, silent ? " (silent)" : "", printer.PortName);
         Console.Out.Flush();
-        if (StdinTarget() != "/dev/null")
-        {
-          Console.In.ReadToEnd();
-        }
-        else
-        {
-          Thread.Sleep(Timeout.Infinite);
-        }
+        SerialStandIn.StandInConsole.RunUntilInputEnds();
       }
       return 0;
-    }
-
-    [DllImport("libc", SetLastError = true)]
-    private static extern int readlink(string path, byte[] buf, int size);
-
-    private static string StdinTarget()
-    {
-      try
-      {
-        byte[] b = new byte[256];
-        int n = readlink("/proc/self/fd/0", b, b.Length);
-        return n > 0 ? Encoding.UTF8.GetString(b, 0, n) : null;
-      }
-      catch (Exception)
-      {
-        return null;
-      }
     }
   }
 }
