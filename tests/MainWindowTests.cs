@@ -11,6 +11,7 @@ using System.Windows.Forms.DataVisualization.Charting;
 using DeviceStandIn;
 using GALDELIX.DataIO;
 using GALDELIX.DataIO.SlaveDevices;
+using GALDELIX.DataIO.SlaveDevices.LVG;
 using GALDELIX.DataIO.SlaveDevices.UFG;
 using GALDELIX.Forms;
 using VK_ZALLAZO_Ver8;
@@ -165,6 +166,72 @@ namespace Tests
               int dtCol = grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Дата/время записи").Index;
               Assert.Equal(from.ToString("yyyy.MM.dd HH:mm:ss"), grid[dtCol, 0].Value);
             });
+            frm.Close();
+          }
+        });
+      }
+    }
+
+    /// <summary>The groups in the parameters tree, under the device's node.</summary>
+    static string[] TreeGroups(FormMain frm)
+    {
+      TreeView tree = Field<TreeView>(Field<UserControl_DeviceParameters>(frm, "m_ParamsControl"), "treeView1");
+      return tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Select(n => n.Text).ToArray();
+    }
+
+    [Fact]
+    public void AutomaticFirmwareVersionConnectsWithTheMapTheDeviceRuns()
+    {
+      // Unit 1 runs the older map, unit 2 the newer one, whose "Прочие параметры" the older lacks.
+      using (var standIn = new StandInDevice(Profiles.Find("LVG", "ПО 2.15.0.0"), Profiles.Find("LVG", "2015-0513").WithUnitId(2)))
+      {
+        int port = standIn.StartTcp(0);
+        OnStaThread(() =>
+        {
+          foreach (var unit in new[] { Tuple.Create(1, "ПО 2.15.0.0"), Tuple.Create(2, "2015-0513") })
+          {
+            var dev = new Device_BP20_LVG();
+            SlaveDeviceConnectionInfo conn = Connection(Device_BP20_LVG.C_DeviceName, port);
+            conn.DeviceAddress = (ushort)unit.Item1;
+            using (FormMain frm = Connect(dev, conn, SoftwareApplicationEnum.CommercialUser))
+            {
+              PumpUntil(() => TreeGroups(frm).Length != 0, "the parameters tree");
+              Assert.Equal(unit.Item2, dev.UsedMapOfParamsVersion);
+              Assert.Equal(unit.Item1 == 2, TreeGroups(frm).Contains("Прочие параметры"));
+              frm.Close();
+            }
+          }
+        });
+      }
+    }
+
+    [Fact]
+    public void DeviceOfAnotherTypeAtTheAddressIsRefused()
+    {
+      using (var standIn = new StandInDevice("PS"))
+      {
+        int port = standIn.StartTcp(0);
+        OnStaThread(() =>
+        {
+          using (FormMain frm = Connect(new Device_BP20_LVG(), Connection(Device_BP20_LVG.C_DeviceName, port), SoftwareApplicationEnum.CommercialUser))
+          {
+            string shown = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+              Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+              if (box == null)
+                return;
+              shown = box.Text + ": " + string.Join(" ", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+              box.Close();
+            };
+            timer.Start();
+            PumpUntil(() => shown != null, "the message box");
+            timer.Dispose();
+            Assert.Contains("Устройство с адресом 1 не является устройством \"" + Device_BP20_LVG.C_DeviceName + "\"", shown);
+            Assert.Empty(TreeGroups(frm));
+            Assert.Null(Field<SlaveDevice_v3>(frm, "m_Device"));
             frm.Close();
           }
         });

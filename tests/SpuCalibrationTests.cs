@@ -134,7 +134,9 @@ namespace Tests
         s.Call("AddNewCalibrationPointToTable", f, 0.1 + f / 10000);
       }
       s.Call("buttonWrite_Click", null, EventArgs.Empty);
-      s.WaitFor(() => (string)s.Ui(() => s.Get<ToolStripStatusLabel>("toolStripStatusLabel1").Text) == "Запись завершена", 15000);
+      // The click disables the button and the last group written enables it again (the status
+      // "Запись завершена" lasts only until the next read of the current values).
+      s.WaitFor(() => (bool)s.Ui(() => s.Get<Button>("buttonWrite").Enabled), 15000);
 
       // Range 3 of the meter: F, A and B groups of 32 floats each, twice, from 0x732.
       Assert.Equal(5u, s.StandIn.GetUInt32(0x3_0078));

@@ -11,6 +11,7 @@ namespace DeviceStandIn
   public sealed class Profile
   {
     private readonly List<KeyValuePair<uint, int>> m_Ranges = new List<KeyValuePair<uint, int>>();
+    private readonly List<KeyValuePair<uint, int>> m_Absent = new List<KeyValuePair<uint, int>>();
     private readonly List<KeyValuePair<uint, ushort[]>> m_Seeds = new List<KeyValuePair<uint, ushort[]>>();
 
     public string Name { get; private set; }
@@ -42,6 +43,10 @@ namespace DeviceStandIn
       {
         bank.AddRange(r.Key, r.Value);
       }
+      foreach (var r in m_Absent)
+      {
+        bank.RemoveRange(r.Key, r.Value);
+      }
       foreach (var s in m_Seeds)
       {
         bank.Write(s.Key, s.Value);
@@ -67,6 +72,13 @@ namespace DeviceStandIn
     public Profile Range(uint linAddr, int count)
     {
       m_Ranges.Add(new KeyValuePair<uint, int>(linAddr, count));
+      return this;
+    }
+
+    /// <summary>Takes registers out of a range: those the device's firmware version does not have.</summary>
+    public Profile Absent(uint linAddr, int count)
+    {
+      m_Absent.Add(new KeyValuePair<uint, int>(linAddr, count));
       return this;
     }
 

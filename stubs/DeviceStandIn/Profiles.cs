@@ -35,6 +35,23 @@ namespace DeviceStandIn
       return null;
     }
 
+    /// <summary>
+    /// The profile of that name as the firmware version fw of its device class (null: the
+    /// profile's own), or null when it has no such version.
+    /// </summary>
+    public static Profile Find(string name, string fw)
+    {
+      if (fw == null)
+      {
+        return Find(name);
+      }
+      if (string.Equals(name, "GFG_VRG", StringComparison.OrdinalIgnoreCase))
+      {
+        return GfgVrg(fw);
+      }
+      return string.Equals(name, "LVG", StringComparison.OrdinalIgnoreCase) ? Lvg(fw) : null;
+    }
+
     public static Profile Get(string name)
     {
       Profile p = Find(name);
@@ -114,10 +131,17 @@ namespace DeviceStandIn
         .Floats(0x3_3002, 0.698f, 0.6f, 0.2f, 96.5f, 2f, 0.5f, 0.05f, 0.05f, 0.01f, 0.01f, 0f, 0f, 0f, 0f, 0f, 0f, 0.01f, 0f, 0f, 0f, 0.03f, 0.03f);
     }
 
-    /// <summary>Device_GFG_VRG and Device_GFG_VRG_2CH, map "4.3.6.4".</summary>
-    private static Profile GfgVrg()
+    /// <summary>
+    /// Device_GFG_VRG and Device_GFG_VRG_2CH, map "4.3.6.4" or "5.8.4.W" (the identity text
+    /// follows it; the class builds the same registers for both).
+    /// </summary>
+    private static Profile GfgVrg(string fw = "4.3.6.4")
     {
-      return new Profile("GFG_VRG", "GFG volume computer (Device_GFG_VRG, _2CH)", 1, Profile.TaggedIdentity(0x14, 0x20, 240519, "GFG v.4.3.6.4"))
+      if (fw != "4.3.6.4" && fw != "5.8.4.W")
+      {
+        return null;
+      }
+      return new Profile("GFG_VRG", "GFG volume computer (Device_GFG_VRG, _2CH; --fw 4.3.6.4 | 5.8.4.W)", 1, Profile.TaggedIdentity(0x14, 0x20, 240519, "GFG v." + fw))
         .Range(0x4_5000, 0x1C)
         .Floats(0x4_5000, 42.7f, 15.2f, 0.45f, 1250.5f, 9.6f, 0.35f, 0.99f, 0.002f, 0.015f, 0.3f)
         .UInt32s(0x4_5014, 0, 0, 86400, 0)
@@ -156,17 +180,28 @@ namespace DeviceStandIn
     {
       return Bp20("BP20_GFG", "GFG gas meter on BP-20 (Device_BP20_GFG)", 2, 1, 0)
         .Floats(0x4_0000, 42.7f, 15.2f, 0.45f, 1250.5f, 1.2f, 9.6f, 0.35f, 0.99f, 0.002f, 1f, 0.3f, 1f, 100f)
-        .UInt32s(0x4_001A, 0, 0);
+        .UInt32s(0x4_001A, 0, 0)
+        .ClockSpiGr(0x4_001E);
     }
 
-    /// <summary>Device_BP20_LVG, map "2015-0513" (the newest: all its registers are there).</summary>
-    private static Profile Lvg()
+    /// <summary>
+    /// Device_BP20_LVG, map "2015-0513" (identity 20.15, all its registers) or "ПО 2.15.0.0"
+    /// (identity 2.15, without the other parameters at 0x4_008B that 2015-0513 added).
+    /// </summary>
+    private static Profile Lvg(string fw = "2015-0513")
     {
-      return Bp20("LVG", "LVG level meter on BP-20 (Device_BP20_LVG)", 4, 2, 15)
+      bool v215 = fw == "ПО 2.15.0.0";
+      if (!v215 && fw != "2015-0513")
+      {
+        return null;
+      }
+      Profile p = Bp20("LVG", "LVG level meter on BP-20 (Device_BP20_LVG; --fw 2015-0513 | \"ПО 2.15.0.0\")", 4, (byte)(v215 ? 2 : 20), 15)
         .UInt32s(0x4_0000, 3000, 1520)
         .Floats(0x4_0004, 50.7f, 12.5f, 6.8f, 12.1f, 14.5f)
         .UInt32s(0x4_000E, 1)
-        .Floats(0x4_0010, 14.2f);
+        .Floats(0x4_0010, 14.2f)
+        .ClockSpiGr(0x4_0030);
+      return v215 ? p.Absent(0x4_008B, 4) : p;
     }
 
     /// <summary>Device_BP20_PS, map "2.45" (device code 5).</summary>
@@ -174,7 +209,8 @@ namespace DeviceStandIn
     {
       return Bp20("PS", "PS pressure sensor on BP-20 (Device_BP20_PS)", 5, 2, 45)
         .Floats(0x4_0000, 0.452f, 14.8f)
-        .UInt32s(0x4_0004, 0, 86400, 0);
+        .ClockSpiGr(0x4_0004)
+        .UInt32s(0x4_000A, 86400, 0);
     }
 
     /// <summary>Device_RS2M_VRG, map "РС2М 1.0"; the tag of its identity block is not known (the class does not check it).</summary>

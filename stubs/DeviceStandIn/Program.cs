@@ -1,7 +1,8 @@
 // Stand-in: command line of the metering-device stand-in.
 //   DeviceStandIn.exe --profile TFG2 --tcp 5020 [--silent]
 //   DeviceStandIn.exe --profile TFG2 --serial [--silent]   (a pseudo-terminal: run the program with the preload library of stubs/serial)
-//   --unit N puts the device on another unit id than its profile's.
+//   --unit N puts the device on another unit id than its profile's; --fw VERSION starts it as another
+//   firmware version of its device class (GFG_VRG, LVG: see --help).
 // Prints one line when listening, then runs until killed or until its standard input closes
 // (not when standard input is /dev/null).
 using System;
@@ -18,6 +19,7 @@ namespace DeviceStandIn
       bool silent = false;
       bool serial = false;
       int unit = -1;
+      string fw = null;
       for (int i = 0; i < args.Length; i++)
       {
         if (args[i] == "--profile" && i + 1 < args.Length)
@@ -36,6 +38,10 @@ namespace DeviceStandIn
         {
           i++;
         }
+        else if (args[i] == "--fw" && i + 1 < args.Length)
+        {
+          fw = args[++i];
+        }
         else if (args[i] == "--silent")
         {
           silent = true;
@@ -46,9 +52,9 @@ namespace DeviceStandIn
           break;
         }
       }
-      if (profile == null || (port < 0) == !serial || Profiles.Find(profile) == null)
+      if (profile == null || (port < 0) == !serial || Profiles.Find(profile, fw) == null)
       {
-        Console.Error.WriteLine("usage: DeviceStandIn.exe --profile NAME (--tcp PORT | --serial) [--unit N] [--silent]");
+        Console.Error.WriteLine("usage: DeviceStandIn.exe --profile NAME (--tcp PORT | --serial) [--unit N] [--fw VERSION] [--silent]");
         Console.Error.WriteLine("  a Modbus RTU stand-in device on 127.0.0.1:PORT (0 = a free port). Profiles:");
         foreach (Profile p in Profiles.All)
         {
@@ -56,7 +62,7 @@ namespace DeviceStandIn
         }
         return 2;
       }
-      Profile prof = unit < 0 ? Profiles.Find(profile) : Profiles.Find(profile).WithUnitId((byte)unit);
+      Profile prof = unit < 0 ? Profiles.Find(profile, fw) : Profiles.Find(profile, fw).WithUnitId((byte)unit);
       StandInDevice dev = new StandInDevice(prof) { Silent = silent };
       string where = serial ? dev.StartSerial() : "127.0.0.1:" + dev.StartTcp(port);
       Console.WriteLine("DeviceStandIn: profile {0}, unit {1}, listening on {2}", profile, prof.UnitId, where);

@@ -41,7 +41,7 @@ namespace PrinterStandIn
         Console.Error.WriteLine("  a stand-in serial printer on a pseudo-terminal. NAME: " + string.Join(", ", StandInPrinter.Models));
         return 2;
       }
-      using (StandInPrinter printer = new StandInPrinter(model) { Silent = silent, ImagePath = output })
+      using (StandInPrinter printer = new StandInPrinter(model, silent) { ImagePath = output })
       {
         printer.Logged += s => Console.WriteLine(s);
         Console.WriteLine("PrinterStandIn: {0}{1}, port {2}", model, silent ? " (silent)" : "", printer.PortName);

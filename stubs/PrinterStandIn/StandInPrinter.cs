@@ -14,8 +14,9 @@
 //                               buffer and feed n dots, 10 04 14 status (6 bytes, not busy).
 // A line buffer that is full prints by itself, advancing the paper by its height. The paper is
 // rebuilt as rows of dots (Paper), written as a PNG to ImagePath after each quiet spell following
-// printing. CTS is held high while the printer runs. Silent: answers no query (an absent or dead
-// printer). Every command is logged (Log).
+// printing. CTS, DSR and CD are held high while the printer runs. Silent: nothing connected (an
+// absent printer): the lines are low and the bytes sent are lost (no answer, no paper). Every
+// command is logged (Log).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -49,21 +50,22 @@ namespace PrinterStandIn
     public string Model { get; private set; }
     public int DotsPerLine { get; private set; }
     public string PortName { get { return m_Pty.PortName; } }
-    /// <summary>No answer to any query.</summary>
-    public volatile bool Silent;
+    /// <summary>Nothing connected: modem lines low, no answer, no paper.</summary>
+    public readonly bool Silent;
     /// <summary>Where the rebuilt paper is written as PNG (null: not written).</summary>
     public string ImagePath;
     /// <summary>Commands received, in order, as hex (a raster row or image as its size).</summary>
     public readonly List<string> Log = new List<string>();
     public event Action<string> Logged;
 
-    public StandInPrinter(string model)
+    public StandInPrinter(string model, bool silent = false)
     {
       if (Array.IndexOf(Models, model) < 0)
       {
         throw new ArgumentException("unknown printer model: " + model);
       }
       Model = model;
+      Silent = silent;
       DotsPerLine = model == FTP639MCL ? 576 : 832;
       m_LineBuf = new bool[24][];
       for (int i = 0; i < m_LineBuf.Length; i++)
@@ -72,8 +74,8 @@ namespace PrinterStandIn
       }
       m_Pty = new PseudoTerminal();
       m_Pty.Master.ReadTimeout = 100;
-      // The printer is on and can take data.
-      m_Pty.SetModemLines(true, true, true);
+      // The printer is on and can take data (or absent: all low).
+      m_Pty.SetModemLines(!silent, !silent, !silent);
       m_Thread = new Thread(Run) { IsBackground = true, Name = "StandInPrinter " + m_Pty.PortName };
       m_Thread.Start();
     }
@@ -131,6 +133,11 @@ namespace PrinterStandIn
       {
         while (!m_Stop)
         {
+          if (Silent)
+          {
+            Note(Hex(Next()) + " (silent)");
+            continue;
+          }
           switch (Model)
           {
             case FTP639MCL: ServeFtp639(); break;
@@ -450,11 +457,6 @@ namespace PrinterStandIn
 
     private void Answer(string cmd, params byte[] answer)
     {
-      if (Silent)
-      {
-        Note(cmd + " (silent)");
-        return;
-      }
       m_Pty.Master.Write(answer, 0, answer.Length);
       Note(cmd + " -> " + Hex(answer));
     }

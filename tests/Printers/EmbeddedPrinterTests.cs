@@ -65,14 +65,16 @@ namespace Tests.Printers
     }
 
     [Theory]
-    [InlineData(StandInPrinter.FTP639MCL, "Принтер не обнаружен")]
-    [InlineData(StandInPrinter.CustomPlus4, "Не удалось инициализировать принтер")]
-    public void PrinterNotAnsweringVersionQuery_InitializeGivesDriverError(string prnName, string error)
+    [InlineData(StandInPrinter.FTP639MCL)]
+    [InlineData(StandInPrinter.CP405MRS)]
+    [InlineData(StandInPrinter.CP405MRS_LS)]
+    [InlineData(StandInPrinter.CustomPlus4)]
+    public void AbsentPrinter_InitializeGivesDriverError(string prnName)
     {
-      using (StandInPrinter printer = new StandInPrinter(prnName) { Silent = true })
+      using (StandInPrinter printer = new StandInPrinter(prnName, silent: true))
       {
         AEmbeddedPrinter drv = AEmbeddedPrinter.S_GetPrinterInstanceByName(prnName, null);
-        Assert.Equal(error, drv.Initialize(printer.PortName));
+        Assert.Equal("Не удалось установить связь с принтером", drv.Initialize(printer.PortName));
         Assert.Empty(printer.Paper);
       }
     }

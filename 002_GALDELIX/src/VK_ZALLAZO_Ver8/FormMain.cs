@@ -185,7 +185,8 @@ namespace VK_ZALLAZO_Ver8
 
         /// <summary>
         /// Starts the scheduler on the device's connection and remembers it as the last one. The
-        /// device appears in the controls when the scheduler reports it added.
+        /// device appears in the controls when the scheduler reports it added; an entry whose
+        /// firmware version is "Автоматически" first has the device's map detected.
         /// </summary>
         void ConnectDevice(SlaveDevice_v3 dev, SlaveDeviceConnectionInfo connInfo)
         {
@@ -193,10 +194,52 @@ namespace VK_ZALLAZO_Ver8
             dev.SetIOChannelType(connInfo.ChannelType);
             connInfo.LastConnectedDateTime = DateTime.Now;
             m_Settings.LastUfgDeviceConnectionInfo2 = connInfo;
-            m_Sheduler.AddSlaveDevice_Begin(dev);
+            if (connInfo.DeviceFWVersion == null && (dev.MyFeaturesFlags & FeaturesFlagsEnum.AutoIdentificateFWVer) != 0)
+                StartMapAutodetect(dev);
+            else
+                m_Sheduler.AddSlaveDevice_Begin(dev);
             m_Sheduler.StartSheduler(connInfo);
             toolStripMenuItem_Disconnect.Enabled = true;
             toolStripStatusLabel_Channel.Text = connInfo.DeviceName + ": " + connInfo.ConnectionStr;
+        }
+
+        /// <summary>
+        /// Asks the device what it is and which map it runs before the scheduler polls it (the
+        /// task's side effect on the map stays off the scheduler's thread); the device is added with
+        /// the map detected, or with the class's default map when nothing tells the versions apart.
+        /// </summary>
+        void StartMapAutodetect(SlaveDevice_v3 dev)
+        {
+            string defaultVer = dev.UsedMapOfParamsVersion;
+            HPTask_AutodetectMapOfParamsVariant task = null;
+            task = new HPTask_AutodetectMapOfParamsVariant(dev, null,
+                (s, a) => RunOnUIThread(() => MapAutodetectDone(dev, task, defaultVer, a.TrResult)), null);
+            m_Sheduler.AddHighPriorityTask_NonCopy(task);
+        }
+
+        /// <summary>
+        /// A task that ended without the device (another device's identity, no answer) leaves the
+        /// program disconnected, with the reason in a message box.
+        /// </summary>
+        void MapAutodetectDone(SlaveDevice_v3 dev, HPTask_AutodetectMapOfParamsVariant task, string defaultVer, TransactionResult trResult)
+        {
+            if (!ReferenceEquals(dev, m_Device))
+                return;
+            string ver = task.ParamsMapVersionDetected;
+            if (ver == null && trResult != TransactionResult.Done)
+            {
+                string msg = trResult == TransactionResult.ProtocolException ?
+                    string.Format("Устройство с адресом {0} не является устройством \"{1}\"", dev.Address, dev.DeviceName) :
+                    string.Format("Устройство \"{0}\" с адресом {1} не отвечает", dev.DeviceName, dev.Address);
+                DisconnectDevice();
+                if (m_AutoRunParams != null)
+                    AutoRun_Fail(msg);
+                else
+                    MessageBox.Show(this, msg, "Внимание!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            dev.SetMapOfParamsVersionToUse(ver ?? defaultVer, dev.Applicable);
+            m_Sheduler.AddSlaveDevice_Begin(dev);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace VK_ZALLAZO_Ver8
 {
     /// <summary>
     /// Добавить или изменить подключение: device type (from the supported list, of the chosen
-    /// family), channel (serial RS232/RS422 with port settings, or TCP in the local network with
+    /// family), its firmware version ("Автоматически": detected on connecting), channel (serial RS232/RS422 with port settings, or TCP in the local network with
     /// address and port) and unit address. On OK M_ResultUfgDeviceConnectionInfo holds the result;
     /// an edit keeps the other fields of the edited entry.
     /// </summary>
@@ -21,8 +21,11 @@ namespace VK_ZALLAZO_Ver8
         private readonly SlaveDeviceConnectionInfo m_EditedInfo;
         private readonly JalvoZaSettings m_MainFormSettingsRef;
         private readonly UniversalMasterDevice m_PacketShedulerRef;
+        private readonly SortedList<string, Type> m_SupportedSlaveDevices;
+        private const string C_AutoFWVersion = "Автоматически";
 
         private readonly ComboBox comboBox_Device = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
+        private readonly ComboBox comboBox_FWVersion = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
         private readonly ComboBox comboBox_Channel = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
         private readonly ComboBox comboBox_Port = new ComboBox { Width = 260 };
         private readonly ComboBox comboBox_BaudRate = new ComboBox { Width = 260 };
@@ -44,6 +47,7 @@ namespace VK_ZALLAZO_Ver8
             m_EditedInfo = isEdit ? selectedInfo : null;
             m_MainFormSettingsRef = mySettings;
             m_PacketShedulerRef = packetSheduler;
+            m_SupportedSlaveDevices = supportedSlaveDevices;
             Text = isEdit ? "Изменить подключение" : "Новое подключение";
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
@@ -69,6 +73,7 @@ namespace VK_ZALLAZO_Ver8
             comboBox_IPAddress.Text = "127.0.0.1";
 
             AddLine("Тип устройства", comboBox_Device, null);
+            AddLine("Версия ПО", comboBox_FWVersion, null);
             AddLine("Канал связи", comboBox_Channel, null);
             AddLine("Последовательный порт", comboBox_Port, m_SerialControls);
             AddLine("Скорость, бод", comboBox_BaudRate, m_SerialControls);
@@ -90,6 +95,7 @@ namespace VK_ZALLAZO_Ver8
             ClientSize = new Size(420, m_NextTop + 50);
 
             comboBox_Channel.SelectedIndexChanged += (s, e) => ShowChannelControls();
+            comboBox_Device.SelectedIndexChanged += (s, e) => LoadFWVersions(null);
             LoadConnectionInfo(selectedInfo);
         }
 
@@ -142,6 +148,19 @@ namespace VK_ZALLAZO_Ver8
                 comboBox_Device.SelectedIndex = 0;
             comboBox_Channel.SelectedIndex = chIndex;
             ShowChannelControls();
+            LoadFWVersions(info == null ? null : info.DeviceFWVersion);
+        }
+
+        /// <summary>"Автоматически" and the versions the chosen device type lists; selVersion is selected when listed.</summary>
+        private void LoadFWVersions(string selVersion)
+        {
+            comboBox_FWVersion.Items.Clear();
+            comboBox_FWVersion.Items.Add(C_AutoFWVersion);
+            SlaveDevice_v3 dev = SlaveDevice_v3.S_CreateSlaveDeviceByName(m_SupportedSlaveDevices, (string)comboBox_Device.SelectedItem);
+            string[] versions = dev == null ? null : dev.GetSupportedFWVersions();
+            if (versions != null)
+                comboBox_FWVersion.Items.AddRange(versions);
+            comboBox_FWVersion.SelectedIndex = selVersion == null ? 0 : Math.Max(0, comboBox_FWVersion.Items.IndexOf(selVersion));
         }
 
         private void ShowChannelControls()
@@ -206,12 +225,12 @@ namespace VK_ZALLAZO_Ver8
                 if (m_EditedInfo.DeviceName == devName)
                 {
                     res.DeviceSerialNumber = m_EditedInfo.DeviceSerialNumber;
-                    res.DeviceFWVersion = m_EditedInfo.DeviceFWVersion;
                     res.DeviceSpecificSettings = m_EditedInfo.DeviceSpecificSettings;
                     res.DeviceImage64 = m_EditedInfo.DeviceImage64;
                 }
             }
             res.DeviceName = devName;
+            res.DeviceFWVersion = comboBox_FWVersion.SelectedIndex > 0 ? (string)comboBox_FWVersion.SelectedItem : null;
             res.ChannelType = chType;
             res.ConnectionStr = connStr;
             res.DeviceAddress = (ushort)numericUpDown_Address.Value;

@@ -397,13 +397,14 @@ namespace GALDELIX.DataIO
             return true;
         }
 
-        /// <summary>Takes the saved connection settings: unit address, timings and the map of parameters.</summary>
+        /// <summary>Takes the saved connection settings: unit address, timings and the map of parameters (the entry's firmware version when the class has it).</summary>
         internal virtual void LoadConnectionInfo(SlaveDeviceConnectionInfo connInfo, SoftwareApplicationEnum swApp)
         {
             if (connInfo.DeviceAddress.HasValue) Address = connInfo.DeviceAddress.Value;
             SlaveIOTimings timings = connInfo.BaseSpecificSettings == null ? null : ObjectSerializator.DeserializeFromBytes(connInfo.BaseSpecificSettings) as SlaveIOTimings;
             if (timings != null) IOTimings = timings;
-            SetMapOfParamsVersionToUse(UsedMapOfParamsVersion, swApp);
+            if (!SetMapOfParamsVersionToUse(connInfo.DeviceFWVersion, swApp))
+                SetMapOfParamsVersionToUse(UsedMapOfParamsVersion, swApp);
         }
 
         /// <summary>All variables of the map by linear address</summary>

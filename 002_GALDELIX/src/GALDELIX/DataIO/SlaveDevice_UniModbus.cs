@@ -142,6 +142,7 @@ namespace GALDELIX.DataIO
         internal bool MakeADU_ReportSlaveId(long globalTick_MS, byte[] buf, ref int aduSize, ref int maxWaitAnswer_MS, ref int firstAnswerBlockSize)
         {
             aduSize = FinishADU(buf, BeginADU(buf, 0x11));
+            maxWaitAnswer_MS = IOTimings.MaxWaitAnswer_MS;
             firstAnswerBlockSize = m_PDUOffset + 2;
             return true;
         }

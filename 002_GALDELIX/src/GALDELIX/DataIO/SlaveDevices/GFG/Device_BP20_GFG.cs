@@ -149,6 +149,8 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
             // Only one firmware version is listed, and index 0 selects it.
             this.mp_SupportedFWVersions = new System.Collections.Generic.KeyValuePair<string, int>[1] { new KeyValuePair<string, int>("1.0", 100) };
             this.m_UsedFWverIndex = 0;
+            // The device type a GFG reports in its identity block.
+            this.m_MyIdentityDeviceCode = 2;
         }
 
         KeyValuePair<ArchiveTypeEnum, string>[] IHasArchivesAndReports.SupportedArchives { get { return GALDELIX.DataIO.SlaveDevices.BP20Uni.Device_BP20Uni.S_SupportedArchives; } }

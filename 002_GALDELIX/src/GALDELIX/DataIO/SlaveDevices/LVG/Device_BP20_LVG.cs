@@ -28,6 +28,8 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
             // used by default. Ids are compared numerically, as in the 150513 check below.
             mp_SupportedFWVersions = new KeyValuePair<string, int>[] { new KeyValuePair<string, int>("ПО 2.15.0.0", 215), new KeyValuePair<string, int>("2015-0513", 150513) };
             m_UsedFWverIndex = 0;
+            // The device type an LVG reports in its identity block.
+            m_MyIdentityDeviceCode = 4;
         }
 
         protected override void LoadVersion_2015(int verID, SoftwareApplicationEnum swApp)
