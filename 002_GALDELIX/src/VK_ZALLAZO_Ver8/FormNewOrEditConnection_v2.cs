@@ -10,8 +10,9 @@ namespace VK_ZALLAZO_Ver8
 {
     /// <summary>
     /// Добавить или изменить подключение: device type (from the supported list, of the chosen
-    /// family), its firmware version ("Автоматически": detected on connecting), channel (serial RS232/RS422 with port settings, or TCP in the local network with
-    /// address and port) and unit address. On OK M_ResultUfgDeviceConnectionInfo holds the result;
+    /// family), its firmware version ("Автоматически": detected on connecting), channel (serial
+    /// RS232/RS422 with port settings, or TCP in the local network with address and port) and unit
+    /// address. On OK M_ResultUfgDeviceConnectionInfo holds the result;
     /// an edit keeps the other fields of the edited entry.
     /// </summary>
     internal class FormNewOrEditConnection_v2 : Form
@@ -95,8 +96,8 @@ namespace VK_ZALLAZO_Ver8
             ClientSize = new Size(420, m_NextTop + 50);
 
             comboBox_Channel.SelectedIndexChanged += (s, e) => ShowChannelControls();
-            comboBox_Device.SelectedIndexChanged += (s, e) => LoadFWVersions(null);
             LoadConnectionInfo(selectedInfo);
+            comboBox_Device.SelectedIndexChanged += (s, e) => LoadFWVersions(null);
         }
 
         private void AddLine(string caption, Control ctrl, List<Control> group)
