@@ -91,7 +91,10 @@ namespace Tests
     {
       if (Form != null)
       {
-        // As the host closing: FormClosing stops the scheduler and the remote control server.
+        // As the host closing: FormClosing stops the scheduler and the remote control server
+        // (ExitThread alone raises no FormClosing, and a scheduler left running would reopen its
+        // port name once a later stand-in gets it).
+        Call("SPUCalibrateForm_FormClosing", Form, new FormClosingEventArgs(CloseReason.ApplicationExitCall, false));
         Form.BeginInvoke(new Action(Application.ExitThread));
         m_UiThread.Join(20000);
       }

@@ -275,6 +275,9 @@ namespace Tests
         }
         finally
         {
+          // As the host closing (see CalibrationFormSession.Dispose): the form's scheduler stops.
+          form.Invoke(new Action(() => typeof(FormCheckingDevice).GetMethod("FormCheckingDevice_FormClosing", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(form, new object[] { form, new FormClosingEventArgs(CloseReason.ApplicationExitCall, false) })));
           form.BeginInvoke(new Action(Application.ExitThread));
           ui.Join(20000);
           File.Delete(dbFile);
