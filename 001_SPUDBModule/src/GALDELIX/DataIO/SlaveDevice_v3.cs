@@ -99,9 +99,9 @@ namespace GALDELIX.DataIO
                 // Starting from the current state means any result not listed in the switch leaves
                 // the state unchanged.
                 SlaveDeviceState newDevState = mv_DeviceState;
-                // The switch reads the m_LastTrResult field, not the lastTrResult argument, so the
-                // state follows whatever result was last stored in that field.
-                switch (m_LastTrResult)
+                // The switch reads the lastTrResult argument, so the state follows the result
+                // of the transaction just reported.
+                switch (lastTrResult)
                 {
                     case TransactionResult.Done:
                         newDevState = SlaveDeviceState.Ready_AllOK;
