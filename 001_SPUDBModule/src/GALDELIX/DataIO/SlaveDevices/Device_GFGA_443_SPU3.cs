@@ -688,10 +688,10 @@ namespace GALDELIX.DataIO.SlaveDevices
                         break;
 
                     case 1: // Изменение пользовательских сигналов упраления
-                        // Only bits inside 0x007F007F survive from the read state, then the
-                        // charging bits are set or cleared. Example: state 0x00FF20FF with
-                        // charging on gives 0x207F207F.
-                        m_CurFlagsStateNext = (m_CurFlagsState & 0x7F007F) & (~(m_newStateFlagsMask)) | m_newStateFlags; // только часть флагов
+                        // All bits of the read state survive except the charging bits, which
+                        // are set or cleared. Example: state 0x00FF00FF with charging on
+                        // gives 0x20FF20FF.
+                        m_CurFlagsStateNext = (m_CurFlagsState & (~(m_newStateFlagsMask))) | m_newStateFlags; // только часть флагов
                         expectedAnswerSize = srcSlave_Modbus.MakeADU_WriteVariable_x10(m_CurFlagsStateNext, this.m_SetPowerState,
                             sndBuf, ref _MaxWaitAnswer_MS, ref _FirstAnswerBlockSize);
                         noFreeSpace = expectedAnswerSize == 0;
