@@ -125,8 +125,8 @@ namespace GALDELIX.DataIO {
 
 		public override bool CheckMinMaxDiap(string fValue)
 		{
-			// Returns true when the text is out of range or unparseable; false means it passes,
-			// and with no limits set it passes without parsing.
+			// Returns true when the text lies within the limits; with no limits set, or when the
+			// text does not parse, it passes without a check.
 			bool minmaxErr = true;
 			if (!string.IsNullOrEmpty(MinimumValueStr) || !string.IsNullOrEmpty(MaximumValueStr)) {
 				object val_Orig = null;
@@ -144,7 +144,7 @@ namespace GALDELIX.DataIO {
 						if (!MaxLessThanMin && !string.IsNullOrEmpty(MaximumValueStr) && TryLoadFormattedValueAndWriteToBuf(MaximumValueStr, null, 0, out max) && max != null) {
 							MaxLessThanMin = (DateTime)val_Orig > (DateTime)max;
 						}
-						minmaxErr = MaxLessThanMin;
+						minmaxErr = !MaxLessThanMin;
 					}
 				}
 			}
