@@ -115,8 +115,7 @@ namespace GALDELIX.DataIO
         }
         lock (this.m_SharedHighPriorityTaskList) System.Threading.Monitor.Pulse(this.m_SharedHighPriorityTaskList);
         // The device is detached at once; the worker removes it from its own list later, when it
-        // processes the queued command.
-        slaveDevice.ID = -1;
+        // processes the queued command, and then clears its ID.
         slaveDevice.m_PacketShedulerRef = null;
       }
     }//RemoveSlaveDevice
@@ -392,12 +391,15 @@ namespace GALDELIX.DataIO
                           } else {
                             // The index only advances when nothing was removed, so every copy of a
                             // matching ID is taken out of the list.
+                            SlaveDevice_v3 removedDevice = null;
                             for (int j = 0; j < localSlaveDevicesList.Count; ) {
                               if (localSlaveDevicesList[j].ID == commandToRemoveDevice.Item2) {
+                                removedDevice = localSlaveDevicesList[j];
                                 localSlaveDevicesList[j].UpdateDeviceStateBy_IOChannel(IOChannelState.Undefined);
                                 localSlaveDevicesList.RemoveAt(j);
                               } else j++;
                             }
+                            if (removedDevice != null) removedDevice.ID = -1;
                           }
                           this.M_SlaveDeviceQuantity = localSlaveDevicesList.Count;
                           exit_DoWork_loop = true;
@@ -438,6 +440,8 @@ namespace GALDELIX.DataIO
         } catch (Exception ex) {
           errMsg += ex.Message;
           errMsg += "\r\n";
+          this.Report_IOChannelStateChanged(this.hpet_watcher_global.ElapsedMilliseconds, IOChannelState.IOError, errMsg, cannalType);
+          MakeSleep_Fine10ms(this.mv_TryReconnectPeriod_MS);
         } finally {
           // The channel is only closed when stopping; otherwise it is kept so the next outer pass
           // can call TryRestoreIOChannel on the same object.
@@ -467,7 +471,7 @@ namespace GALDELIX.DataIO
           {
             localDataForBGworker.AddRange(this.m_SharedIOStateEventsList);
             this.m_SharedIOStateEventsList.Clear();
-          }else if (mv_EventsSendersDoWork && localDataForBGworker.Count == 0 && System.Threading.Monitor.Wait(this.m_SharedIOStateEventsList, 15000))
+          }else if (mv_EventsSendersDoWork && System.Threading.Monitor.Wait(this.m_SharedIOStateEventsList, 15000))
           {//else wait for another command using Montor.Wait() - none busy wait
             lock (this.m_SharedIOStateEventsList) {
               if (this.m_SharedIOStateEventsList.Count != 0) {
@@ -479,7 +483,7 @@ namespace GALDELIX.DataIO
         }
         if (localDataForBGworker.Count != 0){
           // Events with no subscriber for their type stay in the local list and are delivered
-          // later, once someone subscribes.
+          // later, once someone subscribes; only the newest of them are kept.
           for (int i = 0; mv_EventsSendersDoWork && i < localDataForBGworker.Count; )
             if (localDataForBGworker[i] is DataSendedOrReceivedEventArgs && this.DataSendedOrReceived_THR1 != null) {
               this.DataSendedOrReceived_THR1(this, (DataSendedOrReceivedEventArgs)localDataForBGworker[i]);
@@ -488,6 +492,7 @@ namespace GALDELIX.DataIO
               this.IOChannelStateChanged_THR1(this, (IOChannelStateChangedEventArgs)localDataForBGworker[i]);
               localDataForBGworker.RemoveAt(i);
             } else i++;
+          if (localDataForBGworker.Count > C_MAX_EVENTS_IN_BUFS) localDataForBGworker.RemoveRange(0, localDataForBGworker.Count - C_MAX_EVENTS_IN_BUFS);
         }
       } while (mv_EventsSendersDoWork);
     }//IOReporterThreadImpl
@@ -500,7 +505,7 @@ namespace GALDELIX.DataIO
           if (this.m_SharedTrDoneEventsList.Count != 0) {
             localDataForBGworker.AddRange(this.m_SharedTrDoneEventsList);
             this.m_SharedTrDoneEventsList.Clear();
-          } else if (mv_EventsSendersDoWork && localDataForBGworker.Count == 0 && System.Threading.Monitor.Wait(this.m_SharedTrDoneEventsList, 15000)) {//else wait for another command using Montor.Wait() - none busy wait
+          } else if (mv_EventsSendersDoWork && System.Threading.Monitor.Wait(this.m_SharedTrDoneEventsList, 15000)) {//else wait for another command using Montor.Wait() - none busy wait
             lock (this.m_SharedTrDoneEventsList) {
               if (this.m_SharedTrDoneEventsList.Count != 0) {
                 localDataForBGworker.AddRange(this.m_SharedTrDoneEventsList);
@@ -516,6 +521,7 @@ namespace GALDELIX.DataIO
             localDataForBGworker.RemoveAt(i);
           }
           else i++;
+          if (localDataForBGworker.Count > C_MAX_EVENTS_IN_BUFS) localDataForBGworker.RemoveRange(0, localDataForBGworker.Count - C_MAX_EVENTS_IN_BUFS);
         }
       } while (mv_EventsSendersDoWork);
     }//TransactionReporterThreadImpl
