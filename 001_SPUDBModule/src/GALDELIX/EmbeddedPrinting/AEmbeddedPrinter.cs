@@ -335,6 +335,8 @@ namespace GALDELIX.EmbeddedPrinting
                             skipReadCnt = 0;
                             if (btr > (m_RcvBuffer.Length - rcv))
                                 btr = m_RcvBuffer.Length - rcv;
+                            if (btr == 0)
+                                break;
 
                             rcvCurrBytesToRead = m_SerialPort.Read(m_RcvBuffer, rcv, btr);
 
