@@ -33,9 +33,9 @@ namespace GALDELIX.EmbeddedPrinting
                 case 4800: speed = 2; break;
                 case 19200: speed = 4; break;
                 case 38400: speed = 5; break;
-                // The case value is 57200, so a requested 57600 falls through to the fallback
-                // index 3.
-                case 57200: speed = 6; break;
+                // The case value is 57600, so a requested 57600 maps to
+                // index 6.
+                case 57600: speed = 6; break;
                 case 115200: speed = 7; break;
             }
             string result;
@@ -139,6 +139,10 @@ namespace GALDELIX.EmbeddedPrinting
                             if (readBytesCnt > this.m_RcvBuffer.Length - rcvOffset)
                             {
                                 readBytesCnt = this.m_RcvBuffer.Length - rcvOffset;
+                            }
+                            if (readBytesCnt == 0)
+                            {
+                                break;
                             }
                             sendBlockLen = this.m_SerialPort.Read(this.m_RcvBuffer, rcvOffset, readBytesCnt);
                             rcvOffset += sendBlockLen;
