@@ -159,6 +159,7 @@ namespace GALDELIX.EmbeddedPrinting
                 this.m_SndBuffer[0] = 0x1B;
                 this.m_SndBuffer[1] = 0x4A;
                 this.m_SndBuffer[2] = 0;
+                result = this.RunCommand_MySndBuffer(3, false, 200, out readLen);
             }
             // Returns only after the busy bits clear, so a caller can feed or query right after
             // printing.
@@ -260,6 +261,7 @@ namespace GALDELIX.EmbeddedPrinting
                 this.m_SndBuffer[0] = 0x1B;
                 this.m_SndBuffer[1] = 0x4A;
                 this.m_SndBuffer[2] = 0;
+                result = this.RunCommand_MySndBuffer(3, false, 200, out readLen);
             }
             for (bool waitingHasFinished = false; !waitingHasFinished && String.IsNullOrEmpty(result); waitingHasFinished = !this.PrinterIsBusy(out result))
             {
