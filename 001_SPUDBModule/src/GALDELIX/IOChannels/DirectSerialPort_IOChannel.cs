@@ -180,6 +180,7 @@ namespace GALDELIX.IOChannels
                 // On success the port is configured but not opened.
                 sp.ReadTimeout = 300;
                 cpmdLineSerialport = new DirectSerialPort_IOChannel(sp, isRS232);
+                cpmdLineSerialport.m_RemoteEndPoint = connStr;
             }
             else
             {
@@ -197,8 +198,8 @@ namespace GALDELIX.IOChannels
             m_SerialPort = new SerialPort();
 
             bool isRS232;
-            // On a parse failure errorOpen stays null and the port is dropped, so a null return
-            // does not always mean the port is open.
+            // On a parse failure an error message is returned and the port is dropped, so a null
+            // return means the port is open.
             if (SerialPortSettingsSerializator.TryDeserializeAndApplySettings(_connStr, m_SerialPort, out isRS232))
             {
                 m_RemoteEndPoint = _connStr;
@@ -226,6 +227,8 @@ namespace GALDELIX.IOChannels
             }
             else
             {
+                errorOpen = "Неверная строка параметров канала";
+                m_ConnectionState = ConnectionStateEnum.NotConnected;
                 m_SerialPort.Dispose();
                 m_SerialPort = null;
             }
