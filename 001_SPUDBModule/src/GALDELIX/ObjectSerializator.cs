@@ -39,9 +39,9 @@ namespace GALDELIX
                 ms.Flush();
                 result = System.Convert.ToBase64String(ms.ToArray());
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                result = ex.Message;
+                result = String.Empty;
             }
             finally
             {
@@ -64,9 +64,9 @@ namespace GALDELIX
                     result = bf.Deserialize(ms);
                     ms.Close();
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    result = ex.Message;
+                    result = null;
                 }
             }
             return result;
