@@ -299,8 +299,8 @@ namespace SPUDBModule.CheckingForm
                             colWidth, Consts_SPUCommon.S_MeasPointsTableHeader );
             tableStartY += param2_LineSpacing;
 
-            // This array is reused for every row. Cells 4–6 are overwritten only when the matching
-            // parameter is in the row's stat list.
+            // This array is reused for every row. Cells 4–6 start as "---" and are overwritten when
+            // the matching parameter is in the row's stat list.
             string[] validTableStrData = new string[Consts_SPUCommon.S_MeasPointsTableHeader.Length];
             for (int rowsCount = 0; rowsCount < tableRowCounts; rowsCount++)
             {
@@ -308,6 +308,7 @@ namespace SPUDBModule.CheckingForm
 
             	// Rows are numbered from 1.
             	validTableStrData[0] = (rowsCount+1).ToString();
+                validTableStrData[4] = validTableStrData[5] = validTableStrData[6] = "---";
                 validTableStrData[1] = counterCheckData.CheckedPointsList[rowsCount].Vcnt;
                 float pressure = counterCheckData.CheckedPointsList[rowsCount].DataFromCounter.GetMeanTemperature();
                 // A NaN mean is printed as "---" rather than formatted.
@@ -549,14 +550,15 @@ namespace SPUDBModule.CheckingForm
                             colWidth, colHeaderNameTable );
             tableStartY += param2_LineSpacing;
 
-            // This array is reused for every row. Cells 1 and 2 are overwritten only when the
-            // matching parameter is present.
+            // This array is reused for every row. Cells 1 and 2 start as "---" and are overwritten
+            // when the matching parameter is present.
             string[] validTableStrData = new string[colHeaderNameTable.Length];
             for( int rowsCount = 0; rowsCount < tableRowCounts; rowsCount++ )
             {
                 gr.DrawLine( pen, offsetX, tableStartY, offsetX + width, tableStartY );
 
                 validTableStrData[0] = ( rowsCount + 1 ).ToString();
+                validTableStrData[1] = validTableStrData[2] = "---";
                 // Meter volume is already a string and is printed as is.
                 validTableStrData[4] = counterCheckData.CheckedPointsList[rowsCount].Vcnt;
                 validTableStrData[3] = counterCheckData.CheckedPointsList[rowsCount].Vet.ToString( Consts_SPUCommon.S_MeasPointsTableFormats[3] );
@@ -760,10 +762,16 @@ namespace SPUDBModule.CheckingForm
                         string errString = m_EmbeddedPrinter.Initialize( m_SPUNonMTSettings.Prn_SerialPort );
                         if( string.IsNullOrEmpty( errString ) )
                         {
-                            m_EmbeddedPrinter.PrintBitmap( bp, m_SPUNonMTSettings.Prn_SkipBeforeMM,
-                                m_SPUNonMTSettings.Prn_FeedMM, m_SPUNonMTSettings.Prn_UseAutocutPaper );
-                            // Finalize runs only after a successful Initialize.
-                            m_EmbeddedPrinter.Finalize();
+                            try
+                            {
+                                m_EmbeddedPrinter.PrintBitmap( bp, m_SPUNonMTSettings.Prn_SkipBeforeMM,
+                                    m_SPUNonMTSettings.Prn_FeedMM, m_SPUNonMTSettings.Prn_UseAutocutPaper );
+                            }
+                            finally
+                            {
+                                // Finalize runs only after a successful Initialize.
+                                m_EmbeddedPrinter.Finalize();
+                            }
                         }
 
                         if( !string.IsNullOrEmpty( errString ) )
@@ -772,8 +780,7 @@ namespace SPUDBModule.CheckingForm
                         }
 
                         // Restores the idle state whether or not printing succeeded. Exceptions
-                        // skip this and go to the handler below, which re-enables only the print
-                        // button.
+                        // skip this and go to the handler below, which restores it as well.
                         this.button1.Tag = null;
                         this.button1.Text = "Закрыть";
                         this.buttonPrintUni.Enabled = true;
@@ -788,6 +795,8 @@ namespace SPUDBModule.CheckingForm
             catch( Exception ex )
             {
                 MessageBox.Show( ex.Message, "Невозможно выполнить печать отчёта", MessageBoxButtons.OK, MessageBoxIcon.Error );
+                this.button1.Tag = null;
+                this.button1.Text = "Закрыть";
                 this.buttonPrintUni.Enabled = true;
             }
         }
