@@ -148,7 +148,7 @@ namespace SPUDBModule
             // строка с накопленным эталонным объёмом передаётся наружу через out Vet_Str
             Vet_Str = null;
 
-            if (!double.IsNaN(dataFromCounter.Vcnt_1D) && !double.IsNaN(dataFromCounter.Vcnt_2D))
+            if (!double.IsNaN(dataFromCounter.Vcnt_1D) && !double.IsNaN(dataFromCounter.Vcnt_2D) && dataFromCounter.Vcnt_2D > dataFromCounter.Vcnt_1D)
             {
                 /* Данные с устройства */
                 this.DataFromCounter = dataFromCounter;
@@ -266,8 +266,8 @@ namespace SPUDBModule
             }
             else
             {
-                // Reached when either reading is NaN. Comparisons with NaN are false, so an
-                // unparsed reading gets the format message.
+                // Reached when either reading is NaN or the end reading is not above the start.
+                // Comparisons with NaN are false, so an unparsed reading gets the format message.
                 if (dataFromCounter.Vcnt_2D <= dataFromCounter.Vcnt_1D)
                     strError = ("Показание счётчика в конце измерения должно быть больше, чем в начале");
                 else
