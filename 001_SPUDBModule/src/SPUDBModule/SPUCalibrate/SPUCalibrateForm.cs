@@ -183,6 +183,8 @@ namespace SPUDBModule.SPUCalibrate
       string s = x.ToString();
 
       double dx = Math.Log10(Math.Abs(x));
+      if (double.IsInfinity(dx) || double.IsNaN(dx))
+        return s;
       int idx = (int)dx;
       if (dx > 0)
       {
