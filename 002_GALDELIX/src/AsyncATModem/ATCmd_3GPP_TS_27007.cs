@@ -437,9 +437,9 @@ namespace AsyncATModem
 
                         if (string.IsNullOrEmpty(this.m_AnswerFromModem))
                         {
-                            Encoding.ASCII.GetString(loc_RcvBuf, 0, readedBytes);
+                            this.m_AnswerFromModem = Encoding.ASCII.GetString(loc_RcvBuf, 0, readedBytes);
                         }
-                        else
+
                         {
                             // find the command prefix in the answer
                             int posAtAnswer = this.m_AnswerFromModem.IndexOf(atCommandAnswerString);
