@@ -762,7 +762,7 @@ namespace AsyncATModem
                                             // bytes are read one at a time until none arrives
                                             // within the gap, which is 820 ms while in CSD mode.
                                             tempReaded = ReceiveNext(modemIOChannel, rcvDataBuf, bufferIndex,
-                                                bufferIndex == 0 ? need2Read : 1,
+                                                bufferIndex == 0 ? Math.Min(need2Read, rcvDataBuf.Length) : 1,
                                                 AdditionalForAnswerTimeoutMS + ((cmdModeOnModem) ?
                                                 0 : C_GsmModem_CsdModeBytePerByteMaxDelay_MS),
                                                 out IOErrorStr, hpet_watcher, ref lastReceivedDataTimeStamp);
@@ -773,7 +773,7 @@ namespace AsyncATModem
                                             bufferIndex += tempReaded;
                                             readedBytesInAnswerCount++;
                                         }
-                                        while (mv_OperationEnable);
+                                        while (mv_OperationEnable && bufferIndex < rcvDataBuf.Length);
 
                                         
                                         // delta_RcvBegEnd measures how long the read took.
@@ -1008,6 +1008,7 @@ namespace AsyncATModem
                         && attemptInTask < AllStepsInTask && steptOfTask < AllStepsInTask)
                 {
                     //Подготовка данных для передачи
+                    bool firstTryOfStep = (stepSkipClock == 0);
                     need2Write = taskForModem.WriteCommandToSndBuf(loc_SndBuf, ref steptOfTask, out toWrite, out answerFromModemPause, out WorkerErrorStr);
 
                     if (need2Write > 0 )
@@ -1071,7 +1072,7 @@ namespace AsyncATModem
                                 // Without a fixed length, the answer grows byte by byte until the
                                 // task recognises a final result or the bytes stop arriving.
                                 readedPart = ReceiveNext(modemIOChannel, loc_RcvBuf, rcvDataBufAnswIdx,
-                                    (rcvDataBufAnswIdx == 0) ? wrote : 1,
+                                    (rcvDataBufAnswIdx == 0) ? Math.Min(wrote, loc_RcvBuf.Length) : 1,
                                     AdditionalByteToByteTimeoutMS, out IOErrorStr,
                                     hpet_watcher_local, ref lastReceivedDataTimeStamp);
                                 //Распознание ОК или ERROR происходит несколько циклов
@@ -1082,7 +1083,7 @@ namespace AsyncATModem
                                 rcvDataBufAnswIdx += readedPart;
                                 TrySearchFinalAnserWasOk = taskForModem.TryLoadAnswer(steptOfTask, loc_SndBuf, need2Write, loc_RcvBuf, rcvDataBufAnswIdx);
                             }
-                            while (!TrySearchFinalAnserWasOk && mv_OperationEnable);
+                            while (!TrySearchFinalAnserWasOk && mv_OperationEnable && rcvDataBufAnswIdx < loc_RcvBuf.Length);
                         }
 
                         // In the fixed-length path the total is header plus extra bytes. In the
@@ -1120,7 +1121,7 @@ namespace AsyncATModem
                     }
                     // Attempts are counted only on the first try of a step, so repeated parsing of
                     // one step is not charged against AllSteps again.
-                    if (stepSkipClock <= 1)
+                    if (firstTryOfStep)
                     {
                         ++attemptInTask;//Т.к. из-за особенностей реализации операция парсинга может быть вызвана и не 1 раз, то придется считать ее отдельно
                     }
