@@ -267,15 +267,15 @@ namespace AsyncATModem
                 {
                     string sinadValue = cmd.AnswerFromModem.Substring(paramStrStart, endOfCurStr_Index - paramStrStart);
                     // Maps the raw RSSI step to dBm: for example 20 gives -115 + 40 = -75.
-                    if (int.TryParse(sinadValue, out sinad))
+                    if (int.TryParse(sinadValue, out sinad) && sinad != 99)
                     {
                         sinad = -115 + 2 * sinad;
                         locRes = true;
                     }
                     else
                     {
-                        // A non-numeric RSSI leaves the result false but the BER is still parsed
-                        // below.
+                        // A non-numeric or unknown (99) RSSI leaves the result false but the BER is
+                        // still parsed below.
                         sinad = 0;
                     }
                     // Прочтём BER из ответа модема.
@@ -419,11 +419,11 @@ namespace AsyncATModem
                     // values; read-only ones are queried for their current value.
                     if (((uint)allCommands[i] & ATCmd_3GPP_TS_27007.C_ReadOnlyValue) == 0)
                     {
-                        locRes[i] = new ATCmd_3GPP_TS_27007(ATCmd_3GPP_TS_27007.CommandsEnum.CGSN, ATCommandActions.ReadAvailables, null);
+                        locRes[i] = new ATCmd_3GPP_TS_27007(allCommands[i], ATCommandActions.ReadAvailables, null);
                     }
                     else
                     {
-                        locRes[i] = new ATCmd_3GPP_TS_27007(ATCmd_3GPP_TS_27007.CommandsEnum.CGSN, ATCommandActions.ReadValue, null);
+                        locRes[i] = new ATCmd_3GPP_TS_27007(allCommands[i], ATCommandActions.ReadValue, null);
                     }
                 }
             }
