@@ -248,6 +248,7 @@ namespace AsyncATModem
             {
                 for (int i = 0; i < m_MyCommands.Count; ++i) m_MyCommands[i].Reset();
             }
+            FailsCnt = 0;
         }
         //-----------------------------------------------------------------------------------
         public override int GetPauseBeforeSend_MS(int subtaskIndex)
