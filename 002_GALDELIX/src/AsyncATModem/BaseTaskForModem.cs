@@ -101,6 +101,9 @@ namespace AsyncATModem
             {
                 return false;
             }
+			int bytesInAnswer = GetBytesInAnswerP2(subtaskIndex, loc_SndBuf, bytesToSend, loc_RcvBuf);
+			if (bytesInAnswer > 0 && readedBytes < bytesInAnswer)
+				return false;
 			return TryLoadAnswer(subtaskIndex, loc_SndBuf, bytesToSend, loc_RcvBuf, readedBytes);
 		}
 
