@@ -628,7 +628,7 @@ byte Byte
 				{
 					Convert8BytesBlock tmpUniValue = new Convert8BytesBlock();
 					tmpUniValue.LoadBytes(buf, offset, dataSize);
-					res = tmpUniValue.DWord0;
+					res = tmpUniValue;
 				}
 				return res;
 			}
@@ -638,13 +638,15 @@ byte Byte
 				string res = null;
 				if (valueObj is Convert8BytesBlock)
 				{
-					// This overwrites the stored value with the one being formatted. Only the
-					// loaded flag is restored afterwards.
+					// The stored value is replaced with the one being formatted and restored
+					// afterwards, together with the loaded flag.
+					var _oldDWord0 = VariableValue.DWord0;
 					VariableValue.DWord0 = ((Convert8BytesBlock)valueObj).DWord0;
 					bool _oldIsLoaded = IsLoaded;
 					m_IsLoaded = true;
 					res = GetFormattedValue();
 					m_IsLoaded = _oldIsLoaded;
+					VariableValue.DWord0 = _oldDWord0;
 				}
 				else if (!string.IsNullOrEmpty(DataFormatErrorStr)) res = DataFormatErrorStr;
 				return res;
