@@ -317,13 +317,13 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                     curVarOrder = SingleRecGroupOfVariables.AddVariable(new SlaveVar_Float(curVarOrder, S_Float32Type, S_BytesOrder32, "Коэффициент перевода"));//РегистрЗначения.адресJ40
                     curVarOrder = SingleRecGroupOfVariables.AddVariable(this.AlarmCode = new SlaveVar_Integer(curVarOrder, S_UInt32Type, S_BytesOrder32, "Код НС", null, "X8"));//РегистрЗначения.адресJ42
                     curVarOrder = SingleRecGroupOfVariables.AddVariable(new SlaveVar_Integer(curVarOrder, S_UInt16Type, S_BytesOrder16, "Количество заходов в функцию архивирования"));
-                    // This loop adds the durations for alarms 0..14; alarm 15 is added separately
+                    // This loop adds the durations for alarms 1..14; alarm 15 is added separately
                     // below so a reference to it can be kept.
-                    for (int i = 0; i < 15; i++)
+                    for (int i = 1; i < 15; i++)
                     {
                         curVarOrder = SingleRecGroupOfVariables.AddVariable(new SlaveVar_Integer(curVarOrder, S_UInt16Type, S_BytesOrder16, "Время в НС " + i, errVMeasUnit, null));//РегистрЗначения.адрес+2
                     }
-                    SingleRecGroupOfVariables.AddVariable(this.AlarmDuration_SecOrM = new SlaveVar_Integer(curVarOrder, S_UInt16Type, S_BytesOrder16, "Время в НС 15", errVMeasUnit, null));
+                    curVarOrder = SingleRecGroupOfVariables.AddVariable(this.AlarmDuration_SecOrM = new SlaveVar_Integer(curVarOrder, S_UInt16Type, S_BytesOrder16, "Время в НС 15", errVMeasUnit, null));
                     SingleRecGroupOfVariables.AddVariable(this.ArchiveFlags = new SlaveVar_Integer(curVarOrder, S_UInt16Type, S_BytesOrder16, "Флаги архива", null, null));
                 }
             }
