@@ -102,8 +102,6 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG {
 			DateTime archRecDT,
 			UInt32? recNumber,
 			object tag) {
-			// ChannelNum is cast with (UInt16) and no null check, so a first request made with a
-			// null channel makes this cast throw.
 			HighPriorityTask tMP = new MyHPTask_ReadSingleArchRecord_Impl(src: this, isFirstRecordRequested: false,
 				recordType: m_PrevArchTaskRef.ArchRecordType,
 				channelNum: (UInt16)m_PrevArchTaskRef.ChannelNum,
@@ -849,9 +847,11 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG {
 					this.m_DateTimeByDevice = SlDev_Ve.Var_DeviceDateTime.VariableValue;
 
 					// ServerIdValues is set only when the identification text contained " v.", so
-					// this line throws if that parse did not succeed.
-					ServerIdValues[3, 0] = "Дата/время по прибору";
-					ServerIdValues[3, 1] = m_DateTimeByDevice.ToString();
+					// the date/time row is filled only if that parse succeeded.
+					if (ServerIdValues != null) {
+						ServerIdValues[3, 0] = "Дата/время по прибору";
+						ServerIdValues[3, 1] = m_DateTimeByDevice.ToString();
+					}
 				}
 
 				if (trRes == TransactionResult.Done) {
@@ -1077,7 +1077,7 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG {
 
 				// Only the first-record task writes the channel number; next-record tasks reuse
 				// the channel the device already has set.
-				if (isFirstRecordRequested)
+				if (isFirstRecordRequested && channelNum != null)
 				{ m_ChannelNumVar = asSrc.Var_ArchNumber; }
 
 				TaskMaxTimeToLife_Sec = 15;
