@@ -178,8 +178,8 @@ namespace GALDELIX.DataIO.SlaveDevices.Grands
 				{
 					Convert8BytesBlock var = new Convert8BytesBlock();
 					var.LoadBytes(buf, offset, dataSize);
-					// Only the low 32 bits of the RAW value are returned.
-					result = var.DWord0;
+					// The whole 8-byte RAW value is returned.
+					result = var;
 				}
 				return result;
 			}
@@ -191,12 +191,14 @@ namespace GALDELIX.DataIO.SlaveDevices.Grands
 				string result = null;
 				if (valueObj is Convert8BytesBlock)
 				{
+					ulong QWord0_BS = this.VariableValue.QWord0;
 					this.VariableValue.QWord0 = ((Convert8BytesBlock)valueObj).QWord0;
 					// The loaded flag is forced on so the formatter runs on the given value, then
-					// restored; VariableValue keeps the new value.
+					// restored together with VariableValue.
 					bool IsLoaded_BS = IsLoaded; m_IsLoaded = true;
 					result = GetFormattedValue();
 					m_IsLoaded = IsLoaded_BS;
+					this.VariableValue.QWord0 = QWord0_BS;
 				}
 				else if (!string.IsNullOrEmpty(DataFormatErrorStr)) { result = DataFormatErrorStr; }
 				return result;
