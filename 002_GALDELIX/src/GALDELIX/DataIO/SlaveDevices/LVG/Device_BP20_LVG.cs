@@ -254,7 +254,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
             const uint ResLastAddress = 0x31800;
             // 0x31800 + 0x600 gives 0x31E00.
             curAddr = ResLastAddress + 0x600;  //0x31E00
-            GroupOfVariables testSignalsGroup = new GroupOfVariables(SegmentCellType.Word, (ushort)(curAddr >> 16), "Настройки диапазонов");
+            GroupOfVariables testSignalsGroup = new GroupOfVariables(SegmentCellType.Word, (ushort)(curAddr >> 16), "Параметры ЧТ, ЧВ и ТВ");
             testSignalsGroup.SetReadWriteAccess(true, true);
             testSignalsGroup.PasswordVariableForWriteGroup = this.writeParamsPasswordVar;
             curAddr = testSignalsGroup.AddVariable(new SlaveVar_Float(curAddr, S_Float32Type, S_BytesOrder32, "Тестовое значение тока", "мА"));
@@ -272,6 +272,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
             SlaveVar_Integer errCode2Var = new SlaveVar_Integer(curAddr, S_UInt16Type, S_BytesOrder16, "Код ошибки частотного выхода 2", null, "X8");
             curAddr = testSignalsGroup.AddVariable(errCode2Var);
             errCode2Var.CanWrite = false;
+            GroupsOfVariables.Add(testSignalsGroup);
             #endregion
 
             // Header polling runs only when at least one header variable was registered.
