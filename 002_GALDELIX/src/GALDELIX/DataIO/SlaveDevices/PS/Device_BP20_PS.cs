@@ -300,7 +300,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
 
             #region Настройки аналогового выхода
             curAddress = 0x31E00;
-            GroupOfVariables grpAnalogOutputSettings = new GroupOfVariables(SegmentCellType.Word, (ushort)(curAddress >> 16), "Настройки диапазонов");
+            GroupOfVariables grpAnalogOutputSettings = new GroupOfVariables(SegmentCellType.Word, (ushort)(curAddress >> 16), "Настройки аналогового выхода");
             grpAnalogOutputSettings.SetReadWriteAccess(true, true);
             grpAnalogOutputSettings.PasswordVariableForWriteGroup = this.writeParamsPasswordVar;
 
@@ -320,6 +320,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
             var = new SlaveVar_Integer(curAddress, S_UInt16Type, S_BytesOrder16, "Код ошибки частотного выхода 2", strFormatD: "X8");
             curAddress = grpAnalogOutputSettings.AddVariable(var);
             var.CanWrite = false;
+            this.GroupsOfVariables.Add(grpAnalogOutputSettings);
             #endregion
         }
 
