@@ -551,6 +551,9 @@ namespace GALDELIX.DataIO.SlaveDevices.RS2M
                 // result.
                 if (receivedBytes == 0) tr = TransactionResult.NoAnswer;
 
+                // The same skip as in WriteCommandToSndBuf, so the answer is matched to the step
+                // that was actually sent.
+                if (newTrNumber == 0 && !this.IsFirstRead) newTrNumber = 1;
                 if (newTrNumber < 2)
                 {
                     switch (newTrNumber)
