@@ -331,7 +331,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                             // The reply is matched to the request by the same key it was made
                             // with: the record number when one was given, and otherwise the date
                             // and time.
-                            if (RequestedRecordNumber != null)
+                            if (RequestedRecordNumber != null && m_RecordNumberVar != null)
                             {
                                 ReadedRecordNumber = (uint)m_RecordNumberVar.GetAsUInt64_Raw;
                             }
