@@ -599,7 +599,7 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
 						this.chart_SoundSpeeds.ChartAreas[0].AxisY.StripLines[1].IntervalOffset = (double)(-100f * mySlaveRef.vis_Criteria_1);
 					}
 				}
-				if (num3 - num2 != this.chart_SoundSpeeds.Series.Count)
+				if (num != this.chart_SoundSpeeds.Series[0].Points.Count)
 				{
 					this.chart_SoundSpeeds.Series[0].Points.Clear();
 					this.chart_FlowSpeeds.Series[0].Points.Clear();
