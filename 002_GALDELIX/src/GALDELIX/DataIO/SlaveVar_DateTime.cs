@@ -87,10 +87,9 @@ namespace GALDELIX.DataIO
 		{
 			ValueType = src.ValueType;
 			AutoUpdateOptions = new SlaveVariable_AutoUpdateOptions(src.AutoUpdateOptions);
-			// This passes the current max, min and default strings back into the setter rather
-			// than the source's values, so the copy does not take the source's limits through this
-			// call.
-			SetMaxMinAndDefault(MaximumValueStr, MinimumValueStr, DefaultValueStr);
+			// The source's max, min and default strings are passed to the setter, so the copy
+			// takes the source's limits.
+			SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
 		}
 		public override ASlaveVariable GetVariableCopy()
 		{
@@ -331,10 +330,8 @@ namespace GALDELIX.DataIO
 		public override object LoadFromRAW(byte[] buf, int offset, int dataSize)
 		{
 			object oVal = null;
-			// Import accepts only a block equal to DataSize, while export always writes 8 bytes;
-			// for DT_AKO (14 bytes) and DT_SPUPG (6 bytes) an exported block is never accepted
-			// back.
-			if (dataSize == DataSize)
+			// Import accepts the 8-byte Ticks block that export writes, whatever the device format.
+			if (dataSize == 8)
 			{
 				Convert8BytesBlock bytesConv = new Convert8BytesBlock();
 				bytesConv.LoadBytes(buf, offset, dataSize);
