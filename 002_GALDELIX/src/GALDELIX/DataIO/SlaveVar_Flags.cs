@@ -193,7 +193,7 @@ namespace GALDELIX.DataIO
             maxVal |= 1UL << fIndex;
         }
 
-        retVal = (val2 & maxVal) == 0;
+        retVal = (val2 & ~maxVal) == 0;
       }
 
       return retVal;
