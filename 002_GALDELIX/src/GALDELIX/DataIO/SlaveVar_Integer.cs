@@ -406,7 +406,7 @@ namespace GALDELIX.DataIO
                     break;
                 case ValueTypes.Bcd16:
                     if (ushort.TryParse(fValue, NStyle, null, out LastToWriteValue.Word0))
-                        if (LastToWriteValue.Word0 < 1000)
+                        if (LastToWriteValue.Word0 < 10000)
                         {
                             LastToWriteValue.Word0 = GALDELIX.BCDConverter.UInt16ToBCD16(LastToWriteValue.Word0);
                             retValue = true;
@@ -524,7 +524,7 @@ namespace GALDELIX.DataIO
                         if (_Value is UInt16)
                         {
                             LastToWriteValue.Word0 = (UInt16)_Value;
-                            if (LastToWriteValue.Word0 < 1000)
+                            if (LastToWriteValue.Word0 < 10000)
                             {
                                 LastToWriteValue.Word0 = GALDELIX.BCDConverter.UInt16ToBCD16(LastToWriteValue.Word0);
                                 retValue = true;
@@ -800,6 +800,12 @@ namespace GALDELIX.DataIO
             outData_If_BufTooSmall = null;
             if (IsLoaded)
             {
+                if (offset + DataSize > buf.Length)
+                {
+                    byte[] unusedOut;
+                    outData_If_BufTooSmall = new byte[DataSize];
+                    return ExportAsRAW(outData_If_BufTooSmall, 0, out unusedOut);
+                }
                 retV = DataSize;
                 switch (ValueType)
                 {
