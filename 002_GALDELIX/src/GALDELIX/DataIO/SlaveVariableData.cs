@@ -551,9 +551,9 @@ namespace GALDELIX.DataIO
         public override object LoadFromRAW(byte[] buf, int offset, int dataSize)
         {
             object res = null;
-            // Decoding expects UTF-16 bytes. dataSize must equal DataSize, the device field size
-            // in bytes.
-            if ((UInt32)dataSize == DataSize)
+            // Decoding expects UTF-16 bytes. dataSize may be up to twice DataSize, the device
+            // field size in bytes, as ExportAsRAW writes two bytes per character.
+            if ((UInt32)dataSize <= 2 * DataSize)
             {  
                 res = System.Text.Encoding.Unicode.GetString(buf, offset, dataSize);
             }
@@ -628,8 +628,8 @@ namespace GALDELIX.DataIO
             bool operation_success = false;
 
             System.Net.IPAddress ip;
-            // Success reflects only the parse. A buffer that is too small, or an address of the
-            // other family, still returns true without writing.
+            // A buffer that is too small still returns true without writing. With a buffer given,
+            // an address of the other family returns false.
             if (System.Net.IPAddress.TryParse(fValue, out ip))
             {
                 operation_success = true;
@@ -641,7 +641,7 @@ namespace GALDELIX.DataIO
                     long dataOffsetMax = (long)dataOffset + DataSize;
                     if (dataOffset >= 0 && dataOffsetMax <= buf.Length)
                     {
-                        TryLoadValueAndWriteToBuf(ip, buf, dataOffset);
+                        operation_success = TryLoadValueAndWriteToBuf(ip, buf, dataOffset);
                     }
                 }
             }
@@ -671,6 +671,7 @@ namespace GALDELIX.DataIO
                             for (int i = 0; i < valBytes.Length; i++)
                                 buf[dataOffset + i] = valBytes[i];
                         }
+                        else operation_success = false;
                     }
                 }
             }
