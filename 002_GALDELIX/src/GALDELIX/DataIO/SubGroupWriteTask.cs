@@ -95,16 +95,15 @@ namespace GALDELIX.DataIO
                             UInt32 lastSGaddr = lin_addr_sorted[i - 1];
                             for (Int32 v = 0; v < newVarsAndValues.Count; v++)
                             {
-                                if (v > 0)
+                                if (newVarsAndValues[v].Key.LinearBeginAddress > begin_index)
                                 {
                                     if (lastSGaddr >= newVarsAndValues[v].Key.LinearBeginAddress)
                                     {
                                         if (lastSGaddr < newVarsAndValues[v].Key.LinearLastAddress)
                                         {
-                                            // The block then ends at the last address of the
-                                            // previous variable in the caller's order, not in
-                                            // address order.
-                                            lastSGaddr = newVarsAndValues[v - 1].Key.LinearLastAddress; //!!! для предыдущей переменной
+                                            // The block then ends at the address just before
+                                            // the straddling variable.
+                                            lastSGaddr = newVarsAndValues[v].Key.LinearBeginAddress - 1;
                                         }
                                     }
                                 }
