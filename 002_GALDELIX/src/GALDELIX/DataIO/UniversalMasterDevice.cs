@@ -500,6 +500,12 @@ namespace GALDELIX.DataIO
                                 }
                             }
                         }
+                        else
+                        {
+                            hp.LastTransactionResult = TransactionResult.ChannelNotReady;
+                            hp.TaskSource.UpdateDeviceState_ByTrResult(hp.LastTransactionResult, false);
+                            break;
+                        }
                     }
                     else
                     {
@@ -783,16 +789,18 @@ namespace GALDELIX.DataIO
         /// </summary>
         public void UpdateTimeStamp_BeginRead_AUVars(long globalTick)
         {
+            UniversalMasterDevice next;
             lock (m_SyncDevicesList)
             {
-                if (m_SyncDevicesList[1] != null)
-                {
-                    m_SyncDevicesList[1].UpdateTimeStamp_BeginRead_AUVars(globalTick);
-                }
+                next = m_SyncDevicesList[1];
                 if (m_SyncDevicesList[0] != null)
                 {
                     Thread.VolatileWrite(ref mv_SyncMaster_LastAUTimeStamp, globalTick);
                 }
+            }
+            if (next != null)
+            {
+                next.UpdateTimeStamp_BeginRead_AUVars(globalTick);
             }
         }
         #endregion
@@ -1276,6 +1284,8 @@ namespace GALDELIX.DataIO
                 {
                     err += ex.Message;
                     err += "\r\n";
+                    Report_IOChannelStateChanged(hpet_watcher_global.ElapsedMilliseconds, IOChannelState.IOError, err, lastChType);
+                    MakeSleep_Fine10ms(mv_TryReconnectPeriod_MS);
                 }
                 finally
                 {
@@ -1409,9 +1419,10 @@ namespace GALDELIX.DataIO
                             AUTransactionCompletedEventArgs argsAU = (AUTransactionCompletedEventArgs)tmpList[i];
                             if (this.AutoupdateTransactionCompleted != null)
                                 this.AutoupdateTransactionCompleted.Invoke(this, argsAU);
+                            AutoupdateTransactionCompleted handler2 = m_AutoupdateTransactionCompleted_2;
                             if ((m_AutoupdateTransactionCompleted_2_Enabled == true) &&
-                                (m_AutoupdateTransactionCompleted_2 != null))
-                                this.m_AutoupdateTransactionCompleted_2.Invoke(this, argsAU);
+                                (handler2 != null))
+                                handler2.Invoke(this, argsAU);
                         }
                         // An auto-update completion is handled above; the event type may also
                         // match this check.
