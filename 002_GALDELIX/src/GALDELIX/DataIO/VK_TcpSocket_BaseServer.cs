@@ -166,9 +166,11 @@ abstract internal class VK_TcpSocket_BaseServer
     try
     {
       int iterCntdown;
+      bool stopThisListen = false;
       do
       {
         iterCntdown = 0;
+        bool sockListed = false;
         try
         {
           // On a retry the socket from the last attempt is taken out of the shared list before
@@ -193,11 +195,12 @@ abstract internal class VK_TcpSocket_BaseServer
           {
             m_ListenSocketsList.Add(sockListen);
           }
+          sockListed = true;
 
           m_ActiveListensCnt++;
           // Closing the socket from BeginStop_Listen or BeginStop_TcpServer makes Poll or Accept
-          // throw. The catch below then enters the retry pause. If mv_ListenEnable is still set,
-          // the endpoint is bound again after the pause.
+          // throw. The catch below then enters the retry pause. If mv_ListenEnable is still set
+          // and the socket was not removed by BeginStop_Listen, the endpoint is bound again after the pause.
           while (mv_ListenEnable && sockListen.IsBound)
           {
             // если есть входящее соединение
@@ -235,12 +238,17 @@ abstract internal class VK_TcpSocket_BaseServer
           iterCntdown = 5 * 6;
         }
 
+        lock (m_ListenSocketsList)
+        {
+          stopThisListen = sockListed && !m_ListenSocketsList.Contains(sockListen);
+        }
+
         // Runs 30 times at 333 ms, about 10 s, after a failed bind or listen. It also runs after a
         // clean accept-loop exit, but the counter is 0 then. A cleared mv_ListenEnable cuts the
         // pause short.
-        while ((iterCntdown-- > 0) && mv_ListenEnable)
+        while ((iterCntdown-- > 0) && mv_ListenEnable && !stopThisListen)
           Thread.Sleep(333); // пауза ~10 секунд перед повторной попыткой
-      } while (mv_ListenEnable);
+      } while (mv_ListenEnable && !stopThisListen);
 
     } // ждать соединений
 
@@ -404,6 +412,7 @@ abstract internal class VK_TcpSocket_BaseServer
         if (Equals(m_ListenSocketsList[i].LocalEndPoint, endPointToClose))
         {
           m_ListenSocketsList[i].Close();
+          m_ListenSocketsList.RemoveAt(i);
           break;
         }
       }
