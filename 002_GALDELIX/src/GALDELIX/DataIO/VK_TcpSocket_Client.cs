@@ -41,11 +41,11 @@ namespace GALDELIX.DataIO
         }
 
         /// <summary>
-        /// m_IOSocket must already exist, which means Connect was called and Disconnect has not
-        /// been called since.
+        /// Creates a new socket on every call, like Connect, and starts connecting it.
         /// </summary>
         public IAsyncResult BeginConnect(IPAddress ipAddr, int port, AsyncCallback callback, Object state)
         {
+            m_IOSocket = new Socket(ipAddr.AddressFamily, SocketType.Stream, ProtocolType.IP);
             return m_IOSocket.BeginConnect(ipAddr, port, callback, state);
         }
 
