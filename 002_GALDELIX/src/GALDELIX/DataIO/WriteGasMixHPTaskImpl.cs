@@ -111,7 +111,7 @@ namespace GALDELIX.DataIO
 			if (m_PasswordStr == null || PasswordForWriteVar == null)
 				if (trNb == 0) trNb++;
 			if (SelectedCalcIdRef == null && trNb == 1) trNb++;
-			if (!m_dencity.HasValue && trNb == 2) trNb++;
+			if ((!m_dencity.HasValue || DencityVar == null) && trNb == 2) trNb++;
 
 			switch (trNb)
 			{
@@ -154,7 +154,7 @@ namespace GALDELIX.DataIO
 				if (newTrNumber == 0) newTrNumber++;
 
 			if (SelectedCalcIdRef == null && newTrNumber == 1) newTrNumber++;
-			if (!m_dencity.HasValue && newTrNumber == 2) newTrNumber = 3;
+			if ((!m_dencity.HasValue || DencityVar == null) && newTrNumber == 2) newTrNumber = 3;
 
 			switch (newTrNumber)
 			{
@@ -187,8 +187,10 @@ namespace GALDELIX.DataIO
 				// сбросим колличество попыток в случае успешной трназакции
 				m_retryCnt = 0;
 				// Ends after the method when there is no density or composition variable, after
-				// the first part when no second exists, and always after part 4.
+				// the density when there is no composition variable, after the first part when
+				// no second exists, and always after part 4.
 				if ((newTrNumber == 1 && DencityVar == null && GasMixVars == null)
+					|| (newTrNumber == 2 && GasMixVars == null)
 					|| (newTrNumber == 3 && GasMixVarsSecond == null))
 					newTrNumber = -1;
 				else if (newTrNumber == 4 || (newTrNumber == 3 && GasMixVarsSecond == null) || (newTrNumber == 1 && DencityVar == null && GasMixVars == null))
