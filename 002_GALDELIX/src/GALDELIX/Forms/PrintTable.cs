@@ -206,7 +206,7 @@ namespace GALDELIX.Forms
             tableEndY = curY;
 
             bool needPrintTableTitle = table.ColumnHeadersVisible && rowIndexToBeginDraw == 0;
-            float calculatedAreaHeight = areaBorders.Height;
+            float calculatedAreaHeight = areaBorders.Bottom - tableEndY;
             float pot_areaofTitleToBePrinted = 0;
             if (needPrintTableTitle)
             {
@@ -222,8 +222,8 @@ namespace GALDELIX.Forms
             if (calculatedAreaHeight <= 0)
                 return curY;
 
-            // This counts against the full area height even though the heading block was already
-            // placed at the top, so the row count can exceed what actually fits below it.
+            // This counts against the height left below the heading block, so the row count
+            // matches what actually fits below it.
             int potencialRowToPrependOnPage = (int)(calculatedAreaHeight / baseRowHeight); // Сколько может быть выведено строк
 
 
@@ -269,10 +269,11 @@ namespace GALDELIX.Forms
                         if (table.RowHeadersVisible)
                             curX += table.RowHeadersWidth * shiftAddValue;
 
-                        // Hidden columns are still laid out and drawn here, even though only
-                        // visible ones were counted in the scale.
+                        // Only visible columns are laid out and drawn here, matching the columns
+                        // counted in the scale.
                         for (int colIndx = 0; colIndx < table.ColumnCount; colIndx++)
                         {
+                            if (!table.Columns[colIndx].Visible) continue;
                             RectangleF curArea = new RectangleF(curX + borderOffset, tableEndY + borderOffset, 
                                 (table.Columns[colIndx].Width) * shiftAddValue - 2 * borderOffset, pot_areaofTitleToBePrinted - 2 * borderOffset);
                             gr.DrawString(table.Columns[colIndx].HeaderText, fnt, brsh, curArea, textProperties);
@@ -310,6 +311,7 @@ namespace GALDELIX.Forms
                         // Печатаем тело строчки таблицы
                         for (int colIndx = 0; colIndx < table.ColumnCount; colIndx++)
                         {
+                            if (!table.Columns[colIndx].Visible) continue;
                             object cellValue = table[colIndx, rowIndx + rowIndexToBeginDraw].FormattedValue;
                             if (cellValue != null)
                             {
@@ -345,6 +347,7 @@ namespace GALDELIX.Forms
                     // draws the right edge.
                     for (int colIndx = 0; colIndx < table.ColumnCount - 1; colIndx++)
                     {
+                        if (!table.Columns[colIndx].Visible) continue;
                         curX += table.Columns[colIndx].Width * shiftAddValue;
                         gr.DrawLine(pen, curX, tableEndY, curX, tableAssumedHeight);
                     }
@@ -389,9 +392,9 @@ namespace GALDELIX.Forms
         {
             float zoomMultipler = pageBorders.Width / m_OrigWidth;
 
-            // The offset field is replaced by its scaled value, so the scaling compounds on every
-            // call, including measuring calls with drawEnable false.
-            m_TableOffset = new PointF(m_TableOffset.X*zoomMultipler, m_TableOffset.Y*zoomMultipler );
+            // The offset is scaled into a local value, so the stored field stays the same between
+            // calls, including measuring calls with drawEnable false.
+            PointF tableOffset = new PointF(m_TableOffset.X*zoomMultipler, m_TableOffset.Y*zoomMultipler );
 
             float tableFontSize = 12*zoomMultipler;// 12pt
             Font tableFont = new Font("Times New Roman", tableFontSize);
@@ -407,9 +410,9 @@ namespace GALDELIX.Forms
 
             if (drawEnable == true)
             {
-                float curX = pageBorders.X + m_TableOffset.X;
+                float curX = pageBorders.X + tableOffset.X;
 
-                curY += m_TableOffset.Y;
+                curY += tableOffset.Y;
                 // Заголовок
                 if (!String.IsNullOrEmpty(TableName))
                 {
@@ -420,11 +423,9 @@ namespace GALDELIX.Forms
                 float fullWidth = 0;
                 for (int i = 0; i < m_columnsWidth.Length; i++)
                 {
-                    // Column widths are multiplied by zoomMultipler in place, so every draw pass
-                    // with drawEnable set scales them again. At zoom 1.2 two passes give a factor
-                    // of 1.44.
-                    m_columnsWidth[i] *= zoomMultipler;
-                    fullWidth += m_columnsWidth[i];
+                    // Column widths are multiplied by zoomMultipler where they are used, so the
+                    // stored widths stay the same on every draw pass.
+                    fullWidth += m_columnsWidth[i] * zoomMultipler;
                 }
 
                 // Рабочая область для печати таблицы
@@ -440,7 +441,7 @@ namespace GALDELIX.Forms
                 for (int i = 0; i < m_columnsWidth.Length; i++)
                 {
                     gr.DrawLine(pen, curX, curY, curX, curY + printArea.Height);
-                    curX += m_columnsWidth[i];
+                    curX += m_columnsWidth[i] * zoomMultipler;
                 }
                 gr.DrawLine(pen, curX , curY, curX , curY + printArea.Height);
 
@@ -453,9 +454,9 @@ namespace GALDELIX.Forms
                     curX = printArea.X;
                     for (int c = 0; c < m_cellValuesRef.GetLength(1); c++)
                     {
-                        RectangleF rect = new RectangleF(curX, curY, m_columnsWidth[c], rowHeight);
+                        RectangleF rect = new RectangleF(curX, curY, m_columnsWidth[c] * zoomMultipler, rowHeight);
                         gr.DrawString(m_cellValuesRef[r, c], tableFont, brush, rect, stringformat);
-                        curX += m_columnsWidth[c];
+                        curX += m_columnsWidth[c] * zoomMultipler;
                     }
                     curY += rowHeight;
                 }
@@ -472,9 +473,9 @@ namespace GALDELIX.Forms
                 gr.DrawString(m_Text, tableFont, brush, rtext, stringformat);
             }
             // The returned Y does not depend on drawEnable, which lets a measuring pass and a
-            // drawing pass agree on height. It adds the unscaled text area height and ignores the
-            // table offset.
-            curY = objectY + ((tableHeight > m_TextArea.Height) ? tableHeight : m_TextArea.Height);
+            // drawing pass agree on height. It adds the larger of the offset table height and the
+            // scaled bottom of the text area.
+            curY = objectY + Math.Max(tableOffset.Y + tableHeight, m_TextArea.Bottom * zoomMultipler);
             if (!String.IsNullOrEmpty(TableName))
             {
                 curY += rowHeight;
