@@ -174,7 +174,7 @@ namespace GALDELIX.Forms
 
                 foreach (TreeNode node in treeView1.Nodes)
                 {
-                    if (node.Name == devName)
+                    if (node.Text == devName)
                     {
                         var obj = node.Tag as SlaveDevice_v3;
                         
@@ -183,13 +183,13 @@ namespace GALDELIX.Forms
                         // taken from the position of the matching root node.
                         if (obj != null && obj.Address != slaveDev.Address)
                         {
-                            node.Name += ": адр." + obj.Address.ToString();
+                            node.Text += ": адр." + obj.Address.ToString();
                             devName = devName + ": адр." + slaveDev.Address.ToString();
                             break;
                         }
                         else
                         {
-                            node.Name += ": №" + nameCnt.ToString();
+                            node.Text += ": №" + nameCnt.ToString();
                             devName = devName + ": №" + (nameCnt + 1).ToString();
                             break;
                         }
@@ -224,10 +224,11 @@ namespace GALDELIX.Forms
                 }
             }
 
-            if (slaveDev.NonGrpVariables != null)
+            if (slaveDev.NonGrpVariables != null && slaveDev.NonGrpVariables.Count > 0)
             {
                 TreeNode subNode = new TreeNode("Негруппированные параметры");
                 subNode.Tag = slaveDev.NonGrpVariables;
+                newNode.Nodes.Add(subNode);
             }
 
             this.groupBox2.Enabled = (slaveDev.NonGrpVariables != null && slaveDev.NonGrpVariables.Count > 0) || (slaveDev.GroupsOfVariables != null && slaveDev.GroupsOfVariables.Count > 0);
@@ -633,7 +634,7 @@ namespace GALDELIX.Forms
             {
                 if (this.treeView1.SelectedNode != null && object.ReferenceEquals(this.treeView1.SelectedNode.Tag, args.TrObject))
                 {
-                    this.treeView1_AfterSelect(this.treeView1, new TreeViewEventArgs(this.treeView1.SelectedNode, TreeViewAction.ByMouse));
+                    this.treeView1_AfterSelect(this.treeView1, new TreeViewEventArgs(this.treeView1.SelectedNode, TreeViewAction.Unknown));
                 }
             }
         }
@@ -985,9 +986,9 @@ namespace GALDELIX.Forms
                     }
                 }
                 TreeNode nodeForSelect = null;
-                if (slaveDevNode != null && searchTuple.Item3 != null)
+                if (slaveDevNode != null)
                 {
-                    nodeForSelect = GetNodeByTagObjRef(slaveDevNode, searchTuple.Item3);
+                    nodeForSelect = GetNodeByTagObjRef(slaveDevNode, searchTuple.Item3 != null ? (object)searchTuple.Item3 : searchTuple.Item1.NonGrpVariables);
                 }
                 
 
@@ -999,7 +1000,8 @@ namespace GALDELIX.Forms
 
                 // Item2 is used as a grid row index. It matches the variable's position once its
                 // group node is selected and the rows are rebuilt.
-                if (searchTuple.Item2 >= 0 && searchTuple.Item2 < dataGridView1.RowCount)
+                if (nodeForSelect != null && object.ReferenceEquals(treeView1.SelectedNode, nodeForSelect)
+                    && searchTuple.Item2 >= 0 && searchTuple.Item2 < dataGridView1.RowCount)
                 {
                     dataGridView1.ClearSelection();
                     dataGridView1.Rows[searchTuple.Item2].Selected = true;
