@@ -1075,9 +1075,12 @@ namespace GALDELIX.Forms
                 double hScrollBarPosScale = ((double)hScrollBar1.Value / (double)(hScrollBar1.Maximum));
                 // This span is measured up to now, not to MaxDate.
                 double minutes = (d - dateTimePicker1.MinDate).TotalMinutes;
-                double newHScrollMaximum_Double = C_ScrollBlocksMul * minutes / m_CurHistoryTime_Trends.TotalMinutes;
-                hScrollBar1.Maximum = (int)newHScrollMaximum_Double;
-                hScrollBar1.Value = (int)(newHScrollMaximum_Double * hScrollBarPosScale);
+                if (m_CurHistoryTime_Trends != TimeSpan.Zero)
+                {
+                    double newHScrollMaximum_Double = C_ScrollBlocksMul * minutes / m_CurHistoryTime_Trends.TotalMinutes;
+                    hScrollBar1.Maximum = (int)newHScrollMaximum_Double;
+                    hScrollBar1.Value = (int)(newHScrollMaximum_Double * hScrollBarPosScale);
+                }
 
 
                 // The picker moves to the same fraction of the stored history as the scroll bar.
