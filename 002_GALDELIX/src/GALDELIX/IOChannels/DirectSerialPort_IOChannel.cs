@@ -248,6 +248,7 @@ namespace GALDELIX.IOChannels
                 if (String.IsNullOrEmpty(errorOpenStr))
                 {
                     directChannel = new DirectSerialPort_IOChannel(sPort, portOptions);
+                    directChannel.m_RemoteEndPoint = connStr;
                 }
                 else
                 {
@@ -592,8 +593,9 @@ namespace GALDELIX.IOChannels
         {
             get
             {
-                string portName;
-                SerialPortOptions.DeserializePortOptions(m_RemoteEndPoint, out portName);
+                string portName = null;
+                if (m_RemoteEndPoint != null)
+                    SerialPortOptions.DeserializePortOptions(m_RemoteEndPoint, out portName);
                 if (!String.IsNullOrEmpty(portName)) return portName;
                 else return m_RemoteEndPoint;
             }
