@@ -97,6 +97,8 @@ namespace GALDELIX.IOChannels
 			{
 				errorOpenStr = ex.Message;
 			}
+			if(remSoc == null && string.IsNullOrEmpty(errorOpenStr))
+				errorOpenStr = "Неверная строка подключения: " + _connStr;
 			if(!string.IsNullOrEmpty(errorOpenStr))
 			{
 				m_ConnectionState = ConnectionStateEnum.NotConnected;
