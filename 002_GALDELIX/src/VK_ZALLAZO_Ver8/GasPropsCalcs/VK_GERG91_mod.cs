@@ -170,7 +170,7 @@ namespace VK_ZALLAZO_Ver8.GasPropsCalcs
                 gabcG += 6.6 * xg*xa*xy * Math.Pow(bCO2*gaCCaC*gaCaCC, 1.0/3.0);
                 gabcG += 2.76 * xg*xy*xy * Math.Pow(bCO2*gaCaCC*gaCaCC, 1.0/3.0);
                 gabcG +=       xa*xa*xa * gaCCaC;
-                gabcG +=       xa*xa*xy * gaCCCb;
+                gabcG += 3.0 * xa*xa*xy * gaCCCb;
                 gabcG += 3.0 * xa*xy*xy * gaCaCCb;
                 gabcG +=       xy*xy*xy * gaCaCC;
 
