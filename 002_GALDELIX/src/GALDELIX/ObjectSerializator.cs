@@ -36,9 +36,9 @@ namespace GALDELIX
                 ms.Flush();
                 serializedString = Convert.ToBase64String(ms.ToArray(), Base64FormattingOptions.None);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                serializedString = ex.Message;
+                serializedString = string.Empty;
             }
             finally
             {
@@ -63,9 +63,9 @@ namespace GALDELIX
                     obj = bf.Deserialize(ms);
                     ms.Close();
                 }
-                catch (Exception ex) // out exception for debug
+                catch (Exception)
                 {
-                    obj = ex.Message;
+                    obj = null;
                 }
             }
 
@@ -108,9 +108,9 @@ namespace GALDELIX
                     obj = bf.Deserialize(ms);
                     ms.Close();
                 }
-                catch (Exception ex) // out exception for debug
+                catch (Exception)
                 {
-                    obj = ex.Message;
+                    obj = null;
                 }
             }
 
