@@ -425,9 +425,9 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                                     Vssum.MeasUnitStr = VMeasUnit;
                                 }
                             }
-                            // A read by number requires the archive type to be Interval_ByRecNum,
-                            // because m_RecordNumberVar is only created for that type.
-                            if (RequestedRecordNumber.HasValue)
+                            // The record number is read back only for Interval_ByRecNum, the one
+                            // type that creates m_RecordNumberVar; the others give the date/time.
+                            if (RequestedRecordNumber.HasValue && m_RecordNumberVar != null)
                             {
                                 ReadedRecordNumber = (uint)m_RecordNumberVar.GetAsUInt64_Raw;
                             }

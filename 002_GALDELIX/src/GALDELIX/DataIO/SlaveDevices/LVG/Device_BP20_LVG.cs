@@ -571,7 +571,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                                 // Which field is filled depends on how the record was requested.
                                 // Number-based reads report the number, and date-based reads
                                 // report the record's date/time.
-                                if (RequestedRecordNumber != null) ReadedRecordNumber = (uint)m_RecordNumberVar.GetAsUInt64_Raw;
+                                if (RequestedRecordNumber != null && m_RecordNumberVar != null) ReadedRecordNumber = (uint)m_RecordNumberVar.GetAsUInt64_Raw;
                                 else ReadedRecordDateTime = m_RecordDTVar.VariableValue;
                             }
                             break;

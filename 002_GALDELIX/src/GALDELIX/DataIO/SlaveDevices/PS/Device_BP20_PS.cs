@@ -575,7 +575,7 @@ namespace GALDELIX.DataIO.SlaveDevices.PS
                             {
                                 // The record-number path reads m_RecordNumberVar, which is created
                                 // only for Interval_ByRecNum archives.
-                                if (this.RequestedRecordNumber != null) this.ReadedRecordNumber = (uint)m_RecordNumberVar.GetAsUInt64_Raw;
+                                if (this.RequestedRecordNumber != null && m_RecordNumberVar != null) this.ReadedRecordNumber = (uint)m_RecordNumberVar.GetAsUInt64_Raw;
                                 else ReadedRecordDateTime = m_RecordDTVar.VariableValue;
                             }
                             break;
