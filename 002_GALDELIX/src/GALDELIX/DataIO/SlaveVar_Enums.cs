@@ -68,7 +68,7 @@ namespace GALDELIX.DataIO
 			ValueType = src.ValueType;
 			this.BytesOrder = src.BytesOrder;
 			AutoUpdateOptions = new SlaveVariable_AutoUpdateOptions(src.AutoUpdateOptions);
-			SetMaxMinAndDefault(MaximumValueStr, MinimumValueStr, DefaultValueStr);
+			SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
 			// A null ValuesMap on the source throws here.
 			ValuesMap = new SortedList<long, string>(src.ValuesMap);
 		}

@@ -41,7 +41,7 @@ namespace GALDELIX.DataIO
       this.ValueType = src.ValueType;
       this.BytesOrder = src.BytesOrder;
       this.AutoUpdateOptions = new SlaveVariable_AutoUpdateOptions(src.AutoUpdateOptions);
-      SetMaxMinAndDefault(MaximumValueStr, MinimumValueStr, DefaultValueStr);
+      SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
 
       FlagValuesArray = new string[src.FlagValuesArray.Length];
       for (int fIndex = 0; fIndex < src.FlagValuesArray.Length; fIndex++)

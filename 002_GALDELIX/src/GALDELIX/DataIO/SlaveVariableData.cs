@@ -110,9 +110,9 @@ namespace GALDELIX.DataIO
         {
             ValueType = src.ValueType;
             AutoUpdateOptions = new SlaveVariable_AutoUpdateOptions(src.AutoUpdateOptions);
-            // The limits and default are handed back through SetMaxMinAndDefault, so the copy
+            // The source's limits and default are handed through SetMaxMinAndDefault, so the copy
             // rebuilds any derived state from them.
-            SetMaxMinAndDefault(MaximumValueStr, MinimumValueStr, DefaultValueStr);
+            SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
         }
         
         //--------------------------------------------------
@@ -383,7 +383,7 @@ namespace GALDELIX.DataIO
         {
             this.BytesOrder = src.BytesOrder;
             AutoUpdateOptions = new SlaveVariable_AutoUpdateOptions(src.AutoUpdateOptions);
-            SetMaxMinAndDefault(MaximumValueStr, MinimumValueStr, DefaultValueStr);
+            SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
         }
 
 
@@ -602,7 +602,7 @@ namespace GALDELIX.DataIO
         {
             ValueType       = src.ValueType;
             AutoUpdateOptions = new SlaveVariable_AutoUpdateOptions(src.AutoUpdateOptions);
-            SetMaxMinAndDefault(this.MaximumValueStr, this.MinimumValueStr, this.DefaultValueStr);
+            SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
         }
 
         //--------------------------------------------------

@@ -486,7 +486,7 @@ byte Byte
 			{
 				ValueType = src.ValueType;
 				AutoUpdateOptions = src.AutoUpdateOptions;
-				SetMaxMinAndDefault(MaximumValueStr, MinimumValueStr, DefaultValueStr);
+				SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
 			}
 
 			#region ASlaveVariable MEMBERS

@@ -43,7 +43,7 @@ namespace GALDELIX.DataIO.SlaveDevices.Grands
 			{
 				this.ValueType = src.ValueType;
 				this.AutoUpdateOptions = src.AutoUpdateOptions;
-				this.SetMaxMinAndDefault(MaximumValueStr, MinimumValueStr, DefaultValueStr);
+				this.SetMaxMinAndDefault(src.MaximumValueStr, src.MinimumValueStr, src.DefaultValueStr);
 			}
 
 			public override ASlaveVariable GetVariableCopy()
