@@ -311,6 +311,12 @@ namespace GALDELIX.DataIO
             int res = 0;
             if (IsLoaded)
             {
+                if (offset + DataSize > buf.Length)
+                {
+                    byte[] unusedOut;
+                    outData_If_BufTooSmall = new byte[DataSize];
+                    return ExportAsRAW(outData_If_BufTooSmall, 0, out unusedOut);
+                }
                 switch (ValueType)
                 {
                     case ValueTypes.Float32:
@@ -707,10 +713,16 @@ namespace GALDELIX.DataIO
             outData_If_BufTooSmall = null;
             if (IsLoaded)
             {
-                // Export writes 4 or 16 address bytes with no bounds check, so buf must have room
-                // from offset.
+                // Export writes 4 or 16 address bytes; when buf has no room for them from offset,
+                // they go to outData_If_BufTooSmall.
                 byte[] outBytes = VariableValue.GetAddressBytes();
                 res = outBytes.Length;
+                if (offset + res > buf.Length)
+                {
+                    outData_If_BufTooSmall = new byte[res];
+                    buf = outData_If_BufTooSmall;
+                    offset = 0;
+                }
                 for (int i = 0; i < outBytes.Length; i++)
                     buf[offset + i] = outBytes[i];
             }
