@@ -420,7 +420,7 @@ namespace GALDELIX.DataIO.SlaveDevices
                         for (int ii = 0; ii < variablesArray.Length; ii++)
                         {
                             rawValueLen = variablesArray[ii].ExportAsRAW(rawValueBuf, 0, out rawValueExtra);
-                            CRC32Calc.UpdateCRC(rawValueBuf, 0, rawValueLen);
+                            CRC32Calc.UpdateCRC(rawValueExtra ?? rawValueBuf, 0, rawValueLen);
                         }
                         // The checksum text is appended to the "total values" line rather than
                         // written on its own line.
