@@ -72,5 +72,18 @@ namespace Tests
         Assert.Equal(s.StandIn.GetFloat(first.LinearBeginAddress), first.GetAsFloat32);
       }
     }
+
+    [Fact]
+    public void GfgReportEndsWhenItsIdentityNamesNoVersion()
+    {
+      var profile = new DeviceStandIn.Profile("GFG", "GFG without a version in its identity", 1, DeviceStandIn.Profile.TaggedIdentity(0x14, 0x20, 240519, "GFG"))
+        .Range(0x3_4000, 0x49)
+        .Clock(0x3_4014);
+      using (var s = new DeviceSession(new DeviceStandIn.StandInDevice(profile), new Device_GFG_VRG(), null))
+      {
+        var res = s.Run(d => s.Device.GetDeviceReportTask(null, d, null));
+        Assert.Equal(TransactionResult.Done, res.TrResult);
+      }
+    }
   }
 }

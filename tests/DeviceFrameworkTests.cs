@@ -133,5 +133,25 @@ namespace Tests
         Assert.Equal(SlaveDeviceState.NotConnected, s.Device.DeviceState);
       }
     }
+
+    /// <summary>What the parameters grid and the saved values rest on: the range check of a flags value, a saved text read back.</summary>
+    [Fact]
+    public void FlagsRangeCheckAndSavedTextReadBack()
+    {
+      // Bits 0 and 1 have names: a value of named bits passes, one with another bit does not.
+      var flags = new SlaveVar_Flags(0x3_1000u, SlaveVar_Flags.ValueTypes.F_UInt16, GALDELIX.BytesOrder.BE2_21, "Регистр управления", new[] { "Пуск", "Стоп" });
+      Assert.True(flags.CheckMinMaxDiap("0x3"));
+      Assert.False(flags.CheckMinMaxDiap("0x4"));
+
+      // A text shorter than its 20-byte field: the 8 bytes of its export load back.
+      var name = new SlaveVar_String_ACSII(0x3_1100u, 20, false, false, "Имя");
+      byte[] field = new byte[20];
+      System.Text.Encoding.ASCII.GetBytes("BT-1").CopyTo(field, 0);
+      name.LoadDataFromBuffer(field, 0, field.Length);
+      byte[] raw = new byte[128];
+      byte[] extra;
+      int size = name.ExportAsRAW(raw, 0, out extra);
+      Assert.Equal(name.VariableValue, name.LoadFromRAW(raw, 0, size));
+    }
   }
 }

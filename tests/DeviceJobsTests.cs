@@ -81,6 +81,43 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void Bp20GfgArchiveRecordTakesEachAlarmDurationFromItsRegister()
+    {
+      using (var s = new DeviceSession("BP20_GFG", new Device_BP20_GFG()))
+      {
+        s.StandIn.SetUInt16(0x3_201E, 11);     // alarm 1
+        s.StandIn.SetUInt16(0x3_202C, 5);      // alarm 15
+        s.StandIn.SetUInt16(0x3_202D, 0x8000); // flags
+        TransactionCompletedEventArgs res = null;
+        var ev = new System.Threading.ManualResetEventSlim();
+        ((IHasArchivesAndReports)s.Device).BeginReadFirstArchiveRecord(ArchiveTypeEnum.Day, 0, new DateTime(2024, 5, 1), null, (o, a) => { res = a; ev.Set(); }, null);
+        Assert.True(ev.Wait(10000));
+        Assert.Equal(TransactionResult.Done, res.TrResult);
+        var record = ((HPTask_ReadSingleArchRecord_Generic)res.TrObject).SingleRecGroupOfVariables.VariablesList.OfType<SlaveVar_Integer>().ToDictionary(v => v.Name, v => v.GetAsInt64);
+        Assert.Equal(11, record["Время в НС 1"]);
+        Assert.Equal(5, record["Время в НС 15"]);
+        Assert.Equal(0x8000, record["Флаги архива"]);
+      }
+    }
+
+    [Fact]
+    public void GasMixOfFixedCompressibilityIsWrittenWithoutDensity()
+    {
+      using (var s = new DeviceSession("Ep", new Device_BP20_UFG_Ep()))
+      {
+        var gasMix = (IHasGasMix)s.Device;
+        TransactionCompletedEventArgs res = null;
+        var ev = new System.Threading.ManualResetEventSlim();
+        // Method 0 has no density variable: the density given is not written.
+        gasMix.BeginWriteGasMix(null, "0", 0.7f, new[] { 0.998f }, null, null, (o, a) => { res = a; ev.Set(); });
+        Assert.True(ev.Wait(10000));
+        Assert.Equal(TransactionResult.Done, res.TrResult);
+        GroupOfVariables second;
+        Assert.Equal(0.998f, s.StandIn.GetFloat(gasMix.GetVariablesGrp_ByCalcId("0", out second).VariablesList[0].LinearBeginAddress));
+      }
+    }
+
     /// <summary>As FormLoadSaveDeviceValues saves the values read and loads them back for writing.</summary>
     [Fact]
     public void SavedValuesLoadBackIntoTheDeviceVariables()

@@ -198,6 +198,7 @@ namespace Tests
               PumpUntil(() => TreeGroups(frm).Length != 0, "the parameters tree");
               Assert.Equal(unit.Item2, dev.UsedMapOfParamsVersion);
               Assert.Equal(unit.Item1 == 2, TreeGroups(frm).Contains("Прочие параметры"));
+              Assert.Contains("Параметры ЧТ, ЧВ и ТВ", TreeGroups(frm));
               frm.Close();
             }
           }

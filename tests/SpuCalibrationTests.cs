@@ -225,5 +225,11 @@ namespace Tests
       Assert.False(c.AccessEnabled(0x07000025)); // another group without it
       Assert.False(c.AccessEnabled(0x22));       // Dispatcher
     }
+
+    [Fact]
+    public void CalibrationCoefficientOfZeroIsShown()
+    {
+      Assert.Equal(0.0.ToString(), SPUCalibrateForm.GetFloatFormattedValue(0.0, 8));
+    }
   }
 }

@@ -128,6 +128,10 @@ namespace Tests
       string err = point.SetValuesFromCounter(small, fromCounter, out vetStr);
       Assert.Contains("не соответствует диапазону расходов счётчика", err);
       Assert.Null(point.PointIsGood);
+
+      // An end reading below the start: the error text says so.
+      fromCounter.Vcnt_2D = 99;
+      Assert.Equal("Показание счётчика в конце измерения должно быть больше, чем в начале", point.SetValuesFromCounter(AnyFlowType(), fromCounter, out vetStr));
     }
   }
 

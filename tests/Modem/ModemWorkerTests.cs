@@ -71,6 +71,19 @@ namespace Tests.Modem
     }
 
     [Fact]
+    public void Worker_SimReadyAfterPin_ReadsImsi()
+    {
+      using (ModemWorkerRun run = new ModemWorkerRun(m => m.SimState = "SIM PIN"))
+      {
+        run.WaitState(e => e.SimCardStatus == SimCardStatusEnum.SIM_PIN);
+        run.Modem.SimState = "READY";
+        ModemStateReportEventArg st = run.WaitState(e => e.NetStatus == NetStatusEnum.RegInHomeNet, 30000);
+
+        Assert.Equal(run.Modem.Imsi, st.ATModemRef.AbonentIMSI);
+      }
+    }
+
+    [Fact]
     public void DataCall_Connects_PassesDataBothWays_AndHangsUp()
     {
       using (ModemWorkerRun run = new ModemWorkerRun(m => m.Remote = d => Encoding.ASCII.GetBytes("ECHO:" + Encoding.ASCII.GetString(d))))
