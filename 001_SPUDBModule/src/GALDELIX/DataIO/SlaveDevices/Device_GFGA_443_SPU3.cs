@@ -85,8 +85,8 @@ namespace GALDELIX.DataIO.SlaveDevices
 
 
         /// <summary>
-        /// Address cast to U3RamAddr_Device, like the control register and Pbar. This is a
-        /// different address space from the plain register numbers above.
+        /// Address cast to U3RamAddr_Device, in segment 3 like the control register and Pbar. This is
+        /// a different address space from the plain register numbers above.
         /// </summary>
         public readonly SlaveVar_Integer ApproximationPointsVariable = new SlaveVar_Integer(
                                                                 (U3RamAddr_Device)0x00030078,
@@ -331,7 +331,7 @@ namespace GALDELIX.DataIO.SlaveDevices
             /// </summary>
             private GroupOfVariables power_grp = new GroupOfVariables(3,3000, 3);
 
-            private SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer((U3RamAddr_Device)0x00030022, S_UIntType, S_BytesOrder32,
+            private SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer(C_CtrlRegAddress, S_UIntType, S_BytesOrder32,
                                                                                 "Регистр управления", null, "X8");
             #endregion
 
@@ -778,7 +778,7 @@ namespace GALDELIX.DataIO.SlaveDevices
 
             private GroupOfVariables power_grp = new GroupOfVariables(3,3000, 3);
 
-            private SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer((U3RamAddr_Device)0x00030022, S_UIntType, S_BytesOrder32,
+            private SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer(C_CtrlRegAddress, S_UIntType, S_BytesOrder32,
                                                                                 "Регистр управления", null, "X8");
 
             private readonly int m_MaxRetriesHPTr = 5;
@@ -891,9 +891,9 @@ namespace GALDELIX.DataIO.SlaveDevices
             /// Public, so the caller can read the control register and Pbar from this task after it
             /// ends.
             /// </summary>
-            public SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer((U3RamAddr_Device)(0x30022), S_UIntType, S_BytesOrder32,
+            public SlaveVar_Integer m_ControlRegister32 = new SlaveVar_Integer(C_CtrlRegAddress, S_UIntType, S_BytesOrder32,
                                                                 "Регистр управления");
-            public SlaveVar_Float m_Pbar = new SlaveVar_Float((U3RamAddr_Device)(0x30064), S_FloatType, S_BytesOrder32,
+            public SlaveVar_Float m_Pbar = new SlaveVar_Float(C_PbarRegAddress, S_FloatType, S_BytesOrder32,
                                                                 "Pbar", null, null);
 
             private readonly int m_MaxRetriesHPTr = 5;
