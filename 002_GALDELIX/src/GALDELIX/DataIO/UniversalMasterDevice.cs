@@ -180,8 +180,8 @@ namespace GALDELIX.DataIO
         public volatile uint M_TryReconnectsCnt = 0;
         public volatile uint M_GoodReconnectsCnt = 0;
         public object Tag1 = null;
-        int m_SndBufSize = 2048;
-        int m_RcvBufSize = 2048;
+        int m_SndBufSize = C_DEFAULT_SNDBUFSIZE;
+        int m_RcvBufSize = C_DEFAULT_RCVBUFSIZE;
         /// TryReconnect - время ожидания
         private volatile int mv_TryReconnectPeriod_MS = 10000;
 
