@@ -26,8 +26,8 @@ namespace SPUDBModule
         /// These values are passed as the byte order to Convert8BytesBlock for 8-byte and for
         /// 4-byte fields. Packing and unpacking must use the same order.
         /// </summary>
-        protected static BytesOrder S_BytesOrder64 = (BytesOrder)0x76543210;
-        protected readonly static BytesOrder S_BytesOrder32 = (BytesOrder)0x3210;
+        protected static BytesOrder S_BytesOrder64 = BytesOrder.LE8_12345678;
+        protected readonly static BytesOrder S_BytesOrder32 = BytesOrder.LE4_1234;
 
         /// <summary>
         /// Создать объект из адресной части RAW данных

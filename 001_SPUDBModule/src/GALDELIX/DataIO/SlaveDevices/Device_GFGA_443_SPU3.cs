@@ -38,7 +38,7 @@ namespace GALDELIX.DataIO.SlaveDevices
         /// Every 32-bit float and integer below uses this word order. Changing it changes the
         /// decoding of every value in both groups and in the tasks.
         /// </summary>
-        internal static readonly BytesOrder S_BytesOrder32 = (BytesOrder)0x2301; // BADC
+        internal static readonly BytesOrder S_BytesOrder32 = BytesOrder.BA_DC;
         internal static readonly SlaveVar_Float.ValueTypes S_FloatType = SlaveVar_Float.ValueTypes.Float32;
         internal static readonly SlaveVar_Integer.ValueTypes S_UIntType = SlaveVar_Integer.ValueTypes.UInt32;
 
