@@ -182,7 +182,6 @@ namespace VK_ZALLAZO_Ver8
             if (selItems != null && selItems.Count > 0 &&
                 selItems[0].Tag is SlaveDeviceConnectionInfo)
             {
-                SlaveDeviceConnectionInfo ucsDevInfo = (SlaveDeviceConnectionInfo)selItems[0].Tag;
                 selectedItem = selItems[0];
 
                 String msg = null;

@@ -20,7 +20,7 @@ namespace VK_ZALLAZO_Ver8
   public bool ShowSelectApplicableDialog = true;
 
   
-  public GALDELIX.DataIO.AvailableDevicesFamiliesEnum UsedDevicesFamily = (GALDELIX.DataIO.AvailableDevicesFamiliesEnum)GALDELIX.DataIO.AvailableDevicesFamiliesEnum.Group_UFG;
+  public GALDELIX.DataIO.AvailableDevicesFamiliesEnum UsedDevicesFamily = GALDELIX.DataIO.AvailableDevicesFamiliesEnum.Group_UFG;
   public List<GALDELIX.DataIO.SlaveDeviceConnectionInfo> LastUfgDeviceConnectionsInfo2 = new List<GALDELIX.DataIO.SlaveDeviceConnectionInfo>();
   public GALDELIX.DataIO.SlaveDeviceConnectionInfo LastUfgDeviceConnectionInfo2;
 

@@ -183,7 +183,7 @@ namespace GALDELIX.EmbeddedPrinting
             float currentByteLength_bits;         // 8 – биты данных + один стоповый бит.
             currentByteLength_bits = 8 + 1 + 1;  // 8 – биты данных + один стоповый бит.
             // At 9600 baud one 10-bit byte takes about 1.04 ms.
-            this.m_TimeToSendOneByte_ms = currentByteLength_bits * 1000.0f / (float)C_MyDefaultSpeed;
+            this.m_TimeToSendOneByte_ms = currentByteLength_bits * 1000.0f / C_MyDefaultSpeed;
         }
         
         private string m_PrinterName = String.Empty;

@@ -373,7 +373,7 @@ namespace GALDELIX.EmbeddedPrinting
                 currentByteLength_bits = 8 + 1 + 1;  // 8 – биты данных + один стоповый бит.
                 // At 115200 baud one 10-bit byte takes about 0.087 ms, which sets the silence
                 // timeout in the reply reader.
-                this.m_TimeToSendOneByte_ms = currentByteLength_bits * 1000.0f / (float)C_MyDefaultSpeed;
+                this.m_TimeToSendOneByte_ms = currentByteLength_bits * 1000.0f / C_MyDefaultSpeed;
 
                 this.m_OnPrinterReport(ReportType.Message, 0, "Открытие порта...");
                 this.m_SerialPort = new SerialPort(

@@ -214,7 +214,7 @@ abstract internal class VK_TcpSocket_BaseServer
                 sockNew.NoDelay = true; // для немедленной отправки
                 // The TTL is only ever raised to 64, never lowered.
                 if (sockNew.Ttl < C_IPPACKET_TTL)
-                  sockNew.Ttl = (short)C_IPPACKET_TTL;
+                  sockNew.Ttl = C_IPPACKET_TTL;
 
 
                 // создать новый рабочий поток TCP/IP-соединения

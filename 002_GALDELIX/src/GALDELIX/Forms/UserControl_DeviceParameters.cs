@@ -1089,8 +1089,6 @@ namespace GALDELIX.Forms
                 return;
             }
 
-            var trTask = trBeginArgs.TrObject;
-
             // Only rows of the node currently shown are blanked. A list read is matched to the
             // selected group or list by reference.
             if (m_ClearVariablesValues_OnBeginRead == true && trBeginArgs.TrObject as HighPriorityTask != null)
@@ -1239,8 +1237,6 @@ namespace GALDELIX.Forms
             {   
                 List<KeyValuePair<ASlaveVariable, object>> writingList = new List<KeyValuePair<ASlaveVariable, object>>();
                 
-                int fullFilledCnt = curArrVarsObj.Count;
-
                 this.dataGridView1.ClearSelection();
                 int outOfDiapVarCnt = 0;
                 foreach (DataGridViewRow dgRow in this.dataGridView1.Rows)

@@ -207,7 +207,6 @@ namespace GALDELIX.DataIO.SlaveDevices.UFG
                     buttonClose.Enabled = true;
                     if( m_Device_UFG_BP20.Var_IspAddress.IsLoaded && m_Device_UFG_BP20.Var_Pbar.IsLoaded )
                     {
-                        float v_Pbar = m_Device_UFG_BP20.Var_Pbar.GetAsFloat32;
                         int n = m_Device_UFG_BP20.Var_IspAddress.GetAsInt32;
 
                         m_Device_UFG_SevaSmall.Address = (ushort)n;
