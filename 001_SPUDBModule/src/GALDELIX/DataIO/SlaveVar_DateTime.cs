@@ -127,7 +127,7 @@ namespace GALDELIX.DataIO {
 		{
 			// Returns true when the text lies within the limits; with no limits set, or when the
 			// text does not parse, it passes without a check.
-			bool minmaxErr = true;
+			bool inRange = true;
 			if (!string.IsNullOrEmpty(MinimumValueStr) || !string.IsNullOrEmpty(MaximumValueStr)) {
 				object val_Orig = null;
 				{
@@ -144,11 +144,11 @@ namespace GALDELIX.DataIO {
 						if (!MaxLessThanMin && !string.IsNullOrEmpty(MaximumValueStr) && TryLoadFormattedValueAndWriteToBuf(MaximumValueStr, null, 0, out max) && max != null) {
 							MaxLessThanMin = (DateTime)val_Orig > (DateTime)max;
 						}
-						minmaxErr = !MaxLessThanMin;
+						inRange = !MaxLessThanMin;
 					}
 				}
 			}
-			return minmaxErr;
+			return inRange;
 		}
 
 		public override string DataTypeStr {
