@@ -425,7 +425,7 @@ namespace GALDELIX.AccessControl
                         ulong flags64 = (ulong)cmdReader.GetInt64(1);
                         int userLevel = (int)((flags64 & 0xF000000000000000) >> 60);
                         string login = cmdReader.GetString(0);
-                        if ((int)UserLevel.Root < userLevel && userLevel <= (int)UserLevel.Guest)
+                        if ((int)UserLevel.Root < userLevel && userLevel <= (int)UserLevel.Developer)
                             logins.Add(login);
                     }
                     cmdReader.Close();
