@@ -204,6 +204,17 @@ namespace GALDELIX.DataIO
 		/// <summary>Writes the loaded value in a fixed (device independent) byte order; returns the byte count</summary>
 		public abstract int ExportAsRAW(byte[] buf, int offset, out byte[] outData_If_BufTooSmall);
 
+		/// <summary>For ExportAsRAW: when buf has no room for size bytes from offset, buf and offset are turned to a new outData_If_BufTooSmall</summary>
+		protected static void UseOutDataIfBufTooSmall(ref byte[] buf, ref int offset, int size, out byte[] outData_If_BufTooSmall)
+		{
+			outData_If_BufTooSmall = null;
+			if ((buf == null) || (offset + size > buf.Length))
+			{
+				buf = outData_If_BufTooSmall = new byte[size];
+				offset = 0;
+			}
+		}
+
 		/// <summary>Value object from data written by ExportAsRAW; null when it does not fit this variable</summary>
 		public abstract object LoadFromRAW(byte[] buf, int offset, int dataSize);
 

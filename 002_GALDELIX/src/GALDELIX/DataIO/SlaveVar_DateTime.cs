@@ -322,15 +322,8 @@ namespace GALDELIX.DataIO
 				// Raw export stores Ticks as 8 little-endian bytes whatever the device format, so
 				// it does not depend on ValueType.
 				bytesConv.SignedQWord0 = VariableValue.Ticks;
-				if ((buf != null) && (offset + 8 <= buf.Length))
-				{
-					bytesConv.WriteBytes_8(buf, offset, BytesOrder.LE8_12345678);
-				}
-				else
-				{
-					outData_If_BufTooSmall = new byte[8];
-					bytesConv.WriteBytes_8(outData_If_BufTooSmall, 0, BytesOrder.LE8_12345678);
-				}
+				UseOutDataIfBufTooSmall(ref buf, ref offset, 8, out outData_If_BufTooSmall);
+				bytesConv.WriteBytes_8(buf, offset, BytesOrder.LE8_12345678);
 				size = 8;
 			}
 			return size;

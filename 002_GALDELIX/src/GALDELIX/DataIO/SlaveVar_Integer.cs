@@ -800,12 +800,7 @@ namespace GALDELIX.DataIO
             outData_If_BufTooSmall = null;
             if (IsLoaded)
             {
-                if (offset + DataSize > buf.Length)
-                {
-                    byte[] unusedOut;
-                    outData_If_BufTooSmall = new byte[DataSize];
-                    return ExportAsRAW(outData_If_BufTooSmall, 0, out unusedOut);
-                }
+                UseOutDataIfBufTooSmall(ref buf, ref offset, DataSize, out outData_If_BufTooSmall);
                 retV = DataSize;
                 switch (ValueType)
                 {

@@ -311,12 +311,7 @@ namespace GALDELIX.DataIO
             int res = 0;
             if (IsLoaded)
             {
-                if (offset + DataSize > buf.Length)
-                {
-                    byte[] unusedOut;
-                    outData_If_BufTooSmall = new byte[DataSize];
-                    return ExportAsRAW(outData_If_BufTooSmall, 0, out unusedOut);
-                }
+                UseOutDataIfBufTooSmall(ref buf, ref offset, DataSize, out outData_If_BufTooSmall);
                 switch (ValueType)
                 {
                     case ValueTypes.Float32:
@@ -717,12 +712,7 @@ namespace GALDELIX.DataIO
                 // they go to outData_If_BufTooSmall.
                 byte[] outBytes = VariableValue.GetAddressBytes();
                 res = outBytes.Length;
-                if (offset + res > buf.Length)
-                {
-                    outData_If_BufTooSmall = new byte[res];
-                    buf = outData_If_BufTooSmall;
-                    offset = 0;
-                }
+                UseOutDataIfBufTooSmall(ref buf, ref offset, res, out outData_If_BufTooSmall);
                 for (int i = 0; i < outBytes.Length; i++)
                     buf[offset + i] = outBytes[i];
             }
