@@ -34,10 +34,15 @@ namespace Tests
     /// <summary>Queues the task and waits for its completion event.</summary>
     internal TransactionCompletedEventArgs Run(Func<TransactionDoneEventDLG, HighPriorityTask> makeTask, int timeoutMs = 15000)
     {
+      return RunBegin(done => Sheduler.AddHighPriorityTask_NonCopy(makeTask(done)), timeoutMs);
+    }
+
+    /// <summary>Calls a Begin... method of the device with a done callback and waits for the callback.</summary>
+    internal TransactionCompletedEventArgs RunBegin(Action<TransactionDoneEventDLG> begin, int timeoutMs = 15000)
+    {
       TransactionCompletedEventArgs done = null;
       var ev = new ManualResetEventSlim();
-      HighPriorityTask task = makeTask((s, a) => { done = a; ev.Set(); });
-      Sheduler.AddHighPriorityTask_NonCopy(task);
+      begin((s, a) => { done = a; ev.Set(); });
       Assert.True(ev.Wait(timeoutMs), "the task did not complete");
       return done;
     }

@@ -62,19 +62,14 @@ namespace Tests
       using (var s = new DeviceSession("UFG_VRG", new Device_UFG_VRG()))
       {
         var gasMix = (IHasGasMix)s.Device;
-        TransactionCompletedEventArgs res = null;
-        var ev = new System.Threading.ManualResetEventSlim();
-        gasMix.BeginWriteGasMix(null, "1", 0.7f, new[] { 1.5f, 0.25f }, null, null, (o, a) => { res = a; ev.Set(); });
-        Assert.True(ev.Wait(10000));
+        var res = s.RunBegin(done => gasMix.BeginWriteGasMix(null, "1", 0.7f, new[] { 1.5f, 0.25f }, null, null, done), 10000);
         Assert.Equal(TransactionResult.Done, res.TrResult);
         Assert.Equal(1u, s.StandIn.GetUInt32(0x3_3000));
         Assert.Equal(0.7f, s.StandIn.GetFloat(0x3_3002));
         Assert.Equal(1.5f, s.StandIn.GetFloat(0x3_3004));
 
         s.StandIn.SetFloat(0x3_3006, 0.5f);
-        ev.Reset();
-        gasMix.BeginReadGasMix("1", null, (o, a) => { res = a; ev.Set(); });
-        Assert.True(ev.Wait(10000));
+        res = s.RunBegin(done => gasMix.BeginReadGasMix("1", null, done), 10000);
         Assert.Equal(TransactionResult.Done, res.TrResult);
         var read = (ReadGasMixHPTaskImpl)res.TrObject;
         Assert.Equal(new[] { 1.5f, 0.5f }, read.GasMixVars.VariablesList.Cast<SlaveVar_Float>().Select(v => v.GetAsFloat32));
@@ -89,10 +84,7 @@ namespace Tests
         s.StandIn.SetUInt16(0x3_201E, 11);     // alarm 1
         s.StandIn.SetUInt16(0x3_202C, 5);      // alarm 15
         s.StandIn.SetUInt16(0x3_202D, 0x8000); // flags
-        TransactionCompletedEventArgs res = null;
-        var ev = new System.Threading.ManualResetEventSlim();
-        ((IHasArchivesAndReports)s.Device).BeginReadFirstArchiveRecord(ArchiveTypeEnum.Day, 0, new DateTime(2024, 5, 1), null, (o, a) => { res = a; ev.Set(); }, null);
-        Assert.True(ev.Wait(10000));
+        var res = s.RunBegin(done => ((IHasArchivesAndReports)s.Device).BeginReadFirstArchiveRecord(ArchiveTypeEnum.Day, 0, new DateTime(2024, 5, 1), null, done, null), 10000);
         Assert.Equal(TransactionResult.Done, res.TrResult);
         var record = ((HPTask_ReadSingleArchRecord_Generic)res.TrObject).SingleRecGroupOfVariables.VariablesList.OfType<SlaveVar_Integer>().ToDictionary(v => v.Name, v => v.GetAsInt64);
         Assert.Equal(11, record["Время в НС 1"]);
@@ -107,11 +99,8 @@ namespace Tests
       using (var s = new DeviceSession("Ep", new Device_BP20_UFG_Ep()))
       {
         var gasMix = (IHasGasMix)s.Device;
-        TransactionCompletedEventArgs res = null;
-        var ev = new System.Threading.ManualResetEventSlim();
         // Method 0 has no density variable: the density given is not written.
-        gasMix.BeginWriteGasMix(null, "0", 0.7f, new[] { 0.998f }, null, null, (o, a) => { res = a; ev.Set(); });
-        Assert.True(ev.Wait(10000));
+        var res = s.RunBegin(done => gasMix.BeginWriteGasMix(null, "0", 0.7f, new[] { 0.998f }, null, null, done), 10000);
         Assert.Equal(TransactionResult.Done, res.TrResult);
         GroupOfVariables second;
         Assert.Equal(0.998f, s.StandIn.GetFloat(gasMix.GetVariablesGrp_ByCalcId("0", out second).VariablesList[0].LinearBeginAddress));
