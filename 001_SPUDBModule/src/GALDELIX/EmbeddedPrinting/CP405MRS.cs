@@ -33,8 +33,6 @@ namespace GALDELIX.EmbeddedPrinting
                 case 4800: speed = 2; break;
                 case 19200: speed = 4; break;
                 case 38400: speed = 5; break;
-                // The case value is 57600, so a requested 57600 maps to
-                // index 6.
                 case 57600: speed = 6; break;
                 case 115200: speed = 7; break;
             }
