@@ -129,6 +129,12 @@ namespace Tests
       Assert.Contains("не соответствует диапазону расходов счётчика", err);
       Assert.Null(point.PointIsGood);
 
+      // No target temperature: the counter's volume is brought once to the flow's temperature.
+      // A counter 10 °C warmer than the flow that counts 0.5 % fast at its own temperature.
+      fromCounter = new SPU3_MeasDataFromCounter(CheckModeEnum.Mode2_Vwork_corrT) { Vcnt_1D = 100, Vcnt_2D = 100 + vEt * 1.005 * (283.15 + C_T) / (273.15 + C_T), CounterT1 = C_T + 10, CounterT2 = C_T + 10 };
+      Assert.Null(point.SetValuesFromCounter(AnyFlowType(), fromCounter, out vetStr));
+      Assert.Equal(0.005f, point.VcntRatioError.Value, 3);
+
       // An end reading below the start: the error text says so.
       fromCounter.Vcnt_2D = 99;
       Assert.Equal("Показание счётчика в конце измерения должно быть больше, чем в начале", point.SetValuesFromCounter(AnyFlowType(), fromCounter, out vetStr));
@@ -182,6 +188,17 @@ namespace Tests
       Assert.Equal(point.SpuParamsStatInfoRAW, p.SpuParamsStatInfoRAW);
       Assert.True(p.UpdateMyDataHash(new SPUDbHasher(), (byte[])p.MyDataHash.Clone()));
       Assert.True(loaded.UpdateMyDataHash(new SPUDbHasher(), spuId, opId, (byte[])loaded.MyDataHash.Clone()));
+
+      // Mode 4 settings keep their Zk calculation method in the stored bytes.
+      var gerg = new CounterCheckResultData { CheckMode = CheckModeEnum.Mode4_Vstd, CheckMode_InputData = new ModeMain_InputData_Mode4 { CalcZk_Method = CalcZk_MethodEnum.GERG91_mod } };
+      gerg.InputDataOfModeRAW = gerg.InputDataOfModeRAW;
+      Assert.StartsWith("GERG-91 mod", gerg.CheckMode_InputData.GetModeDataStr());
+
+      // A byte is hashed as the same bytes whatever number was hashed before it.
+      ISPUHashCalc a = new SPUDbHasher(), b = new SPUDbHasher();
+      a.ResetHashCalc(); a.UpdateDataHash_Int64(-1); a.UpdateDataHash_Byte(1);
+      b.ResetHashCalc(); b.UpdateDataHash_Int64(-1); b.UpdateDataHash_Int32(1);
+      Assert.Equal(b.CloneHashValue(), a.CloneHashValue());
 
       // A field changed in the database outside the program no longer matches the stored hash.
       using (var conn = new System.Data.SQLite.SQLiteConnection("Data Source=" + m_File))

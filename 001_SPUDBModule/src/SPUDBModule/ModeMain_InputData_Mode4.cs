@@ -51,14 +51,15 @@ namespace SPUDBModule
             if (parentMode != this.ModeID)
                 return null;
             // The layout is 3 header bytes, one double and four floats: 3 + 8 + 16 = 27 bytes, so
-            // the length byte is 25.
-            byte[] Output = new byte[sizeof(double) + 4 * sizeof(float) + 3];
+            // the length byte is 25. A calculated Zk adds its method byte (28 bytes); a constant
+            // Zk, the default, does not, so its bytes and stored hashes stay as they were.
+            byte[] Output = new byte[sizeof(double) + 4 * sizeof(float) + 3 + (CalcZk_Method == CalcZk_MethodEnum.Const_Zk ? 0 : 1)];
             Output[0] = 1; //версия взаимодействия с драйвером
             Output[1] = unchecked((byte)(Output.Length - 2));   // длина полезных данных
             Output[2] = unchecked((byte)(this.ModeID));       //ID режима
 
-            // The field order is Zk, N2, CO2, Dencity, PBar_kPa. CreateFromRawData reads them in
-            // the same order.
+            // The field order is Zk, N2, CO2, Dencity, PBar_kPa, CalcZk_Method. CreateFromRawData
+            // reads them in the same order.
             Convert8BytesBlock _conv = new Convert8BytesBlock();
             _conv.Double0 = Zk;
             _conv.WriteBytes_8(Output, 3, S_BytesOrder64);
@@ -70,19 +71,21 @@ namespace SPUDBModule
             _conv.WriteBytes_4(Output, 3 + sizeof(double) + 2 * sizeof(float), S_BytesOrder32);
             _conv.Float0 = PBar_kPa;
             _conv.WriteBytes_4(Output, 3 + sizeof(double) + 3 * sizeof(float), S_BytesOrder32);
+            if (CalcZk_Method != CalcZk_MethodEnum.Const_Zk)
+                Output[3 + sizeof(double) + 4 * sizeof(float)] = (byte)CalcZk_Method;
 
             return Output;
         }
 
         /// <summary>
-        /// CalcZk_Method is not packed, so an unpacked object keeps the enum's default value.
+        /// Bytes without the CalcZk_Method byte (27 bytes) unpack with the enum's default value.
         /// </summary>
         public static ModeMain_InputData_Mode4 CreateFromRawData(byte[] rawData, CheckModeEnum _ModeID)
         {
             ModeMain_InputData_Mode4 newObj = null;
             // Unlike the base check, this requires version 1 and checks neither the length against
-            // 27 bytes nor the mode byte. A shorter array that passes the header check fails when
-            // the fields are read.
+            // 27 or 28 bytes nor the mode byte. A shorter array that passes the header check fails
+            // when the fields are read.
             if ((rawData != null)
                   && (rawData.Length >= 3)
                   && ((rawData[1] + 2) == rawData.Length)
@@ -108,6 +111,8 @@ namespace SPUDBModule
                 _conv.LoadBytes_4(rawData, dataIndex, S_BytesOrder32);
                 dataIndex += sizeof(float);
                 newObj.PBar_kPa = _conv.Float0;
+                if (dataIndex < rawData.Length)
+                    newObj.CalcZk_Method = (CalcZk_MethodEnum)rawData[dataIndex];
             }
             return newObj;
         }//Create

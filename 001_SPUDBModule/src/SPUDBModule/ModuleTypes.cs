@@ -18,7 +18,7 @@ namespace SPUDBModule
     /// <summary> Способ расчёта коэффициента сжимаемости (режим 4) </summary>
     public enum CalcZk_MethodEnum : byte
     {
-        /// <summary> Постоянный Zk из входных данных (не сохраняется в RAW, поэтому значение по умолчанию) </summary>
+        /// <summary> Постоянный Zk из входных данных (значение по умолчанию) </summary>
         Const_Zk = 0,
         GERG91_mod = 1,
         Nx19_mod = 2,

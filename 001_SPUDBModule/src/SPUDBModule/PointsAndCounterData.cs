@@ -185,12 +185,9 @@ namespace SPUDBModule
                         // Ratio of absolute temperatures. For example, with 20 °C measured and 10
                         // °C at the meter, (293.15 / 283.15) ≈ 1.0353.
                         double Tcd_Over_Tcnt = (273.15 + Tcd_Average) / (273.15 + AccumulatedCVData.Tcnt);
+                        // The residual, now at the measuring temperature, is compared as it
+                        // is, so t_ratio stays 1.
                         Vcnt_Residual *= Tcd_Over_Tcnt;
-                        {
-                            // t_ratio scales the relative error below. It is computed after
-                            // Vcnt_Residual has already been multiplied once by the ratio.
-                            t_ratio = (Vcnt_Residual * Tcd_Over_Tcnt - accVol) / (Vcnt_Residual - accVol);
-                        }
                     }
                     /* Случай Tdest задан */
                     else

@@ -59,7 +59,9 @@ namespace SPUDBModule
 
         void ISPUHashCalc.UpdateDataHash_Byte(byte x)
         {
+            // Fed as four bytes, x 00 00 00, whatever the buffer held from an earlier number.
             m_HashBuffer[0] = x;
+            m_HashBuffer[1] = m_HashBuffer[2] = m_HashBuffer[3] = 0;
             m_sha2calc.TransformBlock(m_HashBuffer, 0, 4, null, 0);
 
         }
