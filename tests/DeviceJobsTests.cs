@@ -93,6 +93,30 @@ namespace Tests
       }
     }
 
+    /// <summary>An event record whose parameter is the device's date/time (code 0x1001) shows the date/time it logged.</summary>
+    [Theory]
+    [InlineData("LVG")]
+    [InlineData("BP20_GFG")]
+    public void Bp20EventRecordShowsTheLoggedDeviceDateTime(string profile)
+    {
+      SlaveDevice_v3 device = profile == "LVG" ? (SlaveDevice_v3)new Device_BP20_LVG() : new Device_BP20_GFG();
+      using (var s = new DeviceSession(profile, device))
+      {
+        s.StandIn.SetUInt16(0x3_2201, 1);              // one event in the month
+        s.StandIn.SetUInt16(0x3_2209, 0x1001);         // its parameter: the device's date/time
+        s.StandIn.SetUInt16(0x3_220A, 30 << 8);        // second
+        s.StandIn.SetUInt16(0x3_220B, 10 << 8 | 15);   // hour, minute
+        s.StandIn.SetUInt16(0x3_220C, 2024);           // year
+        s.StandIn.SetUInt16(0x3_220D, 1 << 8 | 6);     // day, month
+        HighPriorityTask task = null;
+        var res = s.Run(d => task = profile == "LVG"
+          ? (HighPriorityTask)new Device_BP20_LVG.MyHPTask_ReadSingleEventRecord_Impl((Device_BP20_LVG)device, 6, null, d)
+          : new Device_BP20_GFG.MyHPTask_ReadSingleEventRecord_Impl((Device_BP20_GFG)device, 6, null, d));
+        Assert.Equal(TransactionResult.Done, res.TrResult);
+        Assert.Equal("01.06.2024 10:15:30", task.GetType().GetProperty("RER_ParamValue").GetValue(task));
+      }
+    }
+
     [Fact]
     public void GasMixOfFixedCompressibilityIsWrittenWithoutDensity()
     {

@@ -749,12 +749,8 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                     }
                     else if (0x1001 == paramCode)
                     {
-                        try
-                        {
-                            DateTime errDT = new DateTime();
-                            paramValueInString = errDT.ToString();
-                        }
-                        catch { }
+                        // The same byte layout as the event 3 values above.
+                        paramValueInString = string.Format("{0:D2}.{1:D2}.{2:D4} {3:D2}:{4:D2}:{5:D2}", rawData[7], rawData[6], (((int)rawData[5]) << 8) | (int)rawData[4], rawData[3], rawData[2], rawData[1]);
                     }
                     else if (paramCode != 0)
                     {

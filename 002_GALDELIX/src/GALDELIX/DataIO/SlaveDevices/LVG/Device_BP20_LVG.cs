@@ -829,8 +829,9 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                     {
                         if (paramCode == 0x1001) //дата/время
                         {
-                            try { DateTime dt = new DateTime(); resultStr = dt.ToString(); }
-                            catch { }
+                            // The same byte layout as the power-on events above.
+                            resultStr = string.Format("{0:D2}.{1:D2}.{2:D4} {3:D2}:{4:D2}:{5:D2}",
+                                rawData[7], rawData[6], rawData[5] << 8 | rawData[4], rawData[3], rawData[2], rawData[1]);
                         }
                         else if (paramCode != 0) //все остальные значимые параметры
                         {
