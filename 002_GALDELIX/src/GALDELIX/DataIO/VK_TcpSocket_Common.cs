@@ -281,7 +281,7 @@ namespace GALDELIX.DataIO
                             // Never asks for more than is available or still needed, so Receive
                             // does not block.
                             size = (bytesToRead - actualRx) > available ? available : (bytesToRead - actualRx);
-                            actualInPacket = m_IOSocket.Receive(dataBuf, offset + actualRx, size, SocketFlags.Partial);
+                            actualInPacket = m_IOSocket.Receive(dataBuf, offset + actualRx, size, SocketFlags.None);
                             actualRx += actualInPacket;
                         }
                         else
