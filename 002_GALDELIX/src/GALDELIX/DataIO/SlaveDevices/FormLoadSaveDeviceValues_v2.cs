@@ -286,6 +286,7 @@ namespace GALDELIX.DataIO.SlaveDevices
                     else
                     {
                         MessageBox.Show("Ошибка получения сведений об устройстве");
+                        buttonSaveInfo.Enabled = true;
                     }
                 }
 
@@ -453,8 +454,9 @@ namespace GALDELIX.DataIO.SlaveDevices
                     // writer a second time.
                     sw = null;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, "Ошибка при сохранении файла", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
                 finally
                 {
