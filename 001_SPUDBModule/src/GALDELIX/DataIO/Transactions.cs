@@ -172,6 +172,8 @@ namespace GALDELIX.DataIO
             VarToWrite = varToWrite;
             NewValueObj = newValueObj;
             m_PasswordStr = passwordStr;
+            m_PasswordVar = varToWrite.PasswordVariableForWriteGroup;
+            if ((m_PasswordVar == null) && (varToWrite.OwnerGroup != null)) m_PasswordVar = varToWrite.OwnerGroup.PasswordVariableForWriteGroup;
         }
 
         public override int WriteCommandToSndBuf(long globalTickMS, int trNumber, byte[] sndBuf, out int _MaxWaitAnswer_MS, out int _FirstAnswerBlockSize, out string trDescr)
