@@ -162,7 +162,6 @@ namespace SPUDBModule
                 double accVol = (float)AccumulatedCVData.GetAccumulatedVolume();
                
                 Vet = (float)accVol;
-                double t_ratio = 1;
                 // Decimal places for Vcnt drop as the residual grows. For a residual of 12.3 the
                 // loop divides to 1.23 and 0.123, then stops at 0.0123, leaving 3 digits. The
                 // minimum is 1.
@@ -185,15 +184,14 @@ namespace SPUDBModule
                         // Ratio of absolute temperatures. For example, with 20 °C measured and 10
                         // °C at the meter, (293.15 / 283.15) ≈ 1.0353.
                         double Tcd_Over_Tcnt = (273.15 + Tcd_Average) / (273.15 + AccumulatedCVData.Tcnt);
-                        // The residual, now at the measuring temperature, is compared as it
-                        // is, so t_ratio stays 1.
+                        // The residual, now at the measuring temperature, is compared as it is.
                         Vcnt_Residual *= Tcd_Over_Tcnt;
                     }
                     /* Случай Tdest задан */
                     else
                     {
                         // With a target temperature set, the residual is scaled to that
-                        // temperature and t_ratio stays 1.
+                        // temperature.
                         Vcnt_Residual *= (273.15 + dt.Tdest_C) / (273.15 + AccumulatedCVData.Tcnt);
                     }                    
                 }
@@ -212,7 +210,7 @@ namespace SPUDBModule
                 if (accVolResult > 0 && AccumulatedCVData.MeasuringTime > TimeSpan.Zero)
                 {
                     /* расчёт относительной ошибки с округлением до 10^-4 */
-                    double tErr10TimesPercMillionOfVol = 10000 * t_ratio * (Vcnt_Residual - accVolResult) / accVolResult;
+                    double tErr10TimesPercMillionOfVol = 10000 * (Vcnt_Residual - accVolResult) / accVolResult;
                     /* округление в большую сторону */
                     if (tErr10TimesPercMillionOfVol > 0)
                         tErr10TimesPercMillionOfVol = System.Math.Ceiling(tErr10TimesPercMillionOfVol);
