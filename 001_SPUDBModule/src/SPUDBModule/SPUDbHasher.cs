@@ -59,10 +59,8 @@ namespace SPUDBModule
 
         void ISPUHashCalc.UpdateDataHash_Byte(byte x)
         {
-            // Fed as four bytes, x 00 00 00, whatever the buffer held from an earlier number.
-            m_HashBuffer[0] = x;
-            m_HashBuffer[1] = m_HashBuffer[2] = m_HashBuffer[3] = 0;
-            m_sha2calc.TransformBlock(m_HashBuffer, 0, 4, null, 0);
+            // Fed as the Int32 of the same value, x 00 00 00, whatever the buffer held before.
+            ((ISPUHashCalc)this).UpdateDataHash_Int32(x);
 
         }
         void ISPUHashCalc.UpdateDataHash_Int32(int x)
