@@ -725,11 +725,11 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
             private static string GetParamValueByTypeFromRAWData(int eventCode, int paramCode, byte[] rawData)
             {
                 string paramValueInString = null;
-                if (eventCode == 3)
+                if (eventCode == 3 || 0x1001 == paramCode)
                 {
-                    // Event 3 values are shown as a date/time built from raw bytes: day from byte
-                    // 7, month from byte 6, year from byte 5 * 256 + byte 4, then hours, minutes
-                    // and seconds from bytes 3, 2 and 1.
+                    // Event 3 values and the device's date/time (0x1001) are shown as a date/time
+                    // built from raw bytes: day from byte 7, month from byte 6, year from byte
+                    // 5 * 256 + byte 4, then hours, minutes and seconds from bytes 3, 2 and 1.
                     paramValueInString = string.Format("{0:D2}.{1:D2}.{2:D4} {3:D2}:{4:D2}:{5:D2}", rawData[7], rawData[6], (((int)rawData[5]) << 8) | (int)rawData[4], rawData[3], rawData[2], rawData[1]);
                 }
                 else
@@ -746,11 +746,6 @@ namespace GALDELIX.DataIO.SlaveDevices.GFG
                        )
                     {
                         paramValueInString = cnvrtr.Float0.ToString();
-                    }
-                    else if (0x1001 == paramCode)
-                    {
-                        // The same byte layout as the event 3 values above.
-                        paramValueInString = string.Format("{0:D2}.{1:D2}.{2:D4} {3:D2}:{4:D2}:{5:D2}", rawData[7], rawData[6], (((int)rawData[5]) << 8) | (int)rawData[4], rawData[3], rawData[2], rawData[1]);
                     }
                     else if (paramCode != 0)
                     {

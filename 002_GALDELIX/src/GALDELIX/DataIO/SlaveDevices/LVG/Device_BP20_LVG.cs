@@ -800,11 +800,11 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
             private static string GetParamValueByTypeFromRAWData(int eventCode, int paramCode, byte[] rawData)
             {
                 string resultStr = null;
-                if (eventCode == 3) //Включение питания
+                if (eventCode == 3 || paramCode == 0x1001) //Включение питания, дата/время
                 {
-                    // For power-on events the bytes are read as day = [7], month = [6], year =
-                    // [5]<<8 | [4], then hour [3], minute [2] and second [1]. For example, bytes 4
-                    // and 5 of 0xE1 and 0x07 give the year 0x07E1 = 2017.
+                    // For power-on events and the device's date/time the bytes are read as day =
+                    // [7], month = [6], year = [5]<<8 | [4], then hour [3], minute [2] and second
+                    // [1]. For example, bytes 4 and 5 of 0xE1 and 0x07 give the year 0x07E1 = 2017.
                     resultStr = string.Format("{0:D2}.{1:D2}.{2:D4} {3:D2}:{4:D2}:{5:D2}",
                         rawData[7], rawData[6], rawData[5] << 8 | rawData[4],
                                 rawData[3],  rawData[2],  rawData[1]);
@@ -827,13 +827,7 @@ namespace GALDELIX.DataIO.SlaveDevices.LVG
                     }
                     else
                     {
-                        if (paramCode == 0x1001) //дата/время
-                        {
-                            // The same byte layout as the power-on events above.
-                            resultStr = string.Format("{0:D2}.{1:D2}.{2:D4} {3:D2}:{4:D2}:{5:D2}",
-                                rawData[7], rawData[6], rawData[5] << 8 | rawData[4], rawData[3], rawData[2], rawData[1]);
-                        }
-                        else if (paramCode != 0) //все остальные значимые параметры
+                        if (paramCode != 0) //все остальные значимые параметры
                         {
                             resultStr = cb8.DWord0.ToString();
                         }
